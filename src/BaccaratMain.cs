@@ -221,7 +221,7 @@ public class BaccaratMain : MonoBehaviour
             case 0:
                 if (bankerBet > 0)
                 {
-                    if (MainController.Instance().CurrentLanguage == MainController.Language.EN) ErrorNoticeController.Instance.DisplayError("You can only bet on banker and draw.");
+                    if (MainController.Instance().CurrentLanguage == MainController.Language.English) ErrorNoticeController.Instance.DisplayError("You can only bet on banker and draw.");
                     else ErrorNoticeController.Instance.DisplayError("您只能在庄及和下注。");
                     return;
                 }
@@ -229,7 +229,7 @@ public class BaccaratMain : MonoBehaviour
             case 2:
                 if (playerBet > 0)
                 {
-                    if (MainController.Instance().CurrentLanguage == MainController.Language.EN) ErrorNoticeController.Instance.DisplayError("You can only bet on player and draw.");
+                    if (MainController.Instance().CurrentLanguage == MainController.Language.English) ErrorNoticeController.Instance.DisplayError("You can only bet on player and draw.");
                     else ErrorNoticeController.Instance.DisplayError("您只能在闲及和下注。");
                     return;
                 }
@@ -239,14 +239,14 @@ public class BaccaratMain : MonoBehaviour
         // 100 chip is refused with MaximumBet 1000.
         if (this.totalBet + currentChipValue > MaximumBet)
         {
-            if (MainController.Instance().CurrentLanguage == MainController.Language.EN) ErrorNoticeController.Instance.DisplayError("You only allow to bet maximum " + MaximumBet + " credit.");
+            if (MainController.Instance().CurrentLanguage == MainController.Language.English) ErrorNoticeController.Instance.DisplayError("You only allow to bet maximum " + MaximumBet + " credit.");
             else ErrorNoticeController.Instance.DisplayError("您最高下注是 " + MaximumBet);
             return;
         }
         // Both balances together must cover the bet; nothing is deducted until the server settles.
         if (MainController.Instance().balance + MainController.Instance().balance2 < totalBet + currentChipValue)
         {
-            if (MainController.Instance().CurrentLanguage == MainController.Language.EN) ErrorNoticeController.Instance.DisplayError("You don't have enough credit to place more bet.");
+            if (MainController.Instance().CurrentLanguage == MainController.Language.English) ErrorNoticeController.Instance.DisplayError("You don't have enough credit to place more bet.");
             else ErrorNoticeController.Instance.DisplayError("您不够余额下注。");
             return;
         }
@@ -344,7 +344,7 @@ public class BaccaratMain : MonoBehaviour
         // Checks only the saved total against both balances; MaximumBet is not checked again here.
         if ((MainController.Instance().balance + MainController.Instance().balance2 - previousBet) < 0)
         {
-            if (MainController.Instance().CurrentLanguage == MainController.Language.EN) ErrorNoticeController.Instance.DisplayError("You don't have enough credit to rebet");
+            if (MainController.Instance().CurrentLanguage == MainController.Language.English) ErrorNoticeController.Instance.DisplayError("You don't have enough credit to rebet");
             else ErrorNoticeController.Instance.DisplayError("您不够余额下注。");
             return;
         }
@@ -736,7 +736,7 @@ public class BaccaratMain : MonoBehaviour
         TextWinner.gameObject.SetActive(true);
         if (playerPoint > bankerPoint)
         {
-            if (MainController.Instance().CurrentLanguage == MainController.Language.EN)
+            if (MainController.Instance().CurrentLanguage == MainController.Language.English)
                 TextWinner.text = "Player\nWIN";
             else
                 TextWinner.text = "闲家\n胜";
@@ -744,14 +744,14 @@ public class BaccaratMain : MonoBehaviour
         }
         else if (playerPoint == bankerPoint)
         {
-            if (MainController.Instance().CurrentLanguage == MainController.Language.EN)
+            if (MainController.Instance().CurrentLanguage == MainController.Language.English)
                 TextWinner.text = "Tie";
             else
                 TextWinner.text = "和局";
             this.GetComponent<AudioSource>().PlayOneShot(this.AudioTie);
         }
         else {
-            if (MainController.Instance().CurrentLanguage == MainController.Language.EN)
+            if (MainController.Instance().CurrentLanguage == MainController.Language.English)
                 TextWinner.text = "Banker\nWIN";
             else
                 TextWinner.text = "庄家\n胜";

@@ -292,7 +292,7 @@ public class DragonTigerMain : MonoBehaviour
             case 0: //Dragon
                 if (tigerBet > 0)
                 {
-                    if (MainController.Instance().CurrentLanguage == MainController.Language.ENG)
+                    if (MainController.Instance().CurrentLanguage == MainController.Language.English)
                     {
                         ErrorNoticeController.Instance.DisplayError("You can only bet on dragon and draw.");
                     }
@@ -306,7 +306,7 @@ public class DragonTigerMain : MonoBehaviour
             case 2://Tiger
                 if (dragonBet > 0)
                 {
-                    if (MainController.Instance().CurrentLanguage == MainController.Language.ENG)
+                    if (MainController.Instance().CurrentLanguage == MainController.Language.English)
                     {
                         ErrorNoticeController.Instance.DisplayError("You can only bet on tiger and draw.");
                     }
@@ -322,7 +322,7 @@ public class DragonTigerMain : MonoBehaviour
         // Limit is on the round total, including the chip being placed, not per area.
         if (totalBet + currentChipValue > MaxBet)
         {
-            if (MainController.Instance().CurrentLanguage == MainController.Language.ENG)
+            if (MainController.Instance().CurrentLanguage == MainController.Language.English)
             {
                 ErrorNoticeController.Instance.DisplayError("You can only bet not more than " + MaxBet + " credit.");
             }
@@ -337,7 +337,7 @@ public class DragonTigerMain : MonoBehaviour
         // chip 20 gives -10, so the chip is refused.
         if(MainController.Instance().balance + MainController.Instance().balance2 - totalBet - currentChipValue< 0)
         {
-            if (MainController.Instance().CurrentLanguage == MainController.Language.ENG)
+            if (MainController.Instance().CurrentLanguage == MainController.Language.English)
             {
                 ErrorNoticeController.Instance.DisplayError("You are out of credit to bet.");
             }
@@ -421,7 +421,7 @@ public class DragonTigerMain : MonoBehaviour
         // if credit - previousbet < 0;
         if (playerCredit - previousBet < 0)
         {
-            if (MainController.Instance().CurrentLanguage == MainController.Language.ENG)
+            if (MainController.Instance().CurrentLanguage == MainController.Language.English)
             {
                 ErrorNoticeController.Instance.DisplayError("You don't have enough credit to rebet");
             }
@@ -634,7 +634,7 @@ public class DragonTigerMain : MonoBehaviour
             yield return new WaitForSeconds(.75f);
             Audio.PlayOneShot(TigerWin);
             TextWinner.gameObject.SetActive(true);
-            if (MainController.Instance().CurrentLanguage == MainController.Language.ENG)
+            if (MainController.Instance().CurrentLanguage == MainController.Language.English)
             {
                 TextWinner.text = "TIGER";
             }
@@ -651,7 +651,7 @@ public class DragonTigerMain : MonoBehaviour
             yield return new WaitForSeconds(.75f);
             TextWinner.gameObject.SetActive(true);
             Audio.PlayOneShot(Tie);
-            if (MainController.Instance().CurrentLanguage == MainController.Language.ENG)
+            if (MainController.Instance().CurrentLanguage == MainController.Language.English)
             {
                 TextWinner.text = "TIE";
             }
@@ -666,7 +666,7 @@ public class DragonTigerMain : MonoBehaviour
             yield return new WaitForSeconds(.75f);
             Audio.PlayOneShot(DragonWin);
             TextWinner.gameObject.SetActive(true);
-            if (MainController.Instance().CurrentLanguage == MainController.Language.ENG)
+            if (MainController.Instance().CurrentLanguage == MainController.Language.English)
             {
                 TextWinner.text = "DRAGON";
             }

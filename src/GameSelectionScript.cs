@@ -190,7 +190,7 @@ public class GameSelectionScript : MonoBehaviour
             // the same response.
             if(gameData["kick"] != null && int.Parse(gameData["kick"]) == 1)
             {
-                Application.LoadLevelAsync("Login");
+                Application.LoadLevelAsync("Login_" + MainController.Project);
                 if(gameData["kick"] == null)
                 {
                     ErrorNoticeController.Instance.DisplayError("You have been kicked, kick reason not specify.");

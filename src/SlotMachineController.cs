@@ -132,7 +132,7 @@ public class SlotMachineController : MonoBehaviour
 
 	void InitValue()
 	{
-		if(MainController.Instance().CurrentLanguage == Language.English)
+		if(MainController.Instance().CurrentLanguage == MainController.Language.English)
 		{
 			InfoController.ChangeText("~Welcome~");
 		}
@@ -174,7 +174,7 @@ public class SlotMachineController : MonoBehaviour
 		// refuse it.
 		if(MainController.Instance().balance+MainController.Instance().balance2<currentLine*currentBet)
 		{
-			if(MainController.Instance().CurrentLanguage == Language.English)
+			if(MainController.Instance().CurrentLanguage == MainController.Language.English)
 			{
 				InfoController.ChangeText("You don't have enough balance to bet.");
 			}
@@ -285,7 +285,7 @@ public class SlotMachineController : MonoBehaviour
 		if(freeSpin>0)
 		{
 			
-			if(MainController.Instance().CurrentLanguage == Language.English)
+			if(MainController.Instance().CurrentLanguage == MainController.Language.English)
 			{
 				InfoController.ChangeText(freeSpin+" Free Spin remaining.");
 			}
@@ -296,7 +296,7 @@ public class SlotMachineController : MonoBehaviour
 		}
 		else
 		{
-			if(MainController.Instance().CurrentLanguage == Language.English)
+			if(MainController.Instance().CurrentLanguage == MainController.Language.English)
 			{
 				InfoController.ChangeText("~Good Luck~");
 			}
@@ -478,7 +478,7 @@ public class SlotMachineController : MonoBehaviour
 		string info = string.Empty;
 		if(winAmount>0)
 		{
-			if(MainController.Instance().CurrentLanguage == Language.English)
+			if(MainController.Instance().CurrentLanguage == MainController.Language.English)
 			{
 				info = info + "Win Line : "+winRow +". \n Win Amount : "+winAmount+" .";
 			}
@@ -874,7 +874,7 @@ public class SlotMachineController : MonoBehaviour
 					}
 					
 					
-					if(MainController.Instance().CurrentLanguage == Language.English)
+					if(MainController.Instance().CurrentLanguage == MainController.Language.English)
 					{
 						InfoController.ChangeText("You have "+freeSpin+" Free Spin remaining.");
 					}

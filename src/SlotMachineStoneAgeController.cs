@@ -140,7 +140,7 @@ public class SlotMachineStoneAgeController : MonoBehaviour {
 
     void InitValue()
     {
-        if (MainController.Instance().CurrentLanguage == MainController.Language.EN)
+        if (MainController.Instance().CurrentLanguage == MainController.Language.English)
             InfoController.ChangeText("~Welcome~");
         else
             InfoController.ChangeText("~欢迎~");
@@ -269,13 +269,13 @@ public class SlotMachineStoneAgeController : MonoBehaviour {
 
         if (freeSpin > 0)
         {
-            if (MainController.Instance().CurrentLanguage == MainController.Language.EN)
+            if (MainController.Instance().CurrentLanguage == MainController.Language.English)
                 InfoController.ChangeText(freeSpin + " Free Spin remaining.");
             else
                 InfoController.ChangeText("免费回合剩 " + freeSpin + " 次");
         }
         else {
-            if (MainController.Instance().CurrentLanguage == MainController.Language.EN)
+            if (MainController.Instance().CurrentLanguage == MainController.Language.English)
                 InfoController.ChangeText("~Good Luck~");
             else
                 InfoController.ChangeText("~祝您好运~");
@@ -431,7 +431,7 @@ public class SlotMachineStoneAgeController : MonoBehaviour {
 
         if (winAmount > 0)
         {
-            if (MainController.Instance().CurrentLanguage == MainController.Language.EN)
+            if (MainController.Instance().CurrentLanguage == MainController.Language.English)
             {
                 s += "Win Line : " + winRow + ".";
             }
@@ -797,7 +797,7 @@ public class SlotMachineStoneAgeController : MonoBehaviour {
                         print("betlines not found!");
                         ErrorNoticeController.Instance.DisplayError("Server error, please contact admin.");
                     }
-                    if (MainController.Instance().CurrentLanguage == MainController.Language.EN)
+                    if (MainController.Instance().CurrentLanguage == MainController.Language.English)
                         InfoController.ChangeText("You have " + freeSpin + " Free Spin remaining.");
                     else
                         InfoController.ChangeText("您还剩下 " + freeSpin + " 次免费回合.");
