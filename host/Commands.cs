@@ -127,11 +127,19 @@ namespace GameHost
                 return name + " has no enabled collider to tap";
             }
             Input.mousePosition = ScreenPoint(go);
+            go = MouseTarget(go);
             Engine.Send(go, "OnMouseDown", null);
             Engine.Frame();
             Engine.Send(go, "OnMouseUpAsButton", null);
             Engine.Send(go, "OnMouseUp", null);
             return null;
+        }
+
+        /// <summary>As in Unity, the mouse messages for a collider that belongs to a rigid body go to the body's object.</summary>
+        private static GameObject MouseTarget(GameObject go)
+        {
+            Rigidbody body = go.GetComponents<Collider>().Where(c => c.enabled).Select(c => c.attachedRigidbody).FirstOrDefault();
+            return body != null ? body.gameObject : go;
         }
 
         /// <summary>Unity sends mouse messages only to an object whose collider is enabled.</summary>
@@ -168,6 +176,7 @@ namespace GameHost
                 return name + " has no enabled collider to drag";
             }
             Input.mousePosition = start;
+            go = MouseTarget(go);
             Engine.Send(go, "OnMouseDown", null);
             for (int i = 1; i <= steps; i++)
             {

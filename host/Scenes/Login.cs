@@ -12,7 +12,9 @@ namespace GameHost
             GameObject events = Kit.CameraAndEvents();
             if (!MainController.Instance())
             {
-                Kit.Add<MainController>("MainController");
+                // The sound database lives with the session, so the games loaded later find it (WuKong's "button").
+                AudioDatabase sounds = Kit.Add<MainController>("MainController").gameObject.AddComponent<AudioDatabase>();
+                sounds.Audios = new[] { new AudioDatabase.AudioProperties { Name = "button", Audio = new AudioClip { name = "button" } } };
                 LoadingController loading = Kit.Add<LoadingController>("LoadingController");
                 loading.LoadingScreen = Kit.Label("Loading", loading.transform, "Loading...").gameObject;
                 loading.LoadingScreen.SetActive(false);

@@ -22,6 +22,9 @@ namespace GameServer
         public string PlayerId;
         public decimal Balance;
         public decimal Credit;
+        // An optional fifth column "key=value" (the value may hold spaces): that key of every gameAuth
+        // reply for this account, to try the lobby's refusals (die=1, error=..., gameid=...).
+        public string[] GameAuth;
 
         /// <summary>
         /// Takes a stake from the credit first and the rest from the balance, as the clients preview it.
@@ -83,7 +86,7 @@ namespace GameServer
             int id = 1001;
             foreach (string line in File.ReadAllLines(path))
             {
-                string[] p = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                string[] p = line.Split(' ', 5, StringSplitOptions.RemoveEmptyEntries);
                 if (p.Length < 4)
                 {
                     continue;
@@ -93,6 +96,7 @@ namespace GameServer
                 a.Password = p[1];
                 a.Balance = decimal.Parse(p[2], CultureInfo.InvariantCulture);
                 a.Credit = decimal.Parse(p[3], CultureInfo.InvariantCulture);
+                a.GameAuth = p.Length > 4 ? p[4].Split('=', 2) : null;
                 a.PlayerId = id.ToString();
                 id++;
                 accounts[a.Username] = a;
@@ -192,10 +196,15 @@ namespace GameServer
             r["kick"] = a == null ? "1" : "0";
             r["kickMsg"] = a == null ? "Session expired, please log in again." : "";
             r["die"] = "0";
-            r["error"] = "";
+            // A kicked session is refused the game too, so the lobby goes back to the login scene only.
+            r["error"] = r["kickMsg"];
             r["gameid"] = form["gameid"] ?? "0";
             r["balance"] = Money(a == null ? 0 : a.Balance);
             r["credit"] = Money(a == null ? 0 : a.Credit);
+            if (a != null && a.GameAuth != null)
+            {
+                r[a.GameAuth[0]] = a.GameAuth[1];
+            }
             return r;
         }
 

@@ -1,0 +1,180 @@
+using System.Linq;
+using GameHost;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Games.Tests
+{
+    public class LobbyTests
+    {
+        private const string LoginScene = "Login_" + MainController.Project;
+        private const string LobbyScene = "GameContent_" + MainController.Project;
+
+        private static GameSelectionScript Lobby()
+        {
+            return World.Get<GameSelectionScript>("Lobby");
+        }
+
+        /// <summary>Ring C's front icon: the one lit white.</summary>
+        private static string Front()
+        {
+            return World.Get<ContentSwipe>("Ring").GameIcon.Single(g => g.transform.Find("Sprite").GetComponent<SpriteRenderer>().color.a == 1).name;
+        }
+
+        /// <summary>Logs in as demo from the login scene that is open now.</summary>
+        private static string LogInAgain()
+        {
+            World.Do("type Username demo");
+            World.Do("type Password demo");
+            return World.Do("click LoginButton");
+        }
+
+        [Fact]
+        public void RingCTurnsByButtonIconDragAndSwipe()
+        {
+            World.Login();
+            Assert.Equal("MonkeyThunderbolt", Front());
+            World.Do("click TurnLeft");
+            Assert.Equal("DragonTiger", Front());
+            World.Do("drag DragonTiger 940 360");
+            Assert.Equal("Sicbo", Front());
+            World.Do("drag SwipeArea 340 360");
+            Assert.Equal("DragonTiger", Front());
+        }
+
+        [Fact]
+        public void TappingRingCsFrontIconAuthenticatesTheGameAndTheLobbyReturnsToIt()
+        {
+            World.Login();
+            World.Do("click TurnLeft");
+            World.Do("click TurnLeft");
+            World.Do("tap Baccarat");
+            Assert.Equal("3", MainController.Instance().gameid);
+            Assert.Equal(3, MainController.Instance().previous_game);
+
+            // Back in the lobby (as a game's exit opens it): the balances shown, Baccarat turned to the front.
+            string screen = World.Do("load " + LobbyScene);
+            Assert.Equal("Baccarat", Front());
+            Assert.Equal("1000.00", World.Shown(screen, "TextBalance"));
+            Assert.Equal("200.00", World.Shown(screen, "TextBalance2"));
+        }
+
+        [Fact]
+        public void RingATurnsBySwipeItsFrontTileSelectsAndATapStartsIt()
+        {
+            World.Login();
+            World.Do("drag A-MonkeyThunderbolt 940 252");
+            World.Do("wait 2");
+            Assert.Equal(2, Lobby().gameId);
+            Assert.True(Lobby().load);
+            Assert.True(World.Get<ContentScript>("A-DragonTiger").highlightedSprite.activeSelf);
+            World.Do("tap A-DragonTiger");
+            Assert.Equal(2, MainController.Instance().previous_game);
+        }
+
+        [Fact]
+        public void RingBTurnsByButtonsAndSwipeItsFrontTileSelectsAndATapStartsIt()
+        {
+            World.Login();
+            World.Do("click B-TweenLeft");
+            World.Do("wait 2");
+            Assert.Equal(1, Lobby().gameId);
+            World.Do("click B-TweenRight");
+            World.Do("wait 2");
+            Assert.Equal(7, Lobby().gameId);
+            World.Do("drag B-Sicbo 340 606");
+            World.Do("wait 2");
+            Assert.Equal(1, Lobby().gameId);
+            World.Do("tap B-MonkeyThunderbolt");
+            Assert.Equal(1, MainController.Instance().previous_game);
+        }
+
+        [Theory]
+        [InlineData("offline", "The game is offline.")]
+        [InlineData("closed", "Game under maintenance")]
+        [InlineData("moved", "Server error, please contact admin")]
+        public void ARefusedGameShowsTheServersReason(string user, string message)
+        {
+            World.Login(user, user);
+            string screen = World.Do("tap MonkeyThunderbolt");
+            Assert.Equal(message, World.Shown(screen, "NoticeMessage"));
+            Assert.Equal(LobbyScene, Engine.SceneName);
+            Assert.Equal(0, MainController.Instance().previous_game);
+        }
+
+        [Fact]
+        public void AKickedSessionGoesBackToTheLogin()
+        {
+            World.Login();
+            MainController.Instance().ssid = "expired";
+            string screen = World.Do("tap MonkeyThunderbolt");
+            Assert.Equal(LoginScene, Engine.SceneName);
+            Assert.Equal("Session expired, please log in again.", World.Shown(screen, "NoticeMessage"));
+        }
+
+        [Fact]
+        public void ALostConnectionOnTheGamesAuthShowsANotice()
+        {
+            World.Login();
+            World.StopServer();
+            string screen = World.Do("tap MonkeyThunderbolt");
+            Assert.Equal("Unable to connect to the server. ", World.Shown(screen, "NoticeMessage"));
+        }
+
+        [Fact]
+        public void LogOutAndTheAndroidBackKeyReturnToTheLogin()
+        {
+            World.Login();
+            World.Do("click LogOut");
+            Assert.Equal(LoginScene, Engine.SceneName);
+            LogInAgain();
+            World.Do("platform Android");
+            World.Do("key Escape");
+            Assert.Equal(LoginScene, Engine.SceneName);
+            string screen = LogInAgain();
+            Assert.Equal("demo", World.Shown(screen, "TextUsername"));
+            Assert.Single(Engine.SceneObjects(false), g => g.name == "BGM");
+        }
+
+        [Fact]
+        public void TheLobbysEffectsDoTheirWork()
+        {
+            string screen = World.Login();
+            Assert.Equal("Game Lobby", World.Shown(screen, "Title"));
+            Assert.Equal("LogOut0", World.Get<Image>("LogOut").sprite.name);
+            Assert.Same(Shader.Find("Sprites/Default"), World.Get<SpriteRenderer>("Backdrop").sharedMaterials[0].shader);
+            Assert.Equal("button", AudioDatabase.Instance.GetAudioClip("button").name);
+
+            Image glow = World.Get<Image>("Glow");
+            World.Do("wait 1");
+            Assert.InRange(glow.color.a, 0.2f, 0.25f);
+            World.Do("wait 1");
+            Assert.InRange(glow.color.a, 0.55f, 0.6f);
+
+            Screen.width = 1920;
+            try
+            {
+                World.Do("wait 0.1");
+                Assert.Equal(21, World.Get<Text>("Title").fontSize);
+            }
+            finally
+            {
+                Screen.width = 1280;
+            }
+
+            // A highlight that has drifted snaps back to its anchor when its tile comes to the front.
+            RectTransform highlight = (RectTransform)World.Get<ContentScript>("A-DragonTiger").highlightedSprite.transform;
+            highlight.anchoredPosition = new Vector2(30, 40);
+            World.Do("drag A-MonkeyThunderbolt 940 252");
+            World.Do("wait 2");
+            Assert.Equal(Vector2.zero, highlight.anchoredPosition);
+
+            MainController.Instance().CurrentLanguage = MainController.Language.Chinese;
+            screen = World.Do("load " + LobbyScene);
+            Assert.Equal("游戏大厅", World.Shown(screen, "Title"));
+            Assert.Equal("LogOut1", World.Get<Image>("LogOut").sprite.name);
+            Assert.Equal("LogOutPressed1", World.Get<Button>("LogOut").spriteState.pressedSprite.name);
+        }
+    }
+}
