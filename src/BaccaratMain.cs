@@ -783,8 +783,10 @@ public class BaccaratMain : MonoBehaviour
 
     void ComputeBalance()
     {
-        TextCredit.text = MainController.Instance().balance.ToString("f2");
-        TextCredit2.text = MainController.Instance().balance2.ToString("f2");
+        playerCredit = MainController.Instance().balance;
+        playerCredit2 = MainController.Instance().balance2;
+        TextCredit.text = playerCredit.ToString("f2");
+        TextCredit2.text = playerCredit2.ToString("f2");
     }
 
     /// <summary>
