@@ -70,9 +70,9 @@ public class SicboApiController : MonoBehaviour
             }
             else
             {
-                // After the retries run out, the failure goes through BaccaratApi's callback with
-                // a "connectionfail" prefix.
-                BaccaratApi.myCallback("connectionfail" + www.error);
+                // After the retries run out, the failure goes through the callback with a
+                // "connectionfail" prefix.
+                myCallback("connectionfail" + www.error);
                 currentRetry = 0;
                 www.Dispose();
             }

@@ -73,7 +73,7 @@ public class SicboController : MonoBehaviour {
 
 	public void PlaceBet(SicboBetButton b)
 	{
-		if(balance - (currentBet + BetValue[chipIndex]) >= 0 && currentBet < OverallTotalBet)
+		if(balance - BetValue[chipIndex] >= 0 && currentBet < OverallTotalBet)
 		{
 			int addBet = 0;
 			if(currentBet + BetValue[chipIndex] > OverallTotalBet)
@@ -225,7 +225,7 @@ public class SicboController : MonoBehaviour {
 					ErrorNoticeController.Instance.DisplayError(auth["kickMsg"]);
 				}
 
-			    Application.LoadLevelAsync ("Login");
+			    Application.LoadLevelAsync ("Login_" + MainController.Project);
 
 				return;
 			}
@@ -314,7 +314,7 @@ public class SicboController : MonoBehaviour {
 					ErrorNoticeController.Instance.DisplayError(slotArcadeResult["kickMsg"]);
 				}
 
-                Application.LoadLevelAsync ("Login");
+                Application.LoadLevelAsync ("Login_" + MainController.Project);
 				return;
 			}
 
