@@ -1007,6 +1007,17 @@ namespace UnityEngine
             Transform old = go.transformField;
             RectTransform rt = new RectTransform();
             rt.CopyFrom(old);
+            // The new transform takes the old one's place in the hierarchy, as Unity's does.
+            rt.parentField = old.parentField;
+            if (old.parentField != null)
+            {
+                old.parentField.children[old.parentField.children.IndexOf(old)] = rt;
+            }
+            foreach (Transform c in old.children)
+            {
+                c.parentField = rt;
+                rt.children.Add(c);
+            }
             go.components[go.components.IndexOf(old)] = rt;
             rt.gameObjectField = go;
             go.transformField = rt;
