@@ -162,6 +162,7 @@ public class DragonTigerMain : MonoBehaviour
 
     public void CloseGameGuide()
     {
+        showGuide = false;
         GameGuide.SetActive(false);
     }
     #endregion
@@ -294,11 +295,11 @@ public class DragonTigerMain : MonoBehaviour
                 {
                     if (MainController.Instance().CurrentLanguage == MainController.Language.English)
                     {
-                        ErrorNoticeController.Instance.DisplayError("You can only bet on dragon and draw.");
+                        ErrorNoticeController.Instance.DisplayError("You can only bet on tiger and draw.");
                     }
                     else
                     {
-                        ErrorNoticeController.Instance.DisplayError("你只能在龙与和下注 ");
+                        ErrorNoticeController.Instance.DisplayError("你只能在老虎与和下注 ");
                     }
                     return;
                 }
@@ -308,11 +309,11 @@ public class DragonTigerMain : MonoBehaviour
                 {
                     if (MainController.Instance().CurrentLanguage == MainController.Language.English)
                     {
-                        ErrorNoticeController.Instance.DisplayError("You can only bet on tiger and draw.");
+                        ErrorNoticeController.Instance.DisplayError("You can only bet on dragon and draw.");
                     }
                     else
                     {
-                        ErrorNoticeController.Instance.DisplayError("你只能在老虎与和下注 ");
+                        ErrorNoticeController.Instance.DisplayError("你只能在龙与和下注 ");
                     }
                     return;
                 }

@@ -173,7 +173,8 @@ namespace GameServer
         }
 
         // DragonTiger: betamt/payrate "tiger_tie_dragon"; result 1 tiger, 2 tie, 3 dragon; a winning
-        // area returns stake x (1 + rate), the other areas lose.
+        // area returns stake x (1 + rate), the other areas lose. A refused stake still gets the
+        // table's round with no win: the client shows every reply's result and winamt.
         int DragonTigerWinner()
         {
             int n = random.Next(100);
@@ -191,14 +192,17 @@ namespace GameServer
             decimal[] bets = Numbers(form["betamt"], 3);
             decimal[] rates = Numbers(form["payrate"], 3);
             decimal total = bets.Sum();
-            if (total > a.Balance + a.Credit)
+            bool refused = total > a.Balance + a.Credit;
+            if (refused)
             {
                 r["error"] = NoFunds;
-                return r;
             }
-            a.Stake(total);
+            else
+            {
+                a.Stake(total);
+            }
             int winner = DragonTigerWinner();
-            decimal win = bets[winner - 1] * (1 + rates[winner - 1]);
+            decimal win = refused ? 0 : bets[winner - 1] * (1 + rates[winner - 1]);
             Add(dragonTiger, winner.ToString(), 14);
             r["result"] = winner.ToString();
             r["history"] = string.Join("|", dragonTiger);

@@ -1007,6 +1007,18 @@ namespace UnityEngine
             Transform old = go.transformField;
             RectTransform rt = new RectTransform();
             rt.CopyFrom(old);
+            // The new transform takes the old one's place in the hierarchy, with its children.
+            rt.parentField = old.parentField;
+            if (old.parentField != null)
+            {
+                old.parentField.children[old.parentField.children.IndexOf(old)] = rt;
+            }
+            rt.children.AddRange(old.children);
+            foreach (Transform child in old.children)
+            {
+                child.parentField = rt;
+            }
+            old.children.Clear();
             go.components[go.components.IndexOf(old)] = rt;
             rt.gameObjectField = go;
             go.transformField = rt;

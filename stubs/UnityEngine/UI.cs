@@ -1,5 +1,7 @@
-// Stands in for Unity's UnityEngine.UI: the uGUI controls the scripts use (Text, Image, RawImage, Button, Toggle, InputField), held as plain data.
+// Stands in for Unity's UnityEngine.UI: the uGUI controls the scripts use (Text, Image, RawImage, Button, Toggle, ToggleGroup, InputField), held as plain data.
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
@@ -108,20 +110,40 @@ namespace UnityEngine.UI
 
         public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
 
+        public ToggleGroup group { get; set; }
+
         // Setting a different value calls onValueChanged with the new value; a click is isOn = !isOn.
+        // In a group, turning one on first turns the others off; the last one on stays on unless the group allows none.
         public bool isOn
         {
             get { return m_IsOn; }
             set
             {
-                if (m_IsOn == value)
+                if (m_IsOn == value || !value && group != null && !group.allowSwitchOff && !Others().Any(t => t.isOn))
                 {
                     return;
                 }
                 m_IsOn = value;
+                if (value && group != null)
+                {
+                    foreach (Toggle t in Others())
+                    {
+                        t.isOn = false;
+                    }
+                }
                 onValueChanged.Invoke(m_IsOn);
             }
         }
+
+        private IEnumerable<Toggle> Others()
+        {
+            return Engine.SceneObjects(false).SelectMany(g => g.GetComponents<Toggle>()).Where(t => t != this && t.group == group);
+        }
+    }
+
+    public class ToggleGroup : UIBehaviour
+    {
+        public bool allowSwitchOff { get; set; }
     }
 
     public class InputField : Selectable
