@@ -31,14 +31,16 @@ namespace GameHost
             string[] words = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
             string verb = words[0];
             string name = words.Length > 1 ? words[1] : "";
+            // A name that ends the command may hold spaces ("click Bet 1-2").
+            string spaced = string.Join(" ", words.Skip(1));
             string problem = null;
             switch (verb)
             {
-                case "click": problem = Click(name); break;
-                case "tap": problem = Tap(name); break;
+                case "click": problem = Click(spaced); break;
+                case "tap": problem = Tap(spaced); break;
                 case "drag": problem = Drag(name, Number(words[2]), Number(words[3])); break;
-                case "press": problem = Pointer(name, true); break;
-                case "release": problem = Pointer(name, false); break;
+                case "press": problem = Pointer(spaced, true); break;
+                case "release": problem = Pointer(spaced, false); break;
                 case "type": problem = Type(name, string.Join(" ", words.Skip(2))); break;
                 case "key": Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), name)); break;
                 case "platform": Application.platform = (RuntimePlatform)Enum.Parse(typeof(RuntimePlatform), name); break;
@@ -104,6 +106,10 @@ namespace GameHost
             }
             else if (s is Button button)
             {
+                // A click is a press and a release on the button, then its onClick, as in Unity.
+                PointerEventData data = new PointerEventData(null);
+                go.GetComponent<IPointerDownHandler>()?.OnPointerDown(data);
+                go.GetComponent<IPointerUpHandler>()?.OnPointerUp(data);
                 button.onClick.Invoke();
             }
             return null;

@@ -58,13 +58,9 @@ public class MonkeyBetButton : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Takes back a stake recorded by RegisterBetHistory. Only what is still on the button can be
-	/// taken back: after Clear the history still holds stakes that are no longer placed.
+	/// Takes back a stake recorded by RegisterBetHistory.
 	/// </summary>
 	public void UndoBet(int amount) {
-		if (amount > currentBet) {
-			amount = currentBet;
-		}
 		currentBet -= amount;
 		BetText.text = currentBet.ToString();
 		MonkeyMain.Instance().CancelBet(amount);

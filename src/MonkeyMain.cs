@@ -382,6 +382,9 @@ public class MonkeyMain : MonoBehaviour {
     Credit2Text.text = MainController.Instance().balance2.ToString("f2");
     TotalBet = 0;
     StartRaceButton.GetComponent<Button>().interactable = false;
+    betList.Clear();
+    amountList.Clear();
+    UndoButton.GetComponent<Button>().interactable = false;
   }
 
   void UpdateHistory() {
@@ -525,7 +528,7 @@ public class MonkeyMain : MonoBehaviour {
     iTween.ValueTo(this.gameObject, iTween.Hash("from", 0, "to", -BackgroundHeight, "time", AverageTime, "easetype", "linear", "onupdate", "UpdateBackgroundPosition", "delay", 0.15f));
     if(jackpot > 0) {
       ResultScreen.SetActive(true);
-      ResultScreen.GetComponent<MonkeyResultController>().StartCoroutine("SetJackpot", jackpot);
+      ResultScreen.GetComponent<MonkeyResultController>().StartCoroutine("SetJackpot", (int)jackpot);
     }
   }
 

@@ -207,7 +207,8 @@ namespace GameServer
 
         // Monkey: 15 bets, one per pair in the order 1-2, 1-3, .. 1-6, 2-3, .. 5-6; result
         // "first_second_free" (free 0 = none); the pairs first-second, first-free and second-free win
-        // stake x rate; eagle is a falling monkey outside those three (0 = none); jackpot "0".
+        // stake x rate; eagle is a falling monkey outside those three (0 = none); jackpot, one race in
+        // five, a whole extra rate paid again on the first-second pair (0 = none).
         int[] MonkeyRace()
         {
             List<int> lanes = new List<int> { 1, 2, 3, 4, 5, 6 };
@@ -244,6 +245,7 @@ namespace GameServer
             }
             a.Stake(total);
             int[] race = MonkeyRace();
+            int jackpot = random.Next(5) == 0 ? random.Next(10, 51) : 0;
             decimal win = 0;
             for (int i = 0; i < monkeyPairs.Count; i++)
             {
@@ -254,6 +256,10 @@ namespace GameServer
                 if (first && second || first && free || second && free)
                 {
                     win += bets[i] * rates[i];
+                }
+                if (first && second)
+                {
+                    win += bets[i] * jackpot;
                 }
             }
             List<int> others = new List<int>();
@@ -269,7 +275,7 @@ namespace GameServer
             Add(monkey, result, 10);
             r["result"] = result;
             r["eagle"] = eagle.ToString();
-            r["jackpot"] = "0";
+            r["jackpot"] = jackpot.ToString();
             r["history"] = Newest(monkey);
             return Settle(r, a, win);
         }

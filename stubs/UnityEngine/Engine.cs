@@ -1007,6 +1007,17 @@ namespace UnityEngine
             Transform old = go.transformField;
             RectTransform rt = new RectTransform();
             rt.CopyFrom(old);
+            // The RectTransform takes the Transform's place in the hierarchy, as in Unity.
+            if (old.parentField != null)
+            {
+                old.parentField.children[old.parentField.children.IndexOf(old)] = rt;
+            }
+            rt.parentField = old.parentField;
+            foreach (Transform child in old.children)
+            {
+                child.parentField = rt;
+                rt.children.Add(child);
+            }
             go.components[go.components.IndexOf(old)] = rt;
             rt.gameObjectField = go;
             go.transformField = rt;
