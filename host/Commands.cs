@@ -51,6 +51,12 @@ namespace GameHost
             {
                 return problem;
             }
+            // "click NAME SECONDS" runs only that long, so the player can act again mid-way (stop spinning reels).
+            if (verb == "click" && words.Length > 2)
+            {
+                Engine.Wait(Number(words[2]));
+                return Screen();
+            }
             Engine.Run(MaxRun);
             return Screen();
         }

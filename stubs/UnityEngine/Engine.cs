@@ -1007,6 +1007,17 @@ namespace UnityEngine
             Transform old = go.transformField;
             RectTransform rt = new RectTransform();
             rt.CopyFrom(old);
+            // The RectTransform takes the old transform's place in the hierarchy.
+            rt.parentField = old.parentField;
+            if (old.parentField != null)
+            {
+                old.parentField.children[old.parentField.children.IndexOf(old)] = rt;
+            }
+            rt.children.AddRange(old.children);
+            foreach (Transform child in rt.children)
+            {
+                child.parentField = rt;
+            }
             go.components[go.components.IndexOf(old)] = rt;
             rt.gameObjectField = go;
             go.transformField = rt;
