@@ -33,6 +33,14 @@ namespace GameHost
             string name = words.Length > 1 ? words[1] : "";
             // A name that ends the command may hold spaces ("click Bet 1-2").
             string spaced = string.Join(" ", words.Skip(1));
+            // "click NAME SECONDS" runs only that long, so the player can act again mid-way (stop spinning reels).
+            float seconds = -1;
+            if (verb == "click" && words.Length > 2 && Find<Selectable>(spaced) == null
+                && float.TryParse(words[words.Length - 1], NumberStyles.Float, CultureInfo.InvariantCulture, out float given))
+            {
+                seconds = given;
+                spaced = string.Join(" ", words.Skip(1).Take(words.Length - 2));
+            }
             string problem = null;
             switch (verb)
             {
@@ -52,6 +60,11 @@ namespace GameHost
             if (problem != null)
             {
                 return problem;
+            }
+            if (seconds >= 0)
+            {
+                Engine.Wait(seconds);
+                return Screen();
             }
             Engine.Run(MaxRun);
             return Screen();
