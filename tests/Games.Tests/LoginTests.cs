@@ -17,11 +17,16 @@ namespace Games.Tests
         }
 
         [Fact]
-        public void WrongPasswordIsRefusedWithTheServersMessage()
+        public void ARefusalOrALostConnectionKeepsTheLoginWithItsMessage()
         {
             string screen = World.Login("demo", "wrong");
             Assert.Equal("Login_" + MainController.Project, Engine.SceneName);
             Assert.Equal("Wrong username or password", World.Shown(screen, "NoticeMessage"));
+
+            World.StopServer();
+            screen = World.Do("click LoginButton");
+            Assert.Equal("Login_" + MainController.Project, Engine.SceneName);
+            Assert.Equal("Unable to connect to the server. ", World.Shown(screen, "NoticeMessage"));
         }
     }
 }
