@@ -377,7 +377,7 @@ public class Slot3KDController : MonoBehaviour
 			{
 				print("the game is dead!");
 				ErrorNoticeController.Instance.DisplayError("Game is offline.");
-				Application.LoadLevelAsync("GameContent");
+				Application.LoadLevelAsync("GameContent_" + MainController.Project);
 				return;
 			}
 			if (result.ContainsKey("error") && result["error"] != null)
@@ -398,7 +398,7 @@ public class Slot3KDController : MonoBehaviour
 					else
 						ErrorNoticeController.Instance.DisplayError(result["kickMsg"]);
 				}
-				Application.LoadLevelAsync("Login");
+				Application.LoadLevelAsync("Login_" + MainController.Project);
                 return;
 			}
 			// A reply without a display result is treated as the opening history load, not as a
@@ -557,7 +557,7 @@ public class Slot3KDController : MonoBehaviour
 	public void ExitResult(string s)
 	{
 		SlotMachineApiController.myCallback -= ExitResult;
-		Application.LoadLevelAsync("GameContent");
+		Application.LoadLevelAsync("GameContent_" + MainController.Project);
 	}
 
 	void TextFadeIn()

@@ -55,7 +55,7 @@ public class Slot3KDEffectController : MonoBehaviour
 			"linear", "onupdate", "UpdateTextValue"));
 	}
 
-	void UpdateTextValue(double v)
+	void UpdateTextValue(float v)
 	{
         TextWin.text = "$ " + v.ToString("f2");
 	}
@@ -88,7 +88,7 @@ public class Slot3KDEffectController : MonoBehaviour
 		iTween.Stop(this.gameObject);
 	}
 
-	void AnimatingBalance(double v)
+	void AnimatingBalance(float v)
 	{
 		TextBalance.text = v.ToString("f2");
 	}

@@ -23,26 +23,8 @@ namespace GameHost
             GameObject events = Kit.CameraAndEvents();
 
             // The pay lines come first: their Start must run before the game controller's.
-            SlotMachineLineManager lines = Kit.Add<SlotMachineLineManager>("PayLines");
-            SlotMachinePayLineController payLines = lines.gameObject.AddComponent<SlotMachinePayLineController>();
-            payLines.PayLine = Kit.Prefab("PayLine", go => go.AddComponent<LineRenderer>());
-            payLines.Holder = Kit.Prefab("Holder", go => { });
-            payLines.Size = new Vector2(100, 100);
-            payLines.SideOffSetX = 40;
-            string[][] rows = PayLines();
-            for (int i = 0; i < rows.Length; i++)
-            {
-                // The line's number label: 1-15 on the left, 16-30 on the right.
-                TextMeshProUGUI number = Kit.Add<TextMeshProUGUI>((i + 1).ToString(), lines.transform);
-                number.gameObject.AddComponent<LineNumbering>().Number = number;
-                number.transform.localPosition = new Vector3(i < 15 ? -300 : 300, (7 - i % 15) * 13, 0);
-                lines.SlotLine.Add(new SlotMachineLineManager.SlotMachineLine
-                {
-                    GameObjectNumber = number.gameObject,
-                    ColourLine = new Color((i % 5) / 5f, (i / 5 % 3) / 3f, i / 15 * 0.5f),
-                    PositionLine = string.Join(",", rows[i])
-                });
-            }
+            SlotMachinePayLineController payLines = PayLineObjects();
+            SlotMachineLineManager lines = payLines.GetComponent<SlotMachineLineManager>();
 
             SlotMachineController slot = Kit.Add<SlotMachineController>("SlotMachine");
             Transform t = slot.transform;
@@ -92,9 +74,62 @@ namespace GameHost
             effect.GroupAutoSpin = Kit.Add<Animator>("GroupAutoSpin", effect.transform).gameObject;
             effect.GroupAutoSpin.GetComponent<Animator>().enabled = false;
 
-            // The pay table: the symbols' page, then the page that draws every pay line.
+            slot.PayTable = PayTable(lines, () => slot.DisplayPayTable(false));
+        }
+
+        private static void Reel(GameObject reel)
+        {
+            reel.AddComponent<SlotMachineReelControllerv2>().IconHolder = IconHolder(reel.transform);
+        }
+
+        /// <summary>A reel's icons: five a hundred apart, rows -2..2, each showing one row of the symbol atlas.</summary>
+        public static GameObject IconHolder(Transform reel)
+        {
+            GameObject holder = Kit.Obj("IconHolder", reel);
+            for (int i = 0; i < 5; i++)
+            {
+                RawImage image = Kit.Add<RawImage>("Icon" + i, holder.transform);
+                image.rectTransform.anchoredPosition = new Vector2(0, (i - 2) * 100);
+                SlotMachineReelIconController icon = image.gameObject.AddComponent<SlotMachineReelIconController>();
+                icon.MainSprite = image;
+                icon.TotalFrame = 10;
+                icon.FPS = 20;
+            }
+            return holder;
+        }
+
+        /// <summary>
+        /// The pay lines object: the line manager with the 30 lines of paylines.txt (a number label each: 1-15 on the left,
+        /// 16-30 on the right) and the pay line controller. Build it before the game controller, whose Start needs its Start done.
+        /// </summary>
+        public static SlotMachinePayLineController PayLineObjects()
+        {
+            SlotMachineLineManager lines = Kit.Add<SlotMachineLineManager>("PayLines");
+            SlotMachinePayLineController payLines = lines.gameObject.AddComponent<SlotMachinePayLineController>();
+            payLines.PayLine = Kit.Prefab("PayLine", go => go.AddComponent<LineRenderer>());
+            payLines.Holder = Kit.Prefab("Holder", go => { });
+            payLines.Size = new Vector2(100, 100);
+            payLines.SideOffSetX = 40;
+            string[][] rows = PayLines();
+            for (int i = 0; i < rows.Length; i++)
+            {
+                TextMeshProUGUI number = Kit.Add<TextMeshProUGUI>((i + 1).ToString(), lines.transform);
+                number.gameObject.AddComponent<LineNumbering>().Number = number;
+                number.transform.localPosition = new Vector3(i < 15 ? -300 : 300, (7 - i % 15) * 13, 0);
+                lines.SlotLine.Add(new SlotMachineLineManager.SlotMachineLine
+                {
+                    GameObjectNumber = number.gameObject,
+                    ColourLine = new Color((i % 5) / 5f, (i / 5 % 3) / 3f, i / 15 * 0.5f),
+                    PositionLine = string.Join(",", rows[i])
+                });
+            }
+            return payLines;
+        }
+
+        /// <summary>The pay table, hidden: the symbols' page, then the page that draws every pay line; Close calls close.</summary>
+        public static GameObject PayTable(SlotMachineLineManager lines, UnityEngine.Events.UnityAction close)
+        {
             SlotMachineGuideController guide = Kit.Add<SlotMachineGuideController>("PayTable");
-            slot.PayTable = guide.gameObject;
             GuidePayLineController guideLines = Kit.Add<GuidePayLineController>("PageLines", guide.transform);
             guideLines.LineManager = lines;
             guideLines.PayLinePrefab = Kit.Prefab("GuideLine", GuideLine);
@@ -105,23 +140,8 @@ namespace GameHost
             }
             guide.ButtonPrevious = Kit.Button("ButtonPrevious", guide.transform, () => guide.NextPage(-1)).gameObject;
             guide.ButtonNext = Kit.Button("ButtonNext", guide.transform, () => guide.NextPage(1)).gameObject;
-            Kit.Button("ButtonClose", guide.transform, () => slot.DisplayPayTable(false));
-        }
-
-        /// <summary>A reel: five icons a hundred apart, rows -2..2, each showing one row of the symbol atlas.</summary>
-        private static void Reel(GameObject reel)
-        {
-            SlotMachineReelControllerv2 r = reel.AddComponent<SlotMachineReelControllerv2>();
-            r.IconHolder = Kit.Obj("IconHolder", reel.transform);
-            for (int i = 0; i < 5; i++)
-            {
-                RawImage image = Kit.Add<RawImage>("Icon" + i, r.IconHolder.transform);
-                image.rectTransform.anchoredPosition = new Vector2(0, (i - 2) * 100);
-                SlotMachineReelIconController icon = image.gameObject.AddComponent<SlotMachineReelIconController>();
-                icon.MainSprite = image;
-                icon.TotalFrame = 10;
-                icon.FPS = 20;
-            }
+            Kit.Button("ButtonClose", guide.transform, close);
+            return guide.gameObject;
         }
 
         /// <summary>One line of the pay table: its label and a 5 x 3 grid, cell j*3+row+1.</summary>
