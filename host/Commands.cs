@@ -45,8 +45,6 @@ namespace GameHost
             switch (verb)
             {
                 case "click": problem = Click(spaced); break;
-                // A click after which no frames run, to act again while something still goes on (then "wait N").
-                case "hit": return Click(spaced) ?? Screen();
                 case "tap": problem = Tap(spaced); break;
                 case "drag": problem = Drag(name, Number(words[2]), Number(words[3])); break;
                 case "press": problem = Pointer(spaced, true); break;

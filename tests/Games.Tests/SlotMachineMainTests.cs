@@ -106,9 +106,9 @@ namespace Games.Tests
         public void TheCentreButtonStopsTheReelsWhileTheySpin()
         {
             World.Open("SlotMachineMain", 1);
-            World.Do("hit ButtonCenter");
+            World.Do("click ButtonCenter 0");
             Assert.Equal("STOP", World.Shown(World.Do("wait 0.5"), "ButtonStopSpin"));
-            Assert.Null(World.Shown(World.Do("hit ButtonCenter"), "ButtonStopSpin"));
+            Assert.Null(World.Shown(World.Do("click ButtonCenter 0"), "ButtonStopSpin"));
             World.Do("wait 1.2");
             // Left alone, the first reel would roll until 2.25 s after the reply.
             Assert.Equal(Column(0), Landed(0));
