@@ -46,14 +46,7 @@ namespace GameHost
             slot.ButtonStopSpin = Kit.Button("ButtonStopSpin", t, slot.MiddlePressed).gameObject;
             slot.ButtonStopSpin.SetActive(false);
             slot.ButtonAutoSpin = Kit.Button("ButtonAutoSpin", t, slot.ToggleAutoSpin).gameObject;
-            // The controls a free game hides.
-            Kit.Button("LineUp", t, () => slot.AddLine(1)).tag = "ValueMod";
-            Kit.Button("LineDown", t, () => slot.AddLine(-1)).tag = "ValueMod";
-            Kit.Button("BetUp", t, () => slot.AddBet(1)).tag = "ValueMod";
-            Kit.Button("BetDown", t, () => slot.AddBet(-1)).tag = "ValueMod";
-            Kit.Button("ButtonMaxBet", t, slot.MaxBet).tag = "ValueMod";
-            Kit.Button("ButtonPayTable", t, () => slot.DisplayPayTable(true));
-            Kit.Button("ButtonExit", t, slot.ExitGame);
+            SlotMachineScene.Controls(t, n => slot.AddLine(n), n => slot.AddBet(n), slot.MaxBet, () => slot.DisplayPayTable(true), slot.ExitGame);
 
             Slot3KDEffectController effect = Kit.Add<Slot3KDEffectController>("Effect");
             slot.EffectController = effect.gameObject;

@@ -55,14 +55,7 @@ namespace GameHost
             slot.ButtonStopSpin = Kit.Button("ButtonStopSpin", t, slot.MiddlePressed).gameObject;
             slot.ButtonStopSpin.SetActive(false);
             slot.ButtonAutoSpin = Kit.Button("ButtonAutoSpin", t, slot.ToggleAutoSpin).gameObject;
-            // The controls a free game hides.
-            Kit.Button("LineUp", t, () => slot.AddLine(1)).tag = "ValueMod";
-            Kit.Button("LineDown", t, () => slot.AddLine(-1)).tag = "ValueMod";
-            Kit.Button("BetUp", t, () => slot.AddBet(0.5f)).tag = "ValueMod";
-            Kit.Button("BetDown", t, () => slot.AddBet(-0.5f)).tag = "ValueMod";
-            Kit.Button("ButtonMaxBet", t, slot.MaxBet).tag = "ValueMod";
-            Kit.Button("ButtonPayTable", t, () => slot.DisplayPayTable(true));
-            Kit.Button("ButtonExit", t, slot.ExitGame);
+            Controls(t, n => slot.AddLine(n), n => slot.AddBet(n * 0.5f), slot.MaxBet, () => slot.DisplayPayTable(true), slot.ExitGame);
 
             SlotMachineEffect effect = Kit.Add<SlotMachineEffect>("Effect");
             slot.EffectController = effect.gameObject;
@@ -126,6 +119,22 @@ namespace GameHost
             return payLines;
         }
 
+        /// <summary>
+        /// The buttons every slot has: lines and bet per line up and down and max bet (tagged "ValueMod": the controls a free
+        /// game hides), the pay table and exit.
+        /// </summary>
+        public static void Controls(Transform t, Action<int> addLine, Action<int> addBet, UnityEngine.Events.UnityAction maxBet,
+            UnityEngine.Events.UnityAction payTable, UnityEngine.Events.UnityAction exit)
+        {
+            Kit.Button("LineUp", t, () => addLine(1)).tag = "ValueMod";
+            Kit.Button("LineDown", t, () => addLine(-1)).tag = "ValueMod";
+            Kit.Button("BetUp", t, () => addBet(1)).tag = "ValueMod";
+            Kit.Button("BetDown", t, () => addBet(-1)).tag = "ValueMod";
+            Kit.Button("ButtonMaxBet", t, maxBet).tag = "ValueMod";
+            Kit.Button("ButtonPayTable", t, payTable);
+            Kit.Button("ButtonExit", t, exit);
+        }
+
         /// <summary>The pay table, hidden: the symbols' page, then the page that draws every pay line; Close calls close.</summary>
         public static GameObject PayTable(SlotMachineLineManager lines, UnityEngine.Events.UnityAction close)
         {
@@ -133,7 +142,7 @@ namespace GameHost
             GuidePayLineController guideLines = Kit.Add<GuidePayLineController>("PageLines", guide.transform);
             guideLines.LineManager = lines;
             guideLines.PayLinePrefab = Kit.Prefab("GuideLine", GuideLine);
-            guide.Page = new[] { Kit.Obj("PageSymbols", guide.transform), guideLines.gameObject };
+            guide.Page = new[] { Kit.Label("PageSymbols", guide.transform, "Symbols").gameObject, guideLines.gameObject };
             foreach (GameObject page in guide.Page)
             {
                 page.SetActive(false);

@@ -52,14 +52,7 @@ namespace GameHost
             auto.gameObject.AddComponent<Animator>();
             Kit.Add<RectTransform>("Background", auto.transform);
             slot.ButtonAutoSpin = auto.gameObject;
-            // The controls a free game hides.
-            Kit.Button("LineUp", t, () => slot.AddLine(1)).tag = "ValueMod";
-            Kit.Button("LineDown", t, () => slot.AddLine(-1)).tag = "ValueMod";
-            Kit.Button("BetUp", t, () => slot.AddBet(1)).tag = "ValueMod";
-            Kit.Button("BetDown", t, () => slot.AddBet(-1)).tag = "ValueMod";
-            Kit.Button("ButtonMaxBet", t, slot.MaxBet).tag = "ValueMod";
-            Kit.Button("ButtonPayTable", t, () => slot.DisplayPayTable(true));
-            Kit.Button("ButtonExit", t, slot.ExitGame);
+            SlotMachineScene.Controls(t, n => slot.AddLine(n), n => slot.AddBet(n), slot.MaxBet, () => slot.DisplayPayTable(true), slot.ExitGame);
 
             SlotMachine3KDParticleController effect = Kit.Add<SlotMachine3KDParticleController>("Effect");
             slot.EffectController = effect.gameObject;

@@ -86,7 +86,7 @@ namespace Games.Tests
             Assert.Equal("1", World.Shown(screen, "TextBet"));
             AssertShown(World.Do("click BetUp"), "TextBet", "2", "TextTotalBet", "60");
             World.Do("click LineDown");
-            AssertShown(World.Do("click MaxBet"), "TextTotalLine", "30", "TextBet", "5", "TextTotalBet", "150");
+            AssertShown(World.Do("click ButtonMaxBet"), "TextTotalLine", "30", "TextBet", "5", "TextTotalBet", "150");
         }
 
         [Fact]
