@@ -68,12 +68,7 @@ namespace GameServer
             decimal totalbet;
             decimal.TryParse(form["totalbet"], NumberStyles.Float, CultureInfo.InvariantCulture, out totalbet);
 
-            Dictionary<string, string> r = new Dictionary<string, string>();
-            r["die"] = "0";
-            r["kick"] = "0";
-            r["kickMsg"] = "";
-            r["error"] = null;
-            r["requestid"] = form["requestid"];
+            Dictionary<string, string> r = Tables.Reply(form, a);
             r["displayresult"] = null;
             r["winamt"] = "0.00";
             r["winrow"] = "";

@@ -110,7 +110,7 @@ namespace GameServer
             return v;
         }
 
-        static Dictionary<string, string> Reply(NameValueCollection form, Account a)
+        internal static Dictionary<string, string> Reply(NameValueCollection form, Account a)
         {
             Dictionary<string, string> r = new Dictionary<string, string>();
             r["die"] = "0";
