@@ -205,10 +205,7 @@ namespace Games.Tests
             Assert.Equal(lobby, Engine.SceneName);
 
             World.Open("Baccarat");
-            MainController.Instance().ssid = "expired";
-            screen = World.Do("click Exit");
-            Assert.Equal("Login_" + MainController.Project, Engine.SceneName);
-            Assert.Equal("Session expired, please log in again.", World.Shown(screen, "NoticeMessage"));
+            World.AssertKicked("click Exit");
 
             World.Open("Baccarat");
             World.StopServer();

@@ -217,14 +217,11 @@ namespace Games.Tests
         public void ExitWhenKickedGoesToLoginAndWhenOfflineToTheLobby()
         {
             World.Open("DragonTiger");
-            MainController.Instance().ssid = "expired";
-            string screen = World.Do("click Exit");
-            Assert.Equal("Login_" + MainController.Project, Engine.SceneName);
-            Assert.Equal("Session expired, please log in again.", World.Shown(screen, "NoticeMessage"));
+            World.AssertKicked("click Exit");
 
             World.Open("DragonTiger");
             World.StopServer();
-            screen = World.Do("click Exit");
+            string screen = World.Do("click Exit");
             Assert.Equal(Lobby, Engine.SceneName);
             Assert.Equal("Unable to connect to the server.", World.Shown(screen, "NoticeMessage").Trim());
         }

@@ -107,10 +107,7 @@ namespace Games.Tests
         public void AKickedSessionGoesBackToTheLogin()
         {
             World.Login();
-            MainController.Instance().ssid = "expired";
-            string screen = World.Do("tap MonkeyThunderbolt");
-            Assert.Equal(LoginScene, Engine.SceneName);
-            Assert.Equal("Session expired, please log in again.", World.Shown(screen, "NoticeMessage"));
+            World.AssertKicked("tap MonkeyThunderbolt");
         }
 
         [Fact]

@@ -185,14 +185,11 @@ namespace Games.Tests
         public void ExitKickedGoesToLoginAndWithoutServerToTheLobbyWithNotice()
         {
             World.Open("MonkeyThunderbolt");
-            MainController.Instance().ssid = "expired";
-            string screen = World.Do("click ExitButton");
-            Assert.Equal("Login_" + MainController.Project, Engine.SceneName);
-            Assert.Equal("Session expired, please log in again.", World.Shown(screen, "NoticeMessage"));
+            World.AssertKicked("click ExitButton");
 
             World.Open("MonkeyThunderbolt");
             World.StopServer();
-            screen = World.Do("click ExitButton");
+            string screen = World.Do("click ExitButton");
             Assert.Equal(Lobby, Engine.SceneName);
             Assert.Equal("Unable to connect to the server. ", World.Shown(screen, "NoticeMessage"));
         }

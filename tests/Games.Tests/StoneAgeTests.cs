@@ -210,10 +210,7 @@ namespace Games.Tests
         public void AKickedSpinGoesToTheLogin()
         {
             World.Open(Scene);
-            MainController.Instance().ssid = "expired";
-            string screen = World.Do("click ButtonSpin");
-            Assert.Equal("Login_" + MainController.Project, Engine.SceneName);
-            Assert.Equal("Session expired, please log in again.", World.Shown(screen, "NoticeMessage"));
+            World.AssertKicked("click ButtonSpin");
         }
     }
 }

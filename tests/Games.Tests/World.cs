@@ -67,6 +67,15 @@ namespace Games.Tests
             return screen;
         }
 
+        /// <summary>Runs the command with a session the server no longer knows: it must land at the login scene with the kick message.</summary>
+        public static void AssertKicked(string command)
+        {
+            MainController.Instance().ssid = "expired";
+            string screen = Do(command);
+            Assert.Equal("Login_" + MainController.Project, Engine.SceneName);
+            Assert.Equal("Session expired, please log in again.", Shown(screen, "NoticeMessage"));
+        }
+
         /// <summary>The active object of that name, with its component T.</summary>
         public static T Get<T>(string name)
         {

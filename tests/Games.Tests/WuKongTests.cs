@@ -201,10 +201,7 @@ namespace Games.Tests
             Assert.StartsWith("Unable to connect to the server.", Notice);
 
             World.Open("SunWuKong");
-            MainController.Instance().ssid = "expired";
-            World.Do("click Exit");
-            Assert.Equal("Login_" + MainController.Project, Engine.SceneName);
-            Assert.Equal("Session expired, please log in again.", Notice);
+            World.AssertKicked("click Exit");
         }
 
         [Fact]
