@@ -170,6 +170,8 @@ namespace UnityEngine
             try
             {
                 HttpRequestMessage request = new HttpRequestMessage(form == null ? HttpMethod.Get : HttpMethod.Post, url);
+                // A connection for each request, so that none is kept to a server that has since stopped.
+                request.Headers.ConnectionClose = true;
                 if (form != null)
                 {
                     request.Content = new FormUrlEncodedContent(form.fields);
