@@ -1,48 +1,14 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
-using System.Text.RegularExpressions;
 using GameHost;
-using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 
 namespace Games.Tests
 {
-    public class Slot3KDTests : IDisposable
+    public class Slot3KDTests : SlotTests
     {
-        private readonly List<Dictionary<string, string>> replies = new List<Dictionary<string, string>>();
-
-        public Slot3KDTests()
-        {
-            SlotMachineApiController.myCallback = Record;
-        }
-
-        public void Dispose()
-        {
-            SlotMachineApiController.myCallback -= Record;
-        }
-
-        private void Record(string reply)
-        {
-            if (reply.Contains("slotArcadeResult"))
-            {
-                replies.Add(JObject.Parse(reply)["slotArcadeResult"].ToObject<Dictionary<string, string>>());
-            }
-        }
-
-        // The line numbers showing: their labels read "n: n".
-        private static string[] LineNumbers(string screen)
-        {
-            return Regex.Matches(screen, @"^(\d+): \1\r?$", RegexOptions.Multiline).Select(m => m.Groups[1].Value).ToArray();
-        }
-
-        private static decimal Money(string s)
-        {
-            return decimal.Parse(s, CultureInfo.InvariantCulture);
-        }
-
         /// <summary>Icon k of reel i (1..3 = bottom, middle, top once the reel stopped).</summary>
         private static SlotMachineReelIconController Icon(int i, int k)
         {

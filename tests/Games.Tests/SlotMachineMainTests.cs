@@ -1,42 +1,15 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using GameHost;
-using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
 namespace Games.Tests
 {
-    public class SlotMachineMainTests : IDisposable
+    public class SlotMachineMainTests : SlotTests
     {
-        private readonly List<Dictionary<string, string>> replies = new List<Dictionary<string, string>>();
-
-        public SlotMachineMainTests()
-        {
-            SlotMachineApiController.myCallback = Record;
-        }
-
-        public void Dispose()
-        {
-            SlotMachineApiController.myCallback -= Record;
-        }
-
-        private void Record(string reply)
-        {
-            if (reply.Contains("slotArcadeResult"))
-            {
-                replies.Add(JObject.Parse(reply)["slotArcadeResult"].ToObject<Dictionary<string, string>>());
-            }
-        }
-
-        private static decimal Money(string s)
-        {
-            return decimal.Parse(s, CultureInfo.InvariantCulture);
-        }
-
         /// <summary>A reel's symbols, top row first, once it rests on its slots; else null.</summary>
         private static string[] Landed(int reel)
         {

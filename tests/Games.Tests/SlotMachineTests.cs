@@ -1,50 +1,15 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
-using System.Text.RegularExpressions;
 using GameHost;
-using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
 namespace Games.Tests
 {
-    public class SlotMachineTests : IDisposable
+    public class SlotMachineTests : SlotTests
     {
-        // Every slotArcadeResult the game receives, in order.
-        private readonly List<Dictionary<string, string>> replies = new List<Dictionary<string, string>>();
-
-        public SlotMachineTests()
-        {
-            SlotMachineApiController.myCallback = Record;
-        }
-
-        public void Dispose()
-        {
-            SlotMachineApiController.myCallback -= Record;
-        }
-
-        private void Record(string reply)
-        {
-            if (reply.Contains("slotArcadeResult"))
-            {
-                replies.Add(JObject.Parse(reply)["slotArcadeResult"].ToObject<Dictionary<string, string>>());
-            }
-        }
-
-        /// <summary>The line numbers showing: their labels read "n: n".</summary>
-        private static string[] LineNumbers(string screen)
-        {
-            return Regex.Matches(screen, @"^(\d+): \1\r?$", RegexOptions.Multiline).Select(m => m.Groups[1].Value).ToArray();
-        }
-
-        private static decimal Money(string s)
-        {
-            return decimal.Parse(s, CultureInfo.InvariantCulture);
-        }
-
         private static SlotMachineReelControllerv2 Reel(int i)
         {
             return World.Get<SlotMachineController>("SlotMachine").ReelHolder.transform.GetChild(i).GetComponent<SlotMachineReelControllerv2>();
