@@ -33,13 +33,18 @@ namespace GameHost
             string name = words.Length > 1 ? words[1] : "";
             // A name that ends the command may hold spaces ("click Bet 1-2").
             string spaced = string.Join(" ", words.Skip(1));
-            // "click NAME SECONDS" runs only that long, so the player can act again mid-way (stop spinning reels).
+            // "click NAME SECONDS" and "drag NAME X Y SECONDS" run only that long, so the player can act again mid-way
+            // (stop spinning reels) or read a result before it is cleared.
             float seconds = -1;
             if (verb == "click" && words.Length > 2 && Find<Selectable>(spaced) == null
                 && float.TryParse(words[words.Length - 1], NumberStyles.Float, CultureInfo.InvariantCulture, out float given))
             {
                 seconds = given;
                 spaced = string.Join(" ", words.Skip(1).Take(words.Length - 2));
+            }
+            if (verb == "drag" && words.Length > 4)
+            {
+                seconds = Number(words[4]);
             }
             string problem = null;
             switch (verb)
@@ -180,6 +185,10 @@ namespace GameHost
             IBeginDragHandler begin = go.GetComponent<IBeginDragHandler>();
             if (begin != null)
             {
+                if (!EventSystemOn())
+                {
+                    return "the screen takes no drags now (the event system is off)";
+                }
                 begin.OnBeginDrag(new PointerEventData(null) { position = new Vector2(start.x, start.y) });
                 for (int i = 1; i <= steps; i++)
                 {

@@ -113,7 +113,7 @@ public class ContentSwipe : MonoBehaviour
     {
 
         front = GameIcon[0];
-        for (int i = 1; i < GameIcon.Length; ++i)
+        for (int i = 0; i < GameIcon.Length; ++i)
         {
             if (GameIcon[i].transform.position.z < front.transform.position.z)
             {

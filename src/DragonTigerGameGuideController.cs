@@ -18,6 +18,7 @@ public class DragonTigerGameGuideController : MonoBehaviour {
 
 	public void Open() {
 		currentPage = 0 ;
+		ButtonNext.SetActive (Page.Length > 1);
 		// Stepping by 0 redraws the current page and buttons.
 		NextPage(0);
 	}

@@ -434,9 +434,8 @@ public class DragonTigerMain : MonoBehaviour
         }
 
         int i = 0;
-        // These assignments share the previous lists rather than copying them.
-        saveBetAreas = previousBetAreas;
-        saveBetChips = previousBetChips;
+        saveBetAreas = new List<int>(previousBetAreas);
+        saveBetChips = new List<int>(previousBetChips);
         totalBet = previousBet;
 
         for (i = 0; i < previousBetAreas.Count; ++i)

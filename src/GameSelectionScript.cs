@@ -150,8 +150,7 @@ public class GameSelectionScript : MonoBehaviour
         WWW login = new WWW(MainController.GetServerAdd() + "/remote/gameAuth.php", form);
         yield return login;
         EventSystem.SetActive(true);
-        // On a network error the loading overlay is hidden here. On an auth failure it is not
-        // hidden.
+        // The loading overlay is hidden before either error is shown.
         if(!string.IsNullOrEmpty(login.error))
         {
             Debug.Log(login.error);
@@ -170,6 +169,7 @@ public class GameSelectionScript : MonoBehaviour
             }
             else
             {
+                LoadingController.Instance().HideLoading();
                 ErrorNoticeController.Instance.DisplayError(errorMsg);
             }
         }

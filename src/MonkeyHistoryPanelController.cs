@@ -69,15 +69,6 @@ public class MonkeyHistoryPanelController : MonoBehaviour {
 		                                       "onupdate", "MovingPanel"));
 	}
 
-	/// <summary>
-	/// Slides the drawer out only when it is shown.
-	/// </summary>
-	public void CloseHistory() {
-		if (open) {
-			ShowHistory();
-		}
-	}
-
 	void MovingPanel(float v) {
 		RectTransform rt = GetComponent<RectTransform>();
 		rt.anchoredPosition = new Vector2(rt.anchoredPosition.x, v);

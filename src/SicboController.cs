@@ -24,7 +24,7 @@ public class SicboController : MonoBehaviour {
 	private int chipIndex = 0;
 	private int[] result;
 	private string history;
-	private string wintype;
+	private string wintype = string.Empty;
 
 	// Use this for initialization
 	void Start () {
@@ -59,7 +59,7 @@ public class SicboController : MonoBehaviour {
 		Board.StartBetting(false);
 
 		EffectController.SendMessage("SetBalance", balance);
-		EffectController.SendMessage("SetWinAmount", 0);
+		EffectController.SendMessage("SetWinAmount", 0f);
 		EffectController.SendMessage("SetTotalBet", currentBet);
 	}
 

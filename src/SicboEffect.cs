@@ -47,9 +47,9 @@ public class SicboEffect : MonoBehaviour {
 	    TextBalance.text = "$ " + f.ToString("f2");
 	}
 
-	public void SetWinAmount(int f)
+	public void SetWinAmount(float f)
 	{
-		TextWinAmount.text = "$ " + f.ToString();
+		TextWinAmount.text = "$ " + ((int)f).ToString();
 	}
 
 	public void ChangeChip(int i)

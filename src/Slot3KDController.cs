@@ -384,6 +384,7 @@ public class Slot3KDController : MonoBehaviour
 			{
 				print(result["error"]);
 				ErrorNoticeController.Instance.DisplayError(result["error"]);
+				spinning = false;
 				// An error only suppresses nothing else here; the code below still runs with
 				// whatever fields came back.
 				bEnterGame = false;
@@ -459,7 +460,10 @@ public class Slot3KDController : MonoBehaviour
 					// During free spins the server sets the line count, overriding the player's
 					// choice.
 					if (result["betlines"] != null)
+					{
 						currentLine = int.Parse(result["betlines"]);
+						ComputeTotalBet();
+					}
 					else {
 						print("betlines not found!");
 						ErrorNoticeController.Instance.DisplayError("Server error, please contact admin.");

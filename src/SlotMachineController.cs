@@ -753,6 +753,9 @@ public class SlotMachineController : MonoBehaviour
 				{
 					print(resultDict["error"]);
 					ErrorNoticeController.Instance.DisplayError(resultDict["error"]);
+					spinning = false;
+					TextBalance.text = MainController.Instance().balance.ToString("f2");
+					TextBalance2.text = MainController.Instance().balance2.ToString("f2");
 					
 					success = false;
 				}

@@ -311,9 +311,10 @@ public class SlotMachineMainController : MonoBehaviour {
 		if(spinning)
 			return;
 		
-		// The new line count must stay in 1..MaxLine and the total bet strictly below the balance;
-		// e.g. bet 2, 10 lines, balance 20 is refused.
-		if(currentLine + i > 0 && currentLine + i <= MaxLine && (currentBet * (currentLine + i)) < MainController.Instance().balance )
+		// The new line count must stay in 1..MaxLine, and a raise must keep the total bet strictly
+		// below the balance (e.g. a raise to bet 2, 10 lines, balance 20 is refused); a lowering
+		// passes the balance test.
+		if(currentLine + i > 0 && currentLine + i <= MaxLine && (i < 0 || (currentBet * (currentLine + i)) < MainController.Instance().balance) )
 		{
 			if(i > 0)
 			{
@@ -353,9 +354,9 @@ public class SlotMachineMainController : MonoBehaviour {
 		if(spinning)
 			return;
 		
-		// Same rule as lines: bet per line in 1..MaxBetPerLine and total strictly below the
-		// balance.
-		if(currentBet + i > 0 && currentBet + i <= MaxBetPerLine && ((currentBet + i) * currentLine) < MainController.Instance().balance )
+		// Same rule as lines: bet per line in 1..MaxBetPerLine, and after a raise the total
+		// strictly below the balance; a lowering passes the balance test.
+		if(currentBet + i > 0 && currentBet + i <= MaxBetPerLine && (i < 0 || ((currentBet + i) * currentLine) < MainController.Instance().balance) )
 		{
 			currentBet += i;
 			

@@ -681,6 +681,9 @@ public class SlotMachineStoneAgeController : MonoBehaviour {
             {
                 print(auth["error"]);
                 ErrorNoticeController.Instance.DisplayError(auth["error"]);
+                spinning = false;
+                TextBalance.text = MainController.Instance().balance.ToString("f2");
+                TextBalance2.text = MainController.Instance().balance2.ToString("f2");
                 success = false;
             }
 
@@ -791,6 +794,7 @@ public class SlotMachineStoneAgeController : MonoBehaviour {
                     if (auth["betlines"] != null)
                     {
                         currentLine = int.Parse(auth["betlines"]);
+                        ComputeTotalBet();
                     }
                     else
                     {
@@ -921,8 +925,7 @@ public class SlotMachineStoneAgeController : MonoBehaviour {
 
             auth = (Dictionary<string, string>)JsonConvert.DeserializeObject(jsonReturn["auth"].ToString(), (typeof(Dictionary<string, string>)));
 
-            // Unlike ServerResult, this does not return after a kick. It goes on reading the reply
-            // and then also loads the game list at the end.
+            // As in ServerResult, a kick loads the login scene and reads nothing more.
             if (auth["kick"] != null && int.Parse(auth["kick"]) == 1)
             {
                 //kicked out
@@ -937,6 +940,7 @@ public class SlotMachineStoneAgeController : MonoBehaviour {
                     ErrorNoticeController.Instance.DisplayError(auth["kickMsg"]);
                 }
                 Application.LoadLevelAsync("Login_" + MainController.Project);
+                return;
             }
 
             if (auth.ContainsKey("die") && auth["die"] != null && auth["die"] != string.Empty && int.Parse(auth["die"]) == 1)

@@ -55,33 +55,26 @@ namespace GameHost
             main.BetBankerArea = Area("BetBanker", 2, 0.95f, 3, table.transform, main, chipPrefab);
 
             // The chip selector at y -4, one toggle per chip value, one on at a time (a toggle group); chips fly from it to the table.
-            Toggle[] chips = new Toggle[main.ChipValue.Length];
-            main.ChipReferencePoint = new Transform[chips.Length];
-            for (int i = 0; i < chips.Length; i++)
+            ToggleGroup group = ui.gameObject.AddComponent<ToggleGroup>();
+            main.ChipReferencePoint = new Transform[main.ChipValue.Length];
+            for (int i = 0; i < main.ChipValue.Length; i++)
             {
                 int index = i;
-                chips[i] = Kit.Toggle("Chip" + i, ui, null);
-                chips[i].isOn = i == 0;
-                chips[i].transform.position = new Vector3(-4 + 2 * i, -4, 0);
-                chips[i].onValueChanged.AddListener(on =>
+                Toggle chip = Kit.Toggle("Chip" + i, ui, null);
+                chip.isOn = i == 0;
+                chip.group = group;
+                chip.transform.position = new Vector3(-4 + 2 * i, -4, 0);
+                chip.onValueChanged.AddListener(on =>
                 {
                     if (on)
                     {
-                        foreach (Toggle other in chips)
-                        {
-                            other.isOn = other == chips[index];
-                        }
                         main.ChangeChipValue(index);
                     }
-                    else if (System.Array.TrueForAll(chips, t => !t.isOn))
-                    {
-                        chips[index].isOn = true;
-                    }
                 });
-                BaccaratDragChip drag = chips[i].gameObject.AddComponent<BaccaratDragChip>();
+                BaccaratDragChip drag = chip.gameObject.AddComponent<BaccaratDragChip>();
                 drag.ChipIndex = i;
                 drag.ChipPrefab = chipPrefab;
-                main.ChipReferencePoint[i] = chips[i].transform;
+                main.ChipReferencePoint[i] = chip.transform;
             }
 
             // The history panel: open at y +3, closed at y -3.

@@ -1,4 +1,5 @@
 // Stands in for Unity's UnityEngine.Events: UnityEvent and UnityAction, the callbacks of the UI controls.
+using System;
 using System.Collections.Generic;
 
 namespace UnityEngine.Events
@@ -31,7 +32,20 @@ namespace UnityEngine.Events
             // A snapshot, so a listener may add or remove listeners while the event runs.
             foreach (UnityAction call in listeners.ToArray())
             {
+                Call(() => call());
+            }
+        }
+
+        /// <summary>As in Unity, a listener's exception is logged and the other listeners and the frame go on.</summary>
+        internal static void Call(Action call)
+        {
+            try
+            {
                 call();
+            }
+            catch (Exception e)
+            {
+                Debug.LogException(e);
             }
         }
     }
@@ -59,7 +73,7 @@ namespace UnityEngine.Events
         {
             foreach (UnityAction<T0> call in listeners.ToArray())
             {
-                call(arg0);
+                UnityEvent.Call(() => call(arg0));
             }
         }
     }

@@ -22,6 +22,13 @@ namespace Games.Tests
                 .Sum(c => Math.Min(10, (int)Math.Round(c.Front.GetComponent<MeshRenderer>().material.mainTextureOffset.x * 13) + 1) % 10) % 10;
         }
 
+        /// <summary>The winner text the cards on the table call for.</summary>
+        static string Winner()
+        {
+            int player = Points("Player"), banker = Points("Banker");
+            return player > banker ? "Player / WIN" : player == banker ? "Tie" : "Banker / WIN";
+        }
+
         static bool FaceUp(string card)
         {
             return Math.Abs(World.Get<BaccaratCard>(card).transform.eulerAngles.y - 180) < 0.5f;
@@ -128,10 +135,11 @@ namespace Games.Tests
             World.Do("click BetTie");
             string screen = UntilWinner(Commands.Click("Deal"));
             int player = Points("Player"), banker = Points("Banker");
-            Assert.Equal(player > banker ? "Player / WIN" : player == banker ? "Tie" : "Banker / WIN", World.Shown(screen, "TextWinner"));
+            Assert.Equal(Winner(), World.Shown(screen, "TextWinner"));
             Assert.Equal((player == banker ? 90 : 0).ToString("f2"), World.Shown(screen, "TextTotalWin"));
             Assert.True(FaceUp("PlayerCard 2") && FaceUp("BankerCard 2"));
             Assert.Equal(1190 + (player == banker ? 90 : 0), MainController.Instance().balance + MainController.Instance().balance2);
+            Assert.Equal("the screen takes no drags now (the event system is off)", Commands.Drag("Chip1", 820, 252));
 
             screen = World.Do("wait 3.5");
             Assert.Null(World.Shown(screen, "TextWinner"));
@@ -168,6 +176,12 @@ namespace Games.Tests
             Assert.False(main.Halt);
             Assert.Null(Commands.Find<Button>("Rotate"));
             Assert.True(FaceUp("BankerCard 2"));
+
+            // the banker's third card waits for its own squeeze; the winner shows after it
+            World.Do("wait 3");
+            Assert.True(main.Halt);
+            screen = World.Do("drag SqueezeCard 640 700 3.5");
+            Assert.Equal(Winner(), World.Shown(screen, "TextWinner"));
         }
 
         [Fact]

@@ -114,6 +114,13 @@ namespace Games.Tests
             Assert.Equal("20.00", World.Shown(screen, "TextTotalBet"));
             Assert.Equal((double.Parse(credit) - 20).ToString("f2"), World.Shown(screen, "TextCredit"));
             Assert.Single(World.Get<DragonTigerBetButton>("Tie").transform.Cast<Transform>());
+
+            // A stake added after a rebet and cancelled is not repeated by the next rebet.
+            World.Do("click Tie");
+            World.Do("click Cancel");
+            screen = World.Do("click Rebet");
+            Assert.Equal("20.00", World.Shown(screen, "TextTotalBet"));
+            Assert.Single(World.Get<DragonTigerBetButton>("Tie").transform.Cast<Transform>());
         }
 
         [Fact]
@@ -190,9 +197,11 @@ namespace Games.Tests
             Assert.Equal("Rules page 2", World.Shown(screen, "eng"));
             Assert.Null(World.Shown(screen, "chi"));
             Assert.Contains("Previous", screen);
+            World.Do("click Next");
             World.Do("click CloseGuide");
             screen = World.Do("click GuideButton");
             Assert.Equal("Rules page 1", World.Shown(screen, "eng"));
+            Assert.Equal("Rules page 2", World.Shown(World.Do("click Next"), "eng"));
         }
 
         [Fact]

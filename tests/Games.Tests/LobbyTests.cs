@@ -58,6 +58,7 @@ namespace Games.Tests
             Assert.Equal("Baccarat", Front());
             Assert.Equal("1000.00", World.Shown(screen, "TextBalance"));
             Assert.Equal("200.00", World.Shown(screen, "TextBalance2"));
+            Assert.Equal("MonkeyThunderbolt has no enabled collider to tap", Commands.Tap("MonkeyThunderbolt"));
         }
 
         [Fact]
@@ -99,6 +100,7 @@ namespace Games.Tests
             World.Login(user, user);
             string screen = World.Do("tap MonkeyThunderbolt");
             Assert.Equal(message, World.Shown(screen, "NoticeMessage"));
+            Assert.Null(World.Shown(screen, "Loading"));
             Assert.Equal(LobbyScene, Engine.SceneName);
             Assert.Equal(0, MainController.Instance().previous_game);
         }

@@ -114,8 +114,12 @@ namespace Games.Tests
 
             int win = dice.Distinct().Sum(d => 5 * (1 + dice.Count(e => e == d)));
             Assert.Equal(win + ".00", (string)reply["winamt"]);
-            screen = World.Do("wait 5");
-            Assert.Equal("$ " + win, World.Shown(screen, "TextWinAmount"));
+            // The win shows, then counts down to 0 while the balance counts up, before the table resets.
+            string[] shown = Enumerable.Range(0, 20).Select(i => screen = World.Do("wait 0.25")).Select(s => World.Shown(s, "TextWinAmount")).ToArray();
+            Assert.Contains("$ " + win, shown);
+            Assert.Contains(shown, s => s != "$ 0" && s != "$ " + win);
+            Assert.Equal("$ 0", shown.Last());
+            Assert.NotEqual("0", World.Shown(screen, "TextTotalBet"));
             Assert.Equal("$ " + reply["playernewbalance"], World.Shown(screen, "TextBalance"));
             Assert.Equal((double)reply["playernewbalance"], MainController.Instance().balance);
 
@@ -130,6 +134,13 @@ namespace Games.Tests
         public void HistoryDrawerPayRateGuideAndDiceTest()
         {
             World.Open("Sicbo");
+            // The dice test before any round: no win type, a notice, and the table still takes bets.
+            World.Do("click OpenTest");
+            World.Do("click TestDie1");
+            World.Do("click TestDie1");
+            Assert.Equal("Win Bet Type not found.", World.Shown(World.Do("click TestDie4"), "NoticeMessage"));
+            Assert.Equal("1", Bet("Big"));
+            World.Do("click ClearBet");
             Transform drawer = World.Get<SicboHistoryController>("History").transform;
             float hidden = drawer.localPosition.y;
             World.Do("click HistoryButton");

@@ -91,13 +91,27 @@ namespace Games.Tests
         }
 
         [Fact]
+        public void AStakeTheBalanceCannotCoverIsRefusedAndTheNextSpinIsSent()
+        {
+            World.Login("bob", "bob123");
+            World.Do("load Slot3KD");
+            Assert.Equal("Insufficient balance", World.Shown(World.Do("click ButtonSpin"), "NoticeMessage"));
+            World.Do("click ButtonSpin");
+            Assert.Equal(2, replies.Count(r => r["error"] != null));
+        }
+
+        [Fact]
         public void ScattersAwardFreeSpinsPlayedWithoutStakeUntilNormalPlay()
         {
             World.Open("Slot3KD", 29);
+            World.Do("click LineDown");
             string screen = World.Do("click ButtonSpin");
             Assert.Equal("10 Free Spin remaining.", World.Shown(screen, "InfoText"));
             Assert.Equal("FreeSpin", World.Get<Animator>("FreeSpinAnimation").state);
             Assert.DoesNotContain("LineUp", screen);
+            // Reopened during the free spins, the slot shows the server's lines for them.
+            screen = World.Do("load Slot3KD");
+            Assert.Equal("29 145", World.Shown(screen, "TextTotalLine") + " " + World.Shown(screen, "TextTotalBet"));
             int left = 10;
             while (left > 0)
             {

@@ -56,6 +56,13 @@ namespace Games.Tests
             Assert.Equal("10", World.Shown(World.Do("click BetUp"), "TextBet"));
             Assert.Equal("135", World.Shown(World.Do("click BetDown"), "TextTotalBet"));
             Assert.Equal("150", World.Shown(World.Do("click ButtonMaxBet"), "TextTotalBet"));
+
+            // Under a balance of 50 a stake may still be lowered, but not raised.
+            World.Login("bob", "bob123");
+            World.Do("load SlotMachineMain");
+            Assert.Equal("140", World.Shown(World.Do("click LineDown"), "TextTotalBet"));
+            Assert.Equal("126", World.Shown(World.Do("click BetDown"), "TextTotalBet"));
+            Assert.Equal("126", World.Shown(World.Do("click LineUp"), "TextTotalBet"));
         }
 
         [Fact]

@@ -183,6 +183,11 @@ namespace Games.Tests
             string screen = World.Do("click ButtonSpin");
             Assert.Equal(replies.Last()["error"], World.Shown(screen, "NoticeMessage"));
             Assert.Equal("You don't have enough balance to bet.", World.Shown(screen, "TextInfo"));
+            Assert.Equal("1000.00", World.Shown(screen, "TextBalance"));
+            Assert.Equal("200.00", World.Shown(screen, "TextBalance2"));
+            // The refused stake does not stop the next spin.
+            World.Do("click ButtonSpin");
+            Assert.Equal(2, replies.Count(r => r["error"] != null));
         }
     }
 }

@@ -140,6 +140,9 @@ namespace Games.Tests
             }
             Assert.Equal("FreeSpin", Game.EffectController.GetComponent<Animator>().state);
             Assert.DoesNotContain("LineUp", screen);
+            // Reopened during the free spins, the slot shows the server's one line for them.
+            screen = World.Do("load " + Scene);
+            Assert.Equal("1 5", World.Shown(screen, "TextTotalLine") + " " + World.Shown(screen, "TextTotalBet"));
             string jackpot = World.Shown(screen, "TextJackpot");
             int left = 10;
             while (screen.Contains("ButtonFreeSpin"))
@@ -207,10 +210,25 @@ namespace Games.Tests
         }
 
         [Fact]
-        public void AKickedSpinGoesToTheLogin()
+        public void AStakeTheBalanceCannotCoverIsRefusedAndTheNextSpinGoes()
+        {
+            World.Login("bob", "bob123");
+            World.Do("load " + Scene);
+            string screen = World.Do("click ButtonSpin");
+            Assert.Equal("Insufficient balance", World.Shown(screen, "NoticeMessage"));
+            AssertShown(screen, "TextBalance", "50.00", "TextBalance2", "25.00");
+            LowStake(0);
+            World.Do("click Middle");
+            AssertReelsShowServerSymbols();
+        }
+
+        [Fact]
+        public void AKickedSpinOrExitGoesToTheLogin()
         {
             World.Open(Scene);
             World.AssertKicked("click ButtonSpin");
+            World.Open(Scene);
+            World.AssertKicked("click ButtonExit");
         }
     }
 }
