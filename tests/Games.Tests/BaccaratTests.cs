@@ -79,8 +79,7 @@ namespace Games.Tests
             Assert.Equal("600.00", World.Shown(screen, "TextTotalBet"));
 
             // bob holds 50 + 25
-            World.Login("bob", "bob123");
-            World.Do("load Baccarat");
+            World.Open("Baccarat", user: "bob", password: "bob123");
             World.Do("click Chip3");
             screen = World.Do("click BetTie");
             Assert.Equal("You don't have enough credit to place more bet.", World.Shown(screen, "NoticeMessage"));

@@ -68,8 +68,7 @@ namespace Games.Tests
             Assert.Equal("1000.00", World.Shown(screen, "TextTotalBet"));
 
             // bob has 50.00 + 25.00.
-            World.Login("bob", "bob123");
-            World.Do("load DragonTiger");
+            World.Open("DragonTiger", user: "bob", password: "bob123");
             World.Do("click Chip4");
             screen = World.Do("click Tie");
             Assert.Equal("You are out of credit to bet.", World.Shown(screen, "NoticeMessage"));
@@ -161,8 +160,7 @@ namespace Games.Tests
         public void TheServerRefusingTheStakeShowsItsNoticeAndItsBalances()
         {
             // The account was spent elsewhere: the client still counts on more than the server holds.
-            World.Login("bob", "bob123");
-            World.Do("load DragonTiger");
+            World.Open("DragonTiger", user: "bob", password: "bob123");
             MainController.Instance().balance = 5000;
             World.Do("click Chip4");
             World.Do("click Dragon");

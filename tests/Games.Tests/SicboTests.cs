@@ -115,7 +115,12 @@ namespace Games.Tests
             int win = dice.Distinct().Sum(d => 5 * (1 + dice.Count(e => e == d)));
             Assert.Equal(win + ".00", (string)reply["winamt"]);
             // The win shows, then counts down to 0 while the balance counts up, before the table resets.
-            string[] shown = Enumerable.Range(0, 20).Select(i => screen = World.Do("wait 0.25")).Select(s => World.Shown(s, "TextWinAmount")).ToArray();
+            string[] shown = new string[20];
+            for (int i = 0; i < shown.Length; i++)
+            {
+                screen = World.Do("wait 0.25");
+                shown[i] = World.Shown(screen, "TextWinAmount");
+            }
             Assert.Contains("$ " + win, shown);
             Assert.Contains(shown, s => s != "$ 0" && s != "$ " + win);
             Assert.Equal("$ 0", shown.Last());

@@ -93,8 +93,7 @@ namespace Games.Tests
         [Fact]
         public void AStakeTheBalanceCannotCoverIsRefusedAndTheNextSpinIsSent()
         {
-            World.Login("bob", "bob123");
-            World.Do("load Slot3KD");
+            World.Open("Slot3KD", user: "bob", password: "bob123");
             Assert.Equal("Insufficient balance", World.Shown(World.Do("click ButtonSpin"), "NoticeMessage"));
             World.Do("click ButtonSpin");
             Assert.Equal(2, replies.Count(r => r["error"] != null));

@@ -58,8 +58,7 @@ namespace Games.Tests
             Assert.Equal("150", World.Shown(World.Do("click ButtonMaxBet"), "TextTotalBet"));
 
             // Under a balance of 50 a stake may still be lowered, but not raised.
-            World.Login("bob", "bob123");
-            World.Do("load SlotMachineMain");
+            World.Open("SlotMachineMain", user: "bob", password: "bob123");
             Assert.Equal("140", World.Shown(World.Do("click LineDown"), "TextTotalBet"));
             Assert.Equal("126", World.Shown(World.Do("click BetDown"), "TextTotalBet"));
             Assert.Equal("126", World.Shown(World.Do("click LineUp"), "TextTotalBet"));

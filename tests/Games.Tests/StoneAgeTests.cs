@@ -212,8 +212,7 @@ namespace Games.Tests
         [Fact]
         public void AStakeTheBalanceCannotCoverIsRefusedAndTheNextSpinGoes()
         {
-            World.Login("bob", "bob123");
-            World.Do("load " + Scene);
+            World.Open(Scene, user: "bob", password: "bob123");
             string screen = World.Do("click ButtonSpin");
             Assert.Equal("Insufficient balance", World.Shown(screen, "NoticeMessage"));
             AssertShown(screen, "TextBalance", "50.00", "TextBalance2", "25.00");

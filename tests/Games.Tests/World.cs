@@ -50,10 +50,10 @@ namespace Games.Tests
             return Do("click LoginButton");
         }
 
-        /// <summary>Logs in, then opens the game scene as the lobby would after its auth.</summary>
-        public static string Open(string scene, int seed = 1)
+        /// <summary>Logs in (as demo unless told), then opens the game scene as the lobby would after its auth.</summary>
+        public static string Open(string scene, int seed = 1, string user = "demo", string password = "demo")
         {
-            Login("demo", "demo", seed);
+            Login(user, password, seed);
             Application.LoadLevelAsync(scene);
             Engine.Run(Commands.MaxRun);
             return Commands.Screen();

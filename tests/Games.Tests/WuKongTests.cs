@@ -84,8 +84,7 @@ namespace Games.Tests
             Assert.Equal("200", World.Shown(World.Do("click Bet21"), "Bet21Stake"));
 
             // bob has 50 + 25: a second 50 chip is refused.
-            World.Login("bob", "bob123");
-            World.Do("load SunWuKong");
+            World.Open("SunWuKong", user: "bob", password: "bob123");
             Chip("50");
             World.Do("click Bet00");
             screen = World.Do("click Bet10");
@@ -173,8 +172,7 @@ namespace Games.Tests
             Assert.Equal("15", World.Shown(screen, "TextTotalBet"));
 
             // bob stakes 70 of his 75 and loses the round (seed 2): 5 left cannot cover a rebet.
-            World.Login("bob", "bob123", 2);
-            World.Do("load SunWuKong");
+            World.Open("SunWuKong", 2, user: "bob", password: "bob123");
             Chip("50");
             World.Do("click Bet00");
             Chip("10");
