@@ -13,7 +13,7 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// Play records the state (state, layer, normalizedTime). A played state's length comes from
+    /// Play records the state. A played state's length comes from
     /// stateLengths (seconds, by state name), else defaultStateLength; it is 0 before any Play.
     /// </summary>
     public class Animator : Behaviour
@@ -21,8 +21,6 @@ namespace UnityEngine
         public RuntimeAnimatorController runtimeAnimatorController;
         public float speed = 1f;
         public string state;
-        public int layer;
-        public float normalizedTime;
         public Dictionary<string, float> stateLengths = new Dictionary<string, float>();
         public float defaultStateLength = 1f;
 
@@ -39,8 +37,6 @@ namespace UnityEngine
         public void Play(string stateName, int layer, float normalizedTime)
         {
             state = stateName;
-            this.layer = layer;
-            this.normalizedTime = normalizedTime;
         }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)

@@ -5,32 +5,23 @@ namespace UnityEngine
     {
     }
 
-    /// <summary>Records what it was told to play: lastPlayed and playCount cover Play and PlayOneShot.</summary>
+    /// <summary>Nothing is heard: Play, Stop and PlayOneShot do nothing.</summary>
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
         public float volume = 1f;
         public bool playOnAwake = true;
-        public bool isPlaying;
-        public AudioClip lastPlayed;
-        public int playCount;
 
         public void Play()
         {
-            isPlaying = true;
-            lastPlayed = clip;
-            playCount++;
         }
 
         public void Stop()
         {
-            isPlaying = false;
         }
 
         public void PlayOneShot(AudioClip clip)
         {
-            lastPlayed = clip;
-            playCount++;
         }
     }
 }

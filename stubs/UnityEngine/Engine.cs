@@ -58,26 +58,21 @@ namespace UnityEngine
 
         public static Object Instantiate(Object original)
         {
-            return Engine.Clone(original, null);
+            return Engine.Clone(original);
         }
 
         public static T Instantiate<T>(T original) where T : Object
         {
-            return (T)Engine.Clone(original, null);
+            return (T)Engine.Clone(original);
         }
 
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
         {
-            Object copy = Engine.Clone(original, null);
+            Object copy = Engine.Clone(original);
             Transform t = copy is GameObject g ? g.transform : ((Component)copy).transform;
             t.position = position;
             t.rotation = rotation;
             return copy;
-        }
-
-        public static T Instantiate<T>(T original, Transform parent) where T : Object
-        {
-            return (T)Engine.Clone(original, parent);
         }
 
         public static void Destroy(Object obj)
@@ -137,14 +132,6 @@ namespace UnityEngine
             Engine.AddRoot(this);
         }
 
-        public GameObject(string name, params Type[] types) : this(name)
-        {
-            foreach (Type t in types)
-            {
-                AddComponent(t);
-            }
-        }
-
         internal GameObject(bool bare)
         {
         }
@@ -188,11 +175,6 @@ namespace UnityEngine
             Engine.ActiveChanged(this, was);
         }
 
-        public bool CompareTag(string t)
-        {
-            return tag == t;
-        }
-
         internal void Attach(Component c)
         {
             c.gameObjectField = this;
@@ -232,11 +214,6 @@ namespace UnityEngine
             return default(T);
         }
 
-        public Component GetComponent(Type type)
-        {
-            return components.FirstOrDefault(c => type.IsInstanceOfType(c) && !c.destroyed);
-        }
-
         public T[] GetComponents<T>()
         {
             return components.Where(c => !c.destroyed).OfType<T>().ToArray();
@@ -264,7 +241,7 @@ namespace UnityEngine
 
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
-            if (!Engine.Send(this, methodName, value, value != null) && options == SendMessageOptions.RequireReceiver)
+            if (!Engine.Send(this, methodName, value) && options == SendMessageOptions.RequireReceiver)
             {
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
             }
@@ -330,11 +307,6 @@ namespace UnityEngine
             return gameObjectField.GetComponent<T>();
         }
 
-        public Component GetComponent(Type type)
-        {
-            return gameObjectField.GetComponent(type);
-        }
-
         public T[] GetComponents<T>()
         {
             return gameObjectField.GetComponents<T>();
@@ -358,11 +330,6 @@ namespace UnityEngine
         public void SendMessage(string methodName, object value)
         {
             gameObjectField.SendMessage(methodName, value);
-        }
-
-        public bool CompareTag(string t)
-        {
-            return gameObjectField.tag == t;
         }
     }
 
@@ -453,16 +420,6 @@ namespace UnityEngine
             Engine.StopCoroutines(this, c => c.methodName == methodName);
         }
 
-        public void StopCoroutine(IEnumerator routine)
-        {
-            Engine.StopCoroutines(this, c => c.stack.Contains(routine));
-        }
-
-        public void StopCoroutine(Coroutine routine)
-        {
-            Engine.StopCoroutines(this, c => c == routine);
-        }
-
         public void StopAllCoroutines()
         {
             Engine.StopCoroutines(this, c => true);
@@ -478,19 +435,9 @@ namespace UnityEngine
             Engine.AddInvoke(this, methodName, time, repeatRate);
         }
 
-        public void CancelInvoke()
-        {
-            Engine.invokes.RemoveAll(i => i.owner == this);
-        }
-
         public void CancelInvoke(string methodName)
         {
             Engine.invokes.RemoveAll(i => i.owner == this && i.method == methodName);
-        }
-
-        public bool IsInvoking()
-        {
-            return Engine.invokes.Any(i => i.owner == this);
         }
 
         public bool IsInvoking(string methodName)
@@ -808,7 +755,7 @@ namespace UnityEngine
         }
 
         /// <summary>Sends a message to every MonoBehaviour of an active object; true when one received it.</summary>
-        public static bool Send(GameObject go, string message, object arg, bool hasArg = true)
+        public static bool Send(GameObject go, string message, object arg)
         {
             if (!go || !go.activeInHierarchy)
             {
@@ -824,21 +771,10 @@ namespace UnityEngine
                     {
                         continue;
                     }
-                    ParameterInfo[] ps = method.GetParameters();
-                    if (ps.Length == 0)
+                    received = true;
+                    if (!Call(m, message, arg))
                     {
-                        Invoke(m, method, null);
-                        received = true;
-                    }
-                    else if (ps.Length == 1 && Fits(ps[0].ParameterType, arg))
-                    {
-                        Invoke(m, method, new object[] { arg });
-                        received = true;
-                    }
-                    else
-                    {
-                        Debug.LogError("Failed to call function " + message + " of class " + m.GetType().Name + "\nCalling function " + message + " with no parameters but the function requires " + ps.Length + ".");
-                        received = true;
+                        Debug.LogError("Failed to call function " + message + " of class " + m.GetType().Name + "\nCalling function " + message + " with no parameters but the function requires " + method.GetParameters().Length + ".");
                     }
                 }
             }
@@ -1143,7 +1079,7 @@ namespace UnityEngine
 
         // Instantiate
 
-        internal static Object Clone(Object original, Transform parent)
+        internal static Object Clone(Object original)
         {
             GameObject source = original is GameObject g ? g : ((Component)original).gameObject;
             Dictionary<Object, Object> map = new Dictionary<Object, Object>();
@@ -1156,14 +1092,7 @@ namespace UnityEngine
                 }
             }
             copy.name = source.name + "(Clone)";
-            if (parent != null)
-            {
-                copy.transform.SetParent(parent, false);
-            }
-            else
-            {
-                roots.Add(copy);
-            }
+            roots.Add(copy);
             Activate(copy);
             return map[original];
         }

@@ -291,26 +291,6 @@ namespace UnityEngine
             return value > 1f ? 1f : value;
         }
 
-        public static float Sqrt(float f)
-        {
-            return (float)Math.Sqrt(f);
-        }
-
-        public static float Atan2(float y, float x)
-        {
-            return (float)Math.Atan2(y, x);
-        }
-
-        public static float Min(float a, float b)
-        {
-            return a < b ? a : b;
-        }
-
-        public static float Max(float a, float b)
-        {
-            return a > b ? a : b;
-        }
-
         public static float Lerp(float a, float b, float t)
         {
             return a + (b - a) * Clamp01(t);
@@ -392,23 +372,6 @@ namespace UnityEngine
         {
             this.center = center;
             this.size = size;
-        }
-
-        public Vector3 min
-        {
-            get { return center - size * 0.5f; }
-        }
-
-        public Vector3 max
-        {
-            get { return center + size * 0.5f; }
-        }
-
-        /// <summary>True when the boxes overlap or touch.</summary>
-        public bool Intersects(Bounds other)
-        {
-            Vector3 a0 = min, a1 = max, b0 = other.min, b1 = other.max;
-            return a0.x <= b1.x && a1.x >= b0.x && a0.y <= b1.y && a1.y >= b0.y && a0.z <= b1.z && a1.z >= b0.z;
         }
     }
 

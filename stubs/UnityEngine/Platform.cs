@@ -9,7 +9,11 @@ namespace UnityEngine
 {
     public static class Time
     {
-        public static float time { get; private set; }
+        public static float time
+        {
+            get { return frameCount * Engine.Step; }
+        }
+
         public static float deltaTime { get; private set; }
         public static int frameCount { get; private set; }
 
@@ -22,12 +26,10 @@ namespace UnityEngine
         {
             deltaTime = Engine.Step;
             frameCount++;
-            time = frameCount * Engine.Step;
         }
 
         internal static void Reset()
         {
-            time = 0;
             deltaTime = 0;
             frameCount = 0;
         }
@@ -39,7 +41,6 @@ namespace UnityEngine
 
     public struct Touch
     {
-        public Vector2 position;
         public Vector2 deltaPosition;
         public TouchPhase phase;
     }
@@ -120,11 +121,6 @@ namespace UnityEngine
             Sink(message == null ? "Null" : message.ToString());
         }
 
-        public static void LogWarning(object message)
-        {
-            Sink("Warning: " + message);
-        }
-
         public static void LogError(object message)
         {
             Sink("Error: " + message);
@@ -155,7 +151,6 @@ namespace UnityEngine
     public class WWW : YieldInstruction, IDisposable
     {
         private static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(20) };
-        public string url;
         public string text = "";
         public string error;
         public bool isDone;
@@ -166,7 +161,6 @@ namespace UnityEngine
 
         public WWW(string url, WWWForm form)
         {
-            this.url = url;
             try
             {
                 HttpRequestMessage request = new HttpRequestMessage(form == null ? HttpMethod.Get : HttpMethod.Post, url);
@@ -188,11 +182,6 @@ namespace UnityEngine
                 error = e is HttpRequestException ? "Cannot connect to destination host" : e.Message;
             }
             isDone = true;
-        }
-
-        public byte[] bytes
-        {
-            get { return Encoding.UTF8.GetBytes(text); }
         }
 
         public void Dispose()

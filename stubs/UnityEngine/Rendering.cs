@@ -115,13 +115,15 @@ namespace UnityEngine
             }
             set
             {
-                Material[] next = assigned.Length == 0 ? new Material[1] : (Material[])assigned.Clone();
-                next[0] = value;
+                if (assigned.Length == 0)
+                {
+                    assigned = new Material[1];
+                }
+                assigned[0] = value;
                 if (value != null)
                 {
                     value.owner = this;
                 }
-                assigned = next;
             }
         }
 
@@ -145,9 +147,7 @@ namespace UnityEngine
             Material copy = new Material(assigned[index]);
             copy.name = assigned[index].name + " (Instance)";
             copy.owner = this;
-            Material[] next = (Material[])assigned.Clone();
-            next[index] = copy;
-            assigned = next;
+            assigned[index] = copy;
         }
     }
 
@@ -178,17 +178,10 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Keeps the points and colours it is given.</summary>
+    /// <summary>Keeps the count of points it is given, for SetPosition's range check.</summary>
     public class LineRenderer : Renderer
     {
         private Vector3[] points = new Vector3[] { new Vector3(0f, 0f, 0f), new Vector3(0f, 0f, 1f) };
-        public Color startColor = Color.white;
-        public Color endColor = Color.white;
-
-        public int positionCount
-        {
-            get { return points.Length; }
-        }
 
         public void SetVertexCount(int count)
         {
@@ -205,38 +198,25 @@ namespace UnityEngine
                 Debug.LogError("LineRenderer.SetPosition index out of bounds!");
                 return;
             }
-            Vector3[] next = (Vector3[])points.Clone();
-            next[index] = position;
-            points = next;
-        }
-
-        public Vector3 GetPosition(int index)
-        {
-            return points[index];
+            points[index] = position;
         }
 
         public void SetColors(Color start, Color end)
         {
-            startColor = start;
-            endColor = end;
         }
     }
 
-    /// <summary>Counts what it is told to emit; isPlaying after Play.</summary>
+    /// <summary>Nothing is drawn: Play and Emit do nothing.</summary>
     public class ParticleSystem : Component
     {
         public float emissionRate = 10f;
-        public bool isPlaying;
-        public int emitted;
 
         public void Play()
         {
-            isPlaying = true;
         }
 
         public void Emit(int count)
         {
-            emitted += count;
         }
     }
 }

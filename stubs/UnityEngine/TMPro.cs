@@ -27,7 +27,7 @@ namespace TMPro
                     return 0f;
                 }
                 float width = rectTransform != null ? rectTransform.rect.width : 0f;
-                float charWidth = fontSize * 0.5f;
+                int perLine = Math.Max(1, (int)(width / (fontSize * 0.5f)));
                 int lines = 0;
                 foreach (string line in m_Text.Split('\n'))
                 {
@@ -37,7 +37,6 @@ namespace TMPro
                     }
                     else
                     {
-                        int perLine = Math.Max(1, (int)(width / charWidth));
                         lines += (line.Length + perLine - 1) / perLine;
                     }
                 }

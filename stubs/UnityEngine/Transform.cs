@@ -188,11 +188,6 @@ namespace UnityEngine
             get { return rotation * new Vector3(0, 1, 0); }
         }
 
-        public Vector3 right
-        {
-            get { return rotation * new Vector3(1, 0, 0); }
-        }
-
         public Vector3 TransformPoint(Vector3 p)
         {
             Vector3 s = lossyScale;

@@ -59,7 +59,7 @@ namespace UnityEngine.UI
         public float fillAmount
         {
             get { return m_FillAmount; }
-            set { m_FillAmount = Math.Clamp(value, 0f, 1f); }
+            set { m_FillAmount = Mathf.Clamp01(value); }
         }
     }
 

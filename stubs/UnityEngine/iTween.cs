@@ -77,12 +77,6 @@ public class iTween
     private static readonly List<Tween> tweens = new List<Tween>();
     private static int stepCount;
 
-    /// <summary>Number of tweens pending (waiting on a delay or running, looping ones too).</summary>
-    public static int Count
-    {
-        get { return tweens.Count; }
-    }
-
     /// <summary>
     /// True while a non-looping tween on a live, active object is pending: work that will end.
     /// </summary>
@@ -90,7 +84,7 @@ public class iTween
     {
         foreach (Tween t in tweens)
         {
-            if (!t.removed && t.loop == Loop.None && t.go && t.go.activeInHierarchy)
+            if (t.loop == Loop.None && t.go && t.go.activeInHierarchy)
             {
                 return true;
             }
@@ -353,7 +347,7 @@ public class iTween
                     }
                 }
                 t.end = Axes(args, end);
-                distance = Length(t.start, t.end);
+                distance = Vector3.Distance(t.start, t.end);
                 break;
             }
             case Kind.Rotate:
@@ -364,7 +358,7 @@ public class iTween
                 t.end = new Vector3(t.start.x + Wrap(target.x - t.start.x),
                                     t.start.y + Wrap(target.y - t.start.y),
                                     t.start.z + Wrap(target.z - t.start.z));
-                distance = Length(t.start, t.end);
+                distance = Vector3.Distance(t.start, t.end);
                 break;
             }
             case Kind.Scale:
@@ -372,7 +366,7 @@ public class iTween
                 t.start = tr.localScale;
                 Vector3 end = args.ContainsKey("scale") ? (Vector3)args["scale"] : t.start;
                 t.end = Axes(args, end);
-                distance = Length(t.start, t.end);
+                distance = Vector3.Distance(t.start, t.end);
                 break;
             }
             case Kind.Value:
@@ -420,7 +414,7 @@ public class iTween
         {
             foreach (Tween other in tweens.ToArray())
             {
-                if (other != t && other.begun && !other.removed && other.kind == t.kind
+                if (other != t && other.begun && other.kind == t.kind
                     && (object)other.go == (object)t.go)
                 {
                     Remove(other);
@@ -445,11 +439,7 @@ public class iTween
             return;
         }
 
-        float e = p >= 1f ? 1f : Ease(t.ease, p);
-        if (t.reverse)
-        {
-            e = p >= 1f ? 0f : Ease(t.ease, 1f - p);
-        }
+        float e = t.reverse ? (p >= 1f ? 0f : Ease(t.ease, 1f - p)) : (p >= 1f ? 1f : Ease(t.ease, p));
 
         switch (t.kind)
         {
@@ -543,14 +533,6 @@ public class iTween
         float y = args.ContainsKey("y") ? ToFloat(args["y"], "y") : v.y;
         float z = args.ContainsKey("z") ? ToFloat(args["z"], "z") : v.z;
         return new Vector3(x, y, z);
-    }
-
-    private static float Length(Vector3 a, Vector3 b)
-    {
-        float dx = b.x - a.x;
-        float dy = b.y - a.y;
-        float dz = b.z - a.z;
-        return (float)Math.Sqrt(dx * dx + dy * dy + dz * dz);
     }
 
     /// <summary>An angle difference brought into -180..180.</summary>
