@@ -35,6 +35,12 @@ namespace GameServer
             Credit -= fromCredit;
             Balance -= amount - fromCredit;
         }
+
+        /// <summary>Whether the balance and the credit together cover the stake.</summary>
+        public bool CanStake(decimal amount)
+        {
+            return amount <= Balance + Credit;
+        }
     }
 
     public class Server

@@ -78,7 +78,7 @@ namespace GameServer
             bool isFree = form["isfreegame"] == "1" && state.Left > 0;
             if (betlines <= 0 && !isFree)
             {
-                return Finish(r, a, slotid);
+                return Finish(r, slotid);
             }
             decimal lineBet;
             if (isFree)
@@ -89,10 +89,10 @@ namespace GameServer
             }
             else
             {
-                if (totalbet > a.Balance + a.Credit)
+                if (!a.CanStake(totalbet))
                 {
                     r["error"] = "Insufficient balance";
-                    return Finish(r, a, slotid);
+                    return Finish(r, slotid);
                 }
                 a.Stake(totalbet);
                 jackpots[slotid] += totalbet / 100;
@@ -134,22 +134,17 @@ namespace GameServer
                 state.Lines = betlines;
                 state.LineBet = lineBet;
             }
-            win = Math.Round(win, 2);
-            a.Balance += win;
-
+            Tables.Settle(r, a, Math.Round(win, 2));
             r["displayresult"] = string.Join(",", grid.SelectMany(row => row));
-            r["winamt"] = Server.Money(win);
             r["winrow"] = string.Join(",", winrow);
             r["freespin"] = state.Left.ToString();
             r["betlines"] = betlines.ToString();
-            return Finish(r, a, slotid);
+            return Finish(r, slotid);
         }
 
-        Dictionary<string, string> Finish(Dictionary<string, string> r, Account a, string slotid)
+        Dictionary<string, string> Finish(Dictionary<string, string> r, string slotid)
         {
             r["jackpot"] = Server.Money(jackpots[slotid]);
-            r["playernewbalance"] = Server.Money(a.Balance);
-            r["playernewcredit"] = Server.Money(a.Credit);
             return r;
         }
 

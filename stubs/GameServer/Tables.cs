@@ -123,7 +123,7 @@ namespace GameServer
             return r;
         }
 
-        static Dictionary<string, string> Settle(Dictionary<string, string> r, Account a, decimal win)
+        internal static Dictionary<string, string> Settle(Dictionary<string, string> r, Account a, decimal win)
         {
             a.Balance += win;
             r["winamt"] = Server.Money(win);
@@ -154,7 +154,7 @@ namespace GameServer
             decimal[] bets = Numbers(form["betamt"], 3);
             decimal[] rates = Numbers(form["payrate"], 3);
             decimal total = bets.Sum();
-            if (total > a.Balance + a.Credit)
+            if (!a.CanStake(total))
             {
                 r["error"] = NoFunds;
                 return r;
@@ -192,7 +192,7 @@ namespace GameServer
             decimal[] bets = Numbers(form["betamt"], 3);
             decimal[] rates = Numbers(form["payrate"], 3);
             decimal total = bets.Sum();
-            bool refused = total > a.Balance + a.Credit;
+            bool refused = !a.CanStake(total);
             if (refused)
             {
                 r["error"] = NoFunds;
@@ -242,7 +242,7 @@ namespace GameServer
             decimal[] bets = Numbers(form["betamt"], monkeyPairs.Count);
             decimal[] rates = Numbers(form["payrate"], monkeyPairs.Count);
             decimal total = bets.Sum();
-            if (total > a.Balance + a.Credit)
+            if (!a.CanStake(total))
             {
                 r["error"] = NoFunds;
                 return r;
@@ -403,7 +403,7 @@ namespace GameServer
             decimal[] bets = Numbers(form["betamt"], 15);
             decimal[] rates = Numbers(form["payrate"], 15);
             decimal total = bets.Sum();
-            if (total > a.Balance + a.Credit)
+            if (!a.CanStake(total))
             {
                 r["error"] = NoFunds;
                 return r;
