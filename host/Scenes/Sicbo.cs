@@ -44,10 +44,10 @@ namespace GameHost
 
             SicboEffect effect = Kit.Add<SicboEffect>("Effect");
             sc.EffectController = effect.gameObject;
-            effect.TextBalance = Tmp("TextBalance", effect.transform);
-            effect.TextTotalBet = Tmp("TextTotalBet", effect.transform);
-            effect.TextWinAmount = Tmp("TextWinAmount", effect.transform);
-            effect.TextBigWin = Tmp("TextBigWin", effect.transform);
+            effect.TextBalance = Kit.Add<TextMeshProUGUI>("TextBalance", effect.transform);
+            effect.TextTotalBet = Kit.Add<TextMeshProUGUI>("TextTotalBet", effect.transform);
+            effect.TextWinAmount = Kit.Add<TextMeshProUGUI>("TextWinAmount", effect.transform);
+            effect.TextBigWin = Kit.Add<TextMeshProUGUI>("TextBigWin", effect.transform);
             effect.TextBigWin.gameObject.SetActive(false);
             effect.ChipHolder = Kit.Add<RectTransform>("ChipHolder", effect.transform);
             effect.ChipHolder.sizeDelta = new Vector2(100 * Chips.Length, 100);
@@ -70,7 +70,7 @@ namespace GameHost
             {
                 SicboHistoryPanel panel = go.AddComponent<SicboHistoryPanel>();
                 panel.Dice = Enumerable.Range(1, 3).Select(i => Kit.Add<Image>("Die" + i, go.transform)).ToArray();
-                panel.TextTotal = Tmp("TextTotal", go.transform);
+                panel.TextTotal = Kit.Add<TextMeshProUGUI>("TextTotal", go.transform);
             });
             sc.HistoryController = history;
             Kit.Button("HistoryButton", sc.transform, history.ShowHistory);
@@ -92,11 +92,6 @@ namespace GameHost
             }
             test.Dice.SetActive(false);
             Kit.Button("OpenTest", test.transform, test.OpenTest);
-        }
-
-        private static TextMeshProUGUI Tmp(string name, Transform parent)
-        {
-            return Kit.Add<TextMeshProUGUI>(name, parent);
         }
 
         /// <summary>

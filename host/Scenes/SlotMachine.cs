@@ -10,12 +10,9 @@ namespace GameHost
 {
     public static class SlotMachineScene
     {
-        /// <summary>The pay lines the server stand-in pays: one line per pay line, a row (0 = bottom .. 2 = top) per reel.</summary>
-        public static string[][] PayLines()
-        {
-            return File.ReadAllLines(Path.Combine(AppContext.BaseDirectory, "paylines.txt"))
-                .Select(l => l.Split(' ', StringSplitOptions.RemoveEmptyEntries)).Where(p => p.Length == 5).ToArray();
-        }
+        /// <summary>The pay lines the server stand-in pays: one line per pay line, a row (0 = bottom .. 2 = top) per reel; read once.</summary>
+        public static readonly string[][] PayLines = File.ReadAllLines(Path.Combine(AppContext.BaseDirectory, "paylines.txt"))
+            .Select(l => l.Split(' ', StringSplitOptions.RemoveEmptyEntries)).Where(p => p.Length == 5).ToArray();
 
         [Scene("SlotMachine")]
         public static void Build()
@@ -103,7 +100,7 @@ namespace GameHost
             payLines.Holder = Kit.Prefab("Holder", go => { });
             payLines.Size = new Vector2(100, 100);
             payLines.SideOffSetX = 40;
-            string[][] rows = PayLines();
+            string[][] rows = PayLines;
             for (int i = 0; i < rows.Length; i++)
             {
                 TextMeshProUGUI number = Kit.Add<TextMeshProUGUI>((i + 1).ToString(), lines.transform);

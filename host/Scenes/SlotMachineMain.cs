@@ -68,7 +68,7 @@ namespace GameHost
             slot.LineController = lines;
             lines.LineNumber = Kit.Obj("LineNumber", lines.transform);
             lines.LineIndicator = Kit.Obj("LineIndicator", lines.transform);
-            string[][] rows = SlotMachineScene.PayLines();
+            string[][] rows = SlotMachineScene.PayLines;
             for (int i = 1; i <= slot.MaxLine; i++)
             {
                 Kit.Label(i.ToString(), lines.LineNumber.transform, i.ToString());

@@ -30,15 +30,15 @@ namespace GameHost
             GameObject noLines = Kit.Obj("LineController", ui);
             noLines.SetActive(false);
             game.LineController = noLines.AddComponent<SlotMachineLineController>();
-            game.TextBalance = Tmp("TextBalance", ui);
-            game.TextBalance2 = Tmp("TextBalance2", ui);
-            game.TextJackpot = Tmp("TextJackpot", ui);
-            game.TextTotalLine = Tmp("TextTotalLine", ui);
-            game.TextBet = Tmp("TextBet", ui);
-            game.TextTotalBet = Tmp("TextTotalBet", ui);
-            game.TextWin = Tmp("TextWin", ui);
+            game.TextBalance = Kit.Add<TextMeshProUGUI>("TextBalance", ui);
+            game.TextBalance2 = Kit.Add<TextMeshProUGUI>("TextBalance2", ui);
+            game.TextJackpot = Kit.Add<TextMeshProUGUI>("TextJackpot", ui);
+            game.TextTotalLine = Kit.Add<TextMeshProUGUI>("TextTotalLine", ui);
+            game.TextBet = Kit.Add<TextMeshProUGUI>("TextBet", ui);
+            game.TextTotalBet = Kit.Add<TextMeshProUGUI>("TextTotalBet", ui);
+            game.TextWin = Kit.Add<TextMeshProUGUI>("TextWin", ui);
             game.InfoController = Kit.Add<InfoDisplayController>("Info", ui);
-            game.InfoController.InfoText = Tmp("InfoText", game.InfoController.transform);
+            game.InfoController.InfoText = Kit.Add<TextMeshProUGUI>("InfoText", game.InfoController.transform);
             game.InfoController.InfoText.rectTransform.sizeDelta = new Vector2(600, 50);
 
             game.ReelHolder = Kit.Obj("Reels", ui);
@@ -47,8 +47,8 @@ namespace GameHost
             // The effect object stays active: the game sends it WinCredit without activating it first.
             SlotMachineStoneEffect effect = Kit.Add<SlotMachineStoneEffect>("Effect", ui);
             effect.gameObject.AddComponent<Animator>();
-            effect.AnimationWinText = Tmp("AnimationWinText", effect.transform);
-            effect.TextWinAmount = Tmp("TextWinAmount", effect.transform);
+            effect.AnimationWinText = Kit.Add<TextMeshProUGUI>("AnimationWinText", effect.transform);
+            effect.TextWinAmount = Kit.Add<TextMeshProUGUI>("TextWinAmount", effect.transform);
             effect.TextBalance = game.TextBalance;
             game.EffectController = effect.gameObject;
 
@@ -64,11 +64,6 @@ namespace GameHost
             autoButton.onClick.AddListener(() => game.ToggleAutoSpin(autoOn));
 
             game.PayTable = SlotMachineScene.PayTable(lineManager, () => game.DisplayPayTable(false));
-        }
-
-        private static TextMeshProUGUI Tmp(string name, Transform parent)
-        {
-            return Kit.Add<TextMeshProUGUI>(name, parent);
         }
     }
 }

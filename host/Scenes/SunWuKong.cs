@@ -10,8 +10,6 @@ namespace GameHost
         public static void Build()
         {
             GameObject events = Kit.CameraAndEvents();
-            AudioDatabase audio = Kit.Add<AudioDatabase>("AudioDatabase");
-            audio.Audios = new[] { new AudioDatabase.AudioProperties { Name = "button", Audio = Kit.Clips("button", 1)[0] } };
 
             GameObject table = Kit.Obj("WuKong");
             table.AddComponent<AudioSource>();

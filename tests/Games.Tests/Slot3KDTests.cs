@@ -65,7 +65,7 @@ namespace Games.Tests
             foreach (string _ in won)
             {
                 seen.Add(Assert.Single(LineNumbers(World.Do("wait 0.5"))));
-                string[] rows = SlotMachineScene.PayLines()[int.Parse(seen.Last()) - 1];
+                string[] rows = SlotMachineScene.PayLines[int.Parse(seen.Last()) - 1];
                 Assert.All(Enumerable.Range(0, 3), reel => Assert.True(Icon(reel, int.Parse(rows[reel]) + 1).IsInvoking("Animate")));
             }
             Assert.Equal(won.OrderBy(n => n), seen.OrderBy(n => n));

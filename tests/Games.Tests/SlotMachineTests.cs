@@ -80,7 +80,7 @@ namespace Games.Tests
             string[] won = r["winrow"].Split(',');
             Assert.True(won.Length > 1);
             HashSet<string> seen = new HashSet<string>();
-            string[][] lines = SlotMachineScene.PayLines();
+            string[][] lines = SlotMachineScene.PayLines;
             foreach (string _ in won)
             {
                 string line = Assert.Single(LineNumbers(World.Do("wait 0.5")));
@@ -149,7 +149,7 @@ namespace Games.Tests
             Assert.Contains("ButtonPrevious", screen);
             Assert.DoesNotContain("ButtonNext", screen);
 
-            string[][] lines = SlotMachineScene.PayLines();
+            string[][] lines = SlotMachineScene.PayLines;
             GuidePayLineDisplay[] drawn = World.Get<GuidePayLineController>("PageLines").GetComponentsInChildren<GuidePayLineDisplay>();
             Assert.Equal(lines.Length, drawn.Length);
             for (int i = 0; i < lines.Length; i++)
