@@ -869,6 +869,7 @@ public class SlotMachineController : MonoBehaviour
 						// During restored free spins the server's line count replaces the local
 						// one, so the spins replay on the original lines.
 						currentLine = int.Parse(resultDict["betlines"]);
+						ComputeTotalBet();
 					}
 					else
 					{

@@ -736,6 +736,7 @@ public class SlotMachineMainController : MonoBehaviour {
 					{
 						// A restored free-spin round uses the server's line count.
 						currentLine = int.Parse(data["betlines"]);
+						ComputeTotalBet();
 					}
 					else
 					{

@@ -116,12 +116,16 @@ namespace Games.Tests
         public void ScattersAwardFreeSpinsPlayedWithoutStakeUntilNormalPlay()
         {
             World.Open("SlotMachineMain", 29);
+            World.Do("click LineDown");
             World.Do("click ButtonCenter");
             string screen = World.Do("wait 3");
             Assert.Equal("Congratulation! You have win " + replies.Last()["freespin"] + " free spin!", World.Shown(screen, "TextInfo"));
             Assert.Equal("FREE SPINS!", World.Shown(screen, "FreeSpinAnimation"));
             Assert.Null(World.Shown(screen, "ButtonSpin"));
             Assert.DoesNotContain("LineUp", screen);
+            // Reopened during the free spins, the slot shows the server's lines for them.
+            screen = World.Do("load SlotMachineMain");
+            Assert.Equal("14 140", World.Shown(screen, "TextTotalLine") + " " + World.Shown(screen, "TextTotalBet"));
             while (replies.Last()["freespin"] != "0")
             {
                 decimal before = Money(replies.Last()["playernewbalance"]);

@@ -98,10 +98,14 @@ namespace Games.Tests
         public void ScattersAwardFreeSpinsPlayedWithoutStakeUntilNormalPlay()
         {
             World.Open("SlotMachine", 29);
+            World.Do("click LineDown");
             string screen = World.Do("click ButtonSpin");
             Assert.Equal("10", replies.Last()["freespin"]);
             Assert.Contains("ButtonFreeSpin", screen);
             Assert.DoesNotContain("LineUp", screen);
+            // Reopened during the free spins, the slot shows the server's lines for them.
+            screen = World.Do("load SlotMachine");
+            Assert.Equal("29 14.50", World.Shown(screen, "TextTotalLine") + " " + World.Shown(screen, "TextTotalBet"));
             int left = 10;
             while (left > 0)
             {
