@@ -1,5 +1,6 @@
 // Test helper: the in-process game server stand-in and the host's own world, one test at a time.
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -30,6 +31,7 @@ namespace Games.Tests
             server = GameServer.Server.Start(port, seed);
             Environment.SetEnvironmentVariable("GAME_SERVER", "http://127.0.0.1:" + port);
             UnityEngine.Random.InitState(seed);
+            CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
             Application.platform = RuntimePlatform.LinuxPlayer;
             Commands.Start(scene);
         }
@@ -39,6 +41,15 @@ namespace Games.Tests
         {
             server?.Stop();
             server = null;
+        }
+
+        /// <summary>The rest of the test runs as on a device whose locale writes decimals with a comma.</summary>
+        public static void CommaDecimals()
+        {
+            CultureInfo comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+            comma.NumberFormat.NumberDecimalSeparator = ",";
+            comma.NumberFormat.NumberGroupSeparator = ".";
+            CultureInfo.CurrentCulture = comma;
         }
 
         /// <summary>Logs in from the login scene and lands in the lobby.</summary>
