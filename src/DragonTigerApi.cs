@@ -12,8 +12,8 @@ public delegate void  Callback(string fromserver);
 	private static DragonTigerApi instance;
 
     /// <summary>
-    /// The static url is shared by every request, so a later call overwrites it before a retry of
-    /// an earlier one reposts.
+    /// The static url is shared by every request, so a later call may overwrite it; a retry puts
+    /// back its own request's address before it reposts.
     /// </summary>
     private static string url ;
 
@@ -64,7 +64,8 @@ public delegate void  Callback(string fromserver);
 	/// </summary>
 	IEnumerator PostWWW (WWWForm form)
 	{
-				WWW www = new WWW (url, form);
+				string address = url;
+				WWW www = new WWW (address, form);
 				yield return www;
 		        if (!(string.IsNullOrEmpty(www.error)))
 				{   
@@ -73,6 +74,8 @@ public delegate void  Callback(string fromserver);
 					{
                         currentRetry ++;
 						print("Fail, retrying " + currentRetry + " time.");
+						www.Dispose();
+						url = address;
 						StartCoroutine("PostWWW",form);
 					}
 					else 

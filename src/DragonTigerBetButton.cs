@@ -32,8 +32,8 @@ public class DragonTigerBetButton : MonoBehaviour {
 		int RandomX = Random.Range(0,MaxWidth);
 		int RandomY = Random.Range(0,MaxHeight);
 		// Position is random within MaxWidth by MaxHeight centred on the button.
-		iTween.MoveTo(chip,iTween.Hash("x", transform.position.x - MaxWidth * 0.5f + RandomX,
-		                                          "y", transform.position.y - MaxHeight * 0.5f + RandomY,
+		iTween.MoveTo(chip,iTween.Hash("x", - MaxWidth * 0.5f + RandomX,
+		                                          "y", - MaxHeight * 0.5f + RandomY,
 		                                          "z",0,
 		                              "islocal" ,true,
 		                              "time", 0.25f,

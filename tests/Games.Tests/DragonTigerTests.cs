@@ -88,6 +88,17 @@ namespace Games.Tests
             screen = World.Do("drag Chip0 640 680");
             Assert.Equal("100.00", World.Shown(screen, "TextTotalBet"));
             Assert.Null(Commands.Find<DragonTigerChip>("chip"));
+
+            // With the same draws a chip lands at the same spot of its own area, the tie's at the
+            // origin and the tiger's away from it.
+            UnityEngine.Random.InitState(7);
+            World.Do("click Tie");
+            UnityEngine.Random.InitState(7);
+            World.Do("click Tiger");
+            Vector3 tie = World.Get<DragonTigerBetButton>("Tie").transform.GetChild(0).localPosition;
+            Vector3 tiger = World.Get<DragonTigerBetButton>("Tiger").transform.GetChild(1).localPosition;
+            Assert.Equal(tie.x, tiger.x, 3);
+            Assert.Equal(tie.y, tiger.y, 3);
         }
 
         [Fact]
