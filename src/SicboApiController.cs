@@ -37,8 +37,8 @@ public class SicboApiController : MonoBehaviour
         form.AddField("bettype", payrate);
         form.AddField("betamt", betamt);
 
-        // url is static and shared, so a new request replaces the address a pending retry will
-        // use.
+        // url is static and shared, so a new request replaces it; a pending retry puts back its
+        // own request's address.
         url = MainController.GetServerAdd()+"/remote/SlotArcade.php";
         Instance().StartCoroutine("PostWWW", form);
     }
@@ -54,7 +54,8 @@ public class SicboApiController : MonoBehaviour
     }
     IEnumerator PostWWW(WWWForm form)
     {
-        WWW www = new WWW(url, form);
+        string address = url;
+        WWW www = new WWW(address, form);
         yield return www;
 
         if (!string.IsNullOrEmpty(www.error))
@@ -64,8 +65,10 @@ public class SicboApiController : MonoBehaviour
             {
                 currentRetry++;
                 print("Fail, retrying " + currentRetry + " time.");
-                // The retry reuses the same form. currentRetry resets only after the final failure
-                // or a delivered success.
+                // The retry reuses the same form and address. currentRetry resets only after the
+                // final failure or a success.
+                www.Dispose();
+                url = address;
                 StartCoroutine("PostWWW", form);
             }
             else
@@ -80,14 +83,13 @@ public class SicboApiController : MonoBehaviour
         else
         {
             
-            // With no callback set, a successful reply is dropped and currentRetry stays as it
-            // was.
+            // With no callback set, a successful reply is dropped.
             if (myCallback != null)
             {
                 myCallback(www.text);
-                currentRetry = 0;
-                www.Dispose();
             }
+            currentRetry = 0;
+            www.Dispose();
         }
     }
 }
