@@ -419,8 +419,8 @@ public class DragonTigerMain : MonoBehaviour
     public void Rebet()
     {
         Audio.PlayOneShot(Button);
-        // if credit - previousbet < 0;
-        if (playerCredit - previousBet < 0)
+        // Both balances together, as PlaceBet checks them.
+        if (MainController.Instance().balance + MainController.Instance().balance2 - previousBet < 0)
         {
             if (MainController.Instance().CurrentLanguage == MainController.Language.English)
             {
@@ -936,6 +936,8 @@ public class DragonTigerMain : MonoBehaviour
             {
                 print("I got to have something to show!");
                 ErrorNoticeController.Instance.DisplayError("Server error, please contact admin");
+                EventSystem.SetActive(true);
+                return;
             }
             else
             {
@@ -976,7 +978,8 @@ public class DragonTigerMain : MonoBehaviour
         }
         else
         {
-            // A reply without "slotArcadeResult" leaves input disabled.
+            // A reply without "slotArcadeResult" re-enables input, as a connection failure does.
+            EventSystem.SetActive(true);
             ErrorNoticeController.Instance.DisplayError("Server error, please contact admin");
         }
     }
