@@ -45,7 +45,7 @@ public class MonkeyResultController : MonoBehaviour
         JackpotSprite.fillAmount = 0;
 
         // The fill tween calls UpdateFillAmountJackpot each frame with values from 0 to 1.
-        iTween.ValueTo(gameObject, iTween.Hash("from", 0, "to", 1, "time", 1, "easytype", "linear", "onupdate", "UpdateFillAmountJackpot"));
+        iTween.ValueTo(gameObject, iTween.Hash("from", 0, "to", 1, "time", 1, "easetype", "linear", "onupdate", "UpdateFillAmountJackpot"));
 
         yield return new WaitForSeconds(1);
 
@@ -79,7 +79,7 @@ public class MonkeyResultController : MonoBehaviour
 
         FreeMonkeySprite.fillAmount = 0;
 
-        iTween.ValueTo(gameObject, iTween.Hash("from", 0, "to", 1, "time", 1, "easytype", "linear", "onupdate", "UpdateFillAmount"));
+        iTween.ValueTo(gameObject, iTween.Hash("from", 0, "to", 1, "time", 1, "easetype", "linear", "onupdate", "UpdateFillAmount"));
 
         yield return new WaitForSeconds(1);
 

@@ -18,7 +18,7 @@ public class ParallaxBackgroundController : MonoBehaviour {
 			int i = 0;
 			float h = Tools.GetCameraWidth() * 0.5f;
 			// A piece past this x wraps back by the total strip length.
-			interChange = h + Background[0].BackgroundWidth.x;
+			interChange = h + Background[0].BackgroundWidth.x * scale;
 			for (i=0; i<Leng; ++i) {
 				Background[i].gameObject.transform.localScale = new Vector3(scale, scale, scale);
 				Background[i].BackgroundWidth = new Vector2(
