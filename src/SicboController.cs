@@ -396,6 +396,7 @@ public class SicboController : MonoBehaviour {
 		}
 		else
 		{
+			EventSystem.SetActive(true);
 			ErrorNoticeController.Instance.DisplayError("Server error, please contact admin");
 		}
 
