@@ -38,6 +38,10 @@ public class SlotMachineGuideController : MonoBehaviour {
 	
 		ShowPage(currentPage);
 
+		// Both buttons show on a middle page; the first hides Previous and the last hides Next.
+		ButtonPrevious.SetActive(true);
+		ButtonNext.SetActive(true);
+
 		// Both checks run, so with a single page only the Previous button ends up showing.
 		if(currentPage==0)
 		{

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using Newtonsoft.Json;
 using UnityEngine.UI;
 
@@ -157,7 +158,6 @@ public class SlotMachineMainController : MonoBehaviour {
 	{
         if(LoadingController.Instance())
             LoadingController.Instance().ShowLoading();
-	    LoadingController.Instance().ShowLoading();
         SlotMachineApiController.myCallback += ExitResult;
         SlotMachineApiController.ExitGame(MainController.Instance().ssid, MainController.Instance().username, GameID);
 	}
@@ -351,6 +351,11 @@ public class SlotMachineMainController : MonoBehaviour {
 	
 	public void AddBet(int i)
 	{
+		if(IsInvoking("ShowWinLine"))
+		{
+			CancelInvoke("ShowWinLine");
+		}
+		
 		if(spinning)
 			return;
 		
@@ -649,6 +654,7 @@ public class SlotMachineMainController : MonoBehaviour {
 		if(r.IndexOf("connectionfail") > -1)//check if cannot connect
 		{
 			spinning = false;
+			ButtonCenter.GetComponent<Button>().interactable = true;
 			ErrorNoticeController.Instance.DisplayError("Unable to connect to the server. ");
 			return;
 		}
@@ -768,7 +774,7 @@ public class SlotMachineMainController : MonoBehaviour {
 				
 				if(data["winamt"] != null)
 				{
-					winAmount = float.Parse(data["winamt"]);
+					winAmount = float.Parse(data["winamt"], CultureInfo.InvariantCulture);
 				}
 				else
 				{
@@ -790,7 +796,7 @@ public class SlotMachineMainController : MonoBehaviour {
 		
 			if(data["playernewbalance"] != null)
 			{
-				MainController.Instance().balance = float.Parse(data["playernewbalance"]);
+				MainController.Instance().balance = float.Parse(data["playernewbalance"], CultureInfo.InvariantCulture);
 			}
 			else
 			{
@@ -808,6 +814,8 @@ public class SlotMachineMainController : MonoBehaviour {
 		if(FromHistory)
 		{
 			print ("history retrieved!");
+			spinning = false;
+			ButtonCenter.GetComponent<Button>().interactable = true;
 		}
 		else if(valid)
 		{
@@ -834,6 +842,7 @@ public class SlotMachineMainController : MonoBehaviour {
 		else
 		{
 			spinning = false;
+			ButtonCenter.GetComponent<Button>().interactable = true;
 		}
 	}
 	

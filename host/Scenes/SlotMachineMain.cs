@@ -77,7 +77,9 @@ namespace GameHost
 
             SlotMachineGuideController guide = Kit.Add<SlotMachineGuideController>("PayTable");
             slot.PayTable = guide.gameObject;
-            guide.Page = new[] { Kit.Label("PageSymbols", guide.transform, "Symbols").gameObject, Kit.Label("PageLines", guide.transform, "Lines").gameObject };
+            // Three pages, so that one has a page before and a page after it.
+            guide.Page = new[] { Kit.Label("PageSymbols", guide.transform, "Symbols").gameObject, Kit.Label("PageFreeSpins", guide.transform, "Free spins").gameObject,
+                Kit.Label("PageLines", guide.transform, "Lines").gameObject };
             guide.ButtonPrevious = Kit.Button("ButtonPrevious", guide.transform, () => guide.NextPage(-1)).gameObject;
             guide.ButtonNext = Kit.Button("ButtonNext", guide.transform, () => guide.NextPage(1)).gameObject;
             Kit.Button("ButtonClose", guide.transform, () => slot.DisplayPayTable(false));

@@ -68,6 +68,8 @@ namespace Games.Tests
         public void TheCentreButtonSpinsAndTheReelsLandTheServersSymbols()
         {
             World.Open("SlotMachineMain", 1);
+            // As on a device that writes decimals with a comma: the server's amounts still read right.
+            World.CommaDecimals();
             World.Do("click ButtonCenter");
             string screen = World.Do("wait 3");
             Dictionary<string, string> r = replies.Last();
@@ -79,6 +81,16 @@ namespace Games.Tests
             Assert.Equal(Money(r["winamt"]), Money(World.Shown(screen, "TextWin")));
             Assert.Equal("Win Line : " + r["winrow"], World.Shown(screen, "TextInfo"));
             Assert.Equal((float)Money(r["winamt"]) / 15, World.Get<ParticleSystem>("WinParticle").emissionRate);
+        }
+
+        [Fact]
+        public void ASpinThatFailsLeavesTheCentreButtonToSpinAgain()
+        {
+            World.Open("SlotMachineMain");
+            World.StopServer();
+            string screen = World.Do("click ButtonCenter");
+            Assert.Equal("Unable to connect to the server. ", World.Shown(screen, "NoticeMessage"));
+            Assert.True(World.Get<Button>("ButtonCenter").interactable);
         }
 
         [Fact]
@@ -163,8 +175,14 @@ namespace Games.Tests
             Assert.Equal("Symbols", World.Shown(screen, "PageSymbols"));
             Assert.DoesNotContain("ButtonPrevious", screen);
             screen = World.Do("click ButtonNext");
+            // A middle page turns both ways.
+            Assert.Equal("Free spins", World.Shown(screen, "PageFreeSpins"));
+            Assert.Contains("ButtonPrevious", screen);
+            Assert.Contains("ButtonNext", screen);
+            screen = World.Do("click ButtonNext");
             Assert.Equal("Lines", World.Shown(screen, "PageLines"));
             Assert.DoesNotContain("ButtonNext", screen);
+            Assert.Contains("ButtonNext", World.Do("click ButtonPrevious"));
             Assert.DoesNotContain("PageLines", World.Do("click ButtonClose"));
         }
 
