@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -29,7 +30,7 @@ public class SlotMachineApiController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The total bet is sent as text through ToString, which uses the current culture's format.
+	/// The total bet is sent as text with a dot for decimals, whatever the device's culture.
 	/// </summary>
 	public void GetResult (string ssid, string playerid, int isdemoacc, string slotid, int isfreegame, string requestid, string gameid, int betlines, float totalbet)
 	{
@@ -42,7 +43,7 @@ public class SlotMachineApiController : MonoBehaviour
         form.AddField("requestid", requestid);
         form.AddField("gameid", gameid);
 		form.AddField("betlines", betlines);
-		form.AddField("totalbet", totalbet.ToString());
+		form.AddField("totalbet", totalbet.ToString(CultureInfo.InvariantCulture));
 		// The address is kept in a shared static field that PostWWW reads later. A later call made
 		// before that post starts will change where it goes.
 		url = MainController.GetServerAdd() + "/remote/SlotArcade.php";

@@ -3,6 +3,7 @@ using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml.Serialization;
 using TMPro;
 
@@ -452,8 +453,10 @@ public class SlotMachineController : MonoBehaviour
 
 			yield return new WaitForSeconds(2f);
 
-			// Unlike the earlier calls, this one has no null check on EffectController.
-			EffectController.SendMessage("HideFreeSpin");
+			if(EffectController!=null)
+			{
+				EffectController.SendMessage("HideFreeSpin");
+			}
 
 		}
 		
@@ -594,11 +597,11 @@ public class SlotMachineController : MonoBehaviour
 		{
 			PayTable.SendMessage("Open");
 
-			// Opening the pay table ends auto-spin without telling EffectController, so its
-			// auto-spin animation keeps running.
+			// Opening the pay table ends auto-spin, and tells EffectController to stop its
+			// auto-spin animation.
 			if(autoSpin)
 			{
-				autoSpin = false;
+				ToggleAutoSpin();
 
 			}
 		}
@@ -710,11 +713,14 @@ public class SlotMachineController : MonoBehaviour
 		
 		SlotMachineApiController.myCallback -= ServerResult;
 		
-		// Transport failure: the spin state is reset so the player can try again.
+		// Transport failure: the spin state and the balances shown are reset so the player can try
+		// again.
 		if(r.IndexOf("connectionfail")>-1)
 		{
 			spinning = false;
 			middleEnable = true;
+			TextBalance.text = MainController.Instance().balance.ToString("f2");
+			TextBalance2.text = MainController.Instance().balance2.ToString("f2");
 			ErrorNoticeController.Instance.DisplayError("Unable to connect to the server. ");
 			return;
 		}
@@ -824,7 +830,7 @@ public class SlotMachineController : MonoBehaviour
 			
 			if(resultDict["playernewbalance"]!=null)
 			{
-				MainController.Instance().balance = double.Parse(resultDict["playernewbalance"]);
+				MainController.Instance().balance = double.Parse(resultDict["playernewbalance"], CultureInfo.InvariantCulture);
 			}
 			else
 			{
@@ -833,7 +839,7 @@ public class SlotMachineController : MonoBehaviour
 			}
 			if(resultDict["playernewcredit"]!=null)
 			{
-				MainController.Instance().balance2 = double.Parse(resultDict["playernewcredit"]);
+				MainController.Instance().balance2 = double.Parse(resultDict["playernewcredit"], CultureInfo.InvariantCulture);
 			}
 			else
 			{
@@ -915,7 +921,7 @@ public class SlotMachineController : MonoBehaviour
 			{
 				if(resultDict["winamt"]!=null)
 				{
-					winAmount = float.Parse(resultDict["winamt"]);
+					winAmount = float.Parse(resultDict["winamt"], CultureInfo.InvariantCulture);
 				}
 				else
 				{

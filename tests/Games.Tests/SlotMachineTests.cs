@@ -192,6 +192,26 @@ namespace Games.Tests
             // The refused stake does not stop the next spin.
             World.Do("click ButtonSpin");
             Assert.Equal(2, replies.Count(r => r["error"] != null));
+            // Nor does a lost connection leave the previewed stake off the balances.
+            World.StopServer();
+            screen = World.Do("click ButtonSpin");
+            Assert.Equal("Unable to connect to the server. ", World.Shown(screen, "NoticeMessage"));
+            Assert.Equal("1000.00 200.00", World.Shown(screen, "TextBalance") + " " + World.Shown(screen, "TextBalance2"));
+        }
+
+        [Fact]
+        public void ACommaLocaleStakesAndShowsTheServersAmounts()
+        {
+            World.Open("SlotMachine", 1);
+            World.CommaDecimals();
+            World.Do("click LineDown");
+            string screen = World.Do("click ButtonSpin");
+            Dictionary<string, string> r = replies.Last();
+            // 29 lines at 0.5: the server takes 14.5 of the 1200 it holds.
+            Assert.Equal(1200 - 14.5m + Money(r["winamt"]), Money(r["playernewbalance"]) + Money(r["playernewcredit"]));
+            Assert.Equal(Money(r["playernewbalance"]).ToString("f2"), World.Shown(screen, "TextBalance"));
+            Assert.Equal(Money(r["playernewcredit"]).ToString("f2"), World.Shown(screen, "TextBalance2"));
+            Assert.Equal(Money(r["winamt"]).ToString("f2"), World.Shown(screen, "TextWin"));
         }
     }
 }
