@@ -19,6 +19,8 @@ public class SlotMachineIconController : MonoBehaviour {
 	
 	private void Start()
 	{
+		icon = GetComponent<RawImage>();
+		
 		if(MainSprite == null)
 		{
 			print(name + " MainSprite is not assigned!");
@@ -52,7 +54,8 @@ public class SlotMachineIconController : MonoBehaviour {
 	public void StopAnimation()
 	{
 		StopCoroutine("Animate");
-		BackgroundASP.enabled = false;
+		if(BackgroundASP != null)
+			BackgroundASP.enabled = false;
 		icon.uvRect = new Rect(0f,icon.uvRect.y,0.25f,0.25f);
 	}
 	

@@ -140,8 +140,9 @@ public class SlotMachinePayLineController : MonoBehaviour {
 
     private void HideLine(int i)
     {
-        // Throws if the line was never shown, since the holder is created on first ShowLine.
-        HolderLine[i - 1].SetActive(false);
+        // A line never shown has no holder yet (it is created on first ShowLine), so there is
+        // nothing to hide.
+        if (HolderLine[i - 1] != null) { HolderLine[i - 1].SetActive(false); }
     }
 
     private void ShowNumber(bool b, int i)

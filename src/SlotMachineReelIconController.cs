@@ -16,7 +16,9 @@ public class SlotMachineReelIconController : MonoBehaviour {
 
     // Use this for initialization
     void Start () {
-        AssignImage(-1);
+        if(MainSprite!=null) {
+            AssignImage(-1);
+        }
 
         if(MainSprite==null) {
             print(name + " MainSprite is not assigned!");
