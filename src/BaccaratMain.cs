@@ -301,15 +301,15 @@ public class BaccaratMain : MonoBehaviour
     }
 
     /// <summary>
-    /// The previous-bet lists take the current list instances; Reset later replaces them with new
-    /// lists rather than clearing them, which keeps the saved copies intact.
+    /// The previous-bet lists take copies of the current lists, so chips added to a bet whose deal
+    /// failed stay out of the saved copies.
     /// </summary>
     public void Deal()
     {
         playerCredit -= totalBet;
         previousBet = totalBet;
-        prevAreaBet = currentAreaBet;
-        prevChipIndex = currentChipIndex;
+        prevAreaBet = new List<int>(currentAreaBet);
+        prevChipIndex = new List<int>(currentChipIndex);
         Demo();
     }
 
@@ -322,8 +322,7 @@ public class BaccaratMain : MonoBehaviour
         currentChipIndex = new List<int>();
         TextTotalBet.text = "0";
         TextTotalWin.text = "0.00";
-        TextCredit.text = playerCredit.ToString("f2");
-        TextCredit2.text = playerCredit2.ToString("f2");
+        ComputeBalance();
         CancelButton.SetActive(false);
         DealButton.SetActive(false);
         GameObject[] ar = GameObject.FindGameObjectsWithTag("BetButton");
@@ -352,10 +351,10 @@ public class BaccaratMain : MonoBehaviour
         {
             int i = 0;
 
-            // The saved lists are shared with the current bet from here on, so chips added after a
-            // rebet also land in the saved round.
-            currentAreaBet = prevAreaBet;
-            currentChipIndex = prevChipIndex;
+            // The current bet starts from copies of the saved lists, so chips added after a rebet
+            // stay out of the saved round until the next deal.
+            currentAreaBet = new List<int>(prevAreaBet);
+            currentChipIndex = new List<int>(prevChipIndex);
             totalBet = previousBet;
 
             for (i = 0; i < prevAreaBet.Count; i++)
@@ -853,7 +852,7 @@ public class BaccaratMain : MonoBehaviour
             LoadingController.Instance().HideLoading();
         if (s.IndexOf("connectionfail") > -1)
         {
-            EventSystem.SetActive(true);
+            ReopenBets();
             ErrorNoticeController.Instance.DisplayError("Unable to connect to the server. ");
             return;
         }
@@ -974,6 +973,7 @@ public class BaccaratMain : MonoBehaviour
             {
                 print(history);
                 historyController.AssignResultHistory(history);
+                ReopenBets();
             }
         }
         else
@@ -981,8 +981,23 @@ public class BaccaratMain : MonoBehaviour
             // Without slotArcadeResult the bet stays placed and the deal and cancel buttons come
             // back for another try.
             ErrorNoticeController.Instance.DisplayError("Server error, please contact admin");
-            CancelButton.SetActive(true);
-            DealButton.SetActive(true);
+            ReopenBets();
+        }
+    }
+
+    /// <summary>
+    /// Undoes Demo's lock when a reply brings no round (a failed, refused or unreadable deal, or
+    /// the opening history): input and the bet buttons come back, and deal and cancel show while a
+    /// bet is placed.
+    /// </summary>
+    void ReopenBets()
+    {
+        EventSystem.SetActive(true);
+        CancelButton.SetActive(totalBet > 0);
+        DealButton.SetActive(totalBet > 0);
+        foreach (GameObject obj in GameObject.FindGameObjectsWithTag("BetButton"))
+        {
+            obj.GetComponent<Button>().interactable = true;
         }
     }
 }

@@ -1,6 +1,8 @@
 using System;
 using System.Linq;
+using System.Net.Http;
 using GameHost;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -118,11 +120,53 @@ namespace Games.Tests
             screen = World.Do("click Rebet");
             Assert.Equal("10.00", World.Shown(screen, "TextTotalBet"));
             Assert.Equal(1, World.Get<BaccaratBetButton>("BetTie").transform.childCount);
-            // after a round Cancel shows the balances the server settled, not those of the opening
+            // after a round Cancel shows the balances the server settled, not those of the opening;
+            // a chip added to the rebet and cancelled stays out of the next rebet
+            World.Do("click BetTie");
             screen = World.Do("click Cancel");
             Assert.Equal(MainController.Instance().balance.ToString("f2"), World.Shown(screen, "TextCredit"));
             Assert.Equal(MainController.Instance().balance2.ToString("f2"), World.Shown(screen, "TextCredit2"));
             Assert.Contains("Rebet", screen);
+            Assert.Equal("10.00", World.Shown(World.Do("click Rebet"), "TextTotalBet"));
+            Assert.Equal(1, World.Get<BaccaratBetButton>("BetTie").transform.childCount);
+        }
+
+        [Fact]
+        public void ADealTheServerDoesNotPlayKeepsTheBet()
+        {
+            World.Open("Baccarat");
+            World.Do("click Chip1");
+            World.Do("click BetTie");
+            World.StopServer();
+            string screen = World.Do("click Deal");
+            Assert.Equal("Unable to connect to the server. ", World.Shown(screen, "NoticeMessage"));
+            Assert.True(World.Get<Button>("BetBanker").interactable);
+            World.Do("click CloseNotice");
+            World.Do("click BetTie");
+            // nothing was taken: Cancel shows the opening balances, and Rebet the bet that was dealt
+            screen = World.Do("click Cancel");
+            Assert.Equal("1000.00", World.Shown(screen, "TextCredit"));
+            Assert.Equal("200.00", World.Shown(screen, "TextCredit2"));
+            World.Do("click Rebet");
+            Assert.Equal(1, World.Get<BaccaratBetButton>("BetTie").transform.childCount);
+
+            // bob (50 + 25) stakes his 50 at Sicbo on another device meanwhile and loses: the server refuses this deal
+            World.Open("Baccarat", user: "bob", password: "bob123");
+            World.Do("click Chip2");
+            World.Do("click BetTie");
+            using (HttpClient http = new HttpClient())
+            {
+                string server = Environment.GetEnvironmentVariable("GAME_SERVER") + "/remote/";
+                Func<string, string, string> post = (page, form) => http.PostAsync(server + page, new StringContent(form, System.Text.Encoding.UTF8, "application/x-www-form-urlencoded")).Result.Content.ReadAsStringAsync().Result;
+                string ssid = (string)JObject.Parse(post("login.php", "username=bob&password=bob123"))["auth"]["ssid"];
+                post("SlotArcade.php", "ssid=" + ssid + "&gameid=7&bettype=b&betamt=50");
+            }
+            screen = World.Do("click Deal");
+            Assert.Equal("Insufficient balance", World.Shown(screen, "NoticeMessage"));
+            World.Do("click CloseNotice");
+            screen = World.Do("click Cancel");
+            Assert.Equal("0.00", World.Shown(screen, "TextCredit"));
+            Assert.Equal("25.00", World.Shown(screen, "TextCredit2"));
         }
 
         [Fact]
