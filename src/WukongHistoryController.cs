@@ -20,13 +20,12 @@ public class WukongHistoryController : MonoBehaviour {
 		int Leng = resultArr.Length < 8 ? resultArr.Length : 8;
 		int Leng2 = 0;
 		for (s=0; s<Leng; ++s) {
-			// Skipping an empty entry means the next index can pass the list count, so the add
-			// check would be skipped and the access would fail.
+			// An empty entry is skipped; its slot is still made below when a later entry needs it.
 			if (resultArr[s] == string.Empty) continue;
 			string[] resultArr2 = resultArr[s].Split('#');
 			//split # to get type, color, pbt
 			Leng2 = resultArr2.Length;
-			if (s == historyMicro.Count) {
+			while (s >= historyMicro.Count) {
 				AddHistoryMicro();
 			}
 			historyMicro[s].GetComponent<WuKongHistoryMicro>().SetProperties(resultArr2);
