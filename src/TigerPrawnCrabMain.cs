@@ -28,8 +28,6 @@ public class TigerPrawnCrabMain : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 		Instance = this;
-		// Overwrites the shared balance with a fixed value at startup.
-		MainController.Instance().balance = 99999;
 		currentChipValue = ChipValue[0];
 		result = new int[TotalDice];
 		Reset();
