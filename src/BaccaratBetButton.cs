@@ -21,7 +21,7 @@ public class BaccaratBetButton : MonoBehaviour
         // Chip lands at a random spot in a MaxWidth x MaxHeight box centred on the button.
         int x = Random.Range(0, MaxWidth);
         int y = Random.Range(0, MaxHeight);
-        iTween.MoveTo(chip, iTween.Hash("x", transform.position.x - MaxWidth * 0.5f + x, "y", transform.position.y - MaxHeight * 0.5f + y, "z", 0
+        iTween.MoveTo(chip, iTween.Hash("x", -MaxWidth * 0.5f + x, "y", -MaxHeight * 0.5f + y, "z", 0
             , "islocal", true, "time", 0.25f, "easetype", "linear"));
     }
 

@@ -67,6 +67,9 @@ namespace Games.Tests
             Assert.Equal("100.00", World.Shown(screen, "TextTotalBet"));
             Assert.Equal("100.00", World.Shown(screen, "TextCredit2"));
             Assert.Equal(1, World.Get<BaccaratBetButton>("BetPlayer").transform.childCount);
+            // the chip lands in the MaxWidth x MaxHeight (1 x 1) box around the area, at world (-3, -1)
+            Transform chip = World.Get<BaccaratBetButton>("BetPlayer").transform.GetChild(0);
+            Assert.True(Vector3.Distance(chip.position, chip.parent.position) < 1);
 
             screen = World.Do("click BetBanker");
             Assert.Equal("You can only bet on player and draw.", World.Shown(screen, "NoticeMessage"));
