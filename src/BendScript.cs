@@ -76,7 +76,10 @@ public class BendScript : MonoBehaviour {
 
         if (Application.platform == RuntimePlatform.WindowsEditor
             || Application.platform == RuntimePlatform.WindowsPlayer
-            || Application.platform == RuntimePlatform.OSXEditor)
+            || Application.platform == RuntimePlatform.OSXEditor
+            || Application.platform == RuntimePlatform.OSXPlayer
+            || Application.platform == RuntimePlatform.LinuxEditor
+            || Application.platform == RuntimePlatform.LinuxPlayer)
         {
 
             if (mouseDown)

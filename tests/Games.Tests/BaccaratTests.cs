@@ -200,7 +200,7 @@ namespace Games.Tests
         public void LargerStakeCardWaitsForTheSqueeze()
         {
             World.Open("Baccarat");
-            World.Do("platform WindowsPlayer");
+            World.Do("platform OSXPlayer");
             World.Do("click Chip3");
             World.Do("click BetBanker");
             string screen = World.Do("click Deal");
