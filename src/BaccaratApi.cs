@@ -71,6 +71,7 @@ public class BaccaratApi : MonoBehaviour
                     print("Fail, retrying " + currentRetry + " time.");
                     // Each retry is a new coroutine; currentRetry is shared, so overlapping
                     // requests use one retry budget.
+                    www.Dispose();
                     StartCoroutine("PostWWW", form);
                 }
                 else
@@ -84,9 +85,12 @@ public class BaccaratApi : MonoBehaviour
                 }
                 
             }
-            else if (myCallback != null)
+            else
             {
-                myCallback(www.text);
+                if (myCallback != null)
+                {
+                    myCallback(www.text);
+                }
                 currentRetry = 0;
                 www.Dispose();
             }
