@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
 using System.Collections;
+using System.Globalization;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
@@ -186,25 +187,25 @@ public class GameSelectionScript : MonoBehaviour
         {
             print (data["gameAuth"]);
             Dictionary<string, string> gameData = JsonConvert.DeserializeObject<Dictionary<string, string>>(data["gameAuth"].ToString());
-            // A kick loads the login scene but does not return, so the checks below still run on
-            // the same response.
-            if(gameData["kick"] != null && int.Parse(gameData["kick"]) == 1)
+            // A kick loads the login scene and returns its message, so the caller shows it and loads
+            // no game.
+            if(gameData["kick"] != null && gameData["kick"].Length > 0 && int.Parse(gameData["kick"]) == 1)
             {
                 Application.LoadLevelAsync("Login_" + MainController.Project);
                 if(gameData["kick"] == null)
                 {
-                    ErrorNoticeController.Instance.DisplayError("You have been kicked, kick reason not specify.");
+                    return "You have been kicked, kick reason not specify.";
                 }
                 else
                 {
                     if(gameData["kickMsg"] == string.Empty)
                     {
-                        ErrorNoticeController.Instance.DisplayError("You have been kicked, kick reason not specify.");
+                        return "You have been kicked, kick reason not specify.";
                     }
                     else
                     {
                         print (gameData["kickMsg"]);
-                        ErrorNoticeController.Instance.DisplayError(gameData["kickMsg"]);
+                        return gameData["kickMsg"];
                     }
                 }
             }
@@ -248,7 +249,7 @@ public class GameSelectionScript : MonoBehaviour
             }
             if(gameData["balance"].Length > 0)
             {
-                MainController.Instance().balance = float.Parse(gameData["balance"]);
+                MainController.Instance().balance = float.Parse(gameData["balance"], CultureInfo.InvariantCulture);
             }
             else
             {
@@ -262,7 +263,7 @@ public class GameSelectionScript : MonoBehaviour
             }
             if(gameData["credit"].Length > 0)
             {
-                MainController.Instance().balance2 = float.Parse(gameData["credit"]);
+                MainController.Instance().balance2 = float.Parse(gameData["credit"], CultureInfo.InvariantCulture);
             }
             else
             {

@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using Newtonsoft.Json;
 
 /// <summary>
@@ -61,8 +62,8 @@ public class LoginController : MonoBehaviour
         main.playerid = auth["playerid"];
         main.username = auth["username"];
         main.ucurrency = auth["ucurrency"];
-        main.balance = double.Parse(auth["playernewbalance"]);
-        main.balance2 = double.Parse(auth["playernewcredit"]);
+        main.balance = double.Parse(auth["playernewbalance"], CultureInfo.InvariantCulture);
+        main.balance2 = double.Parse(auth["playernewcredit"], CultureInfo.InvariantCulture);
         LoadingController.Instance().ShowLoading();
         Application.LoadLevelAsync("GameContent_" + MainController.Project);
     }

@@ -23,7 +23,8 @@ namespace GameServer
         public decimal Balance;
         public decimal Credit;
         // An optional fifth column "key=value" (the value may hold spaces): that key of every gameAuth
-        // reply for this account, to try the lobby's refusals (die=1, error=..., gameid=...).
+        // reply for this account, to try the lobby's refusals (die=1, error=..., gameid=...), a kick
+        // with the rest of the reply valid (kick=1) or a kick field sent empty (kick=).
         public string[] GameAuth;
 
         /// <summary>

@@ -43,10 +43,12 @@ namespace Games.Tests
             Assert.Equal("DragonTiger", Front());
         }
 
-        [Fact]
-        public void TappingRingCsFrontIconAuthenticatesTheGameAndTheLobbyReturnsToIt()
+        [Theory]
+        [InlineData("demo")]
+        [InlineData("blank")] // the server sends the kick field empty
+        public void TappingRingCsFrontIconAuthenticatesTheGameAndTheLobbyReturnsToIt(string user)
         {
-            World.Login();
+            World.Login(user, user);
             World.Do("click TurnLeft");
             World.Do("click TurnLeft");
             World.Do("tap Baccarat");
@@ -110,6 +112,29 @@ namespace Games.Tests
         {
             World.Login();
             World.AssertKicked("tap MonkeyThunderbolt");
+
+            // A kick whose reply is otherwise valid opens no game.
+            World.Login("kicked", "kicked");
+            string screen = World.Do("tap MonkeyThunderbolt");
+            Assert.Equal(LoginScene, Engine.SceneName);
+            Assert.Equal("You have been kicked, kick reason not specify.", World.Shown(screen, "NoticeMessage"));
+        }
+
+        [Fact]
+        public void ACommaLocaleReadsTheServersBalances()
+        {
+            World.Start(LoginScene);
+            World.CommaDecimals();
+            Assert.Equal("1000,00", World.Shown(LogInAgain(), "TextBalance"));
+            Commands.Tap("MonkeyThunderbolt");
+            for (int i = 0; i < 10 && Engine.SceneName == LobbyScene; i++)
+            {
+                Engine.Frame();
+            }
+            // As the game's scene opens, before it asks the server itself.
+            Assert.Equal("MonkeyThunderbolt", Engine.SceneName);
+            Assert.Equal(1000, MainController.Instance().balance);
+            Assert.Equal(200, MainController.Instance().balance2);
         }
 
         [Fact]
