@@ -33,6 +33,11 @@ public class GameIcon : MonoBehaviour
 
     void OnMouseUpAsButton()
     {
+        // A drag past MaxDrag only turns the ring, even when it ends over this icon.
+        if (Mathf.Abs(current_drag) > MaxDrag)
+        {
+            return;
+        }
         as_button = true;
         Game.SelectGame(GameID);
         Game.LoadGame();

@@ -46,6 +46,7 @@ public class SwipeDetector : MonoBehaviour
 	
 	void OnMouseDown()
 	{
+		current_drag=0;
 		position_x=Input.mousePosition.x;
 	}
 }

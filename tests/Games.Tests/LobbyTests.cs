@@ -41,6 +41,20 @@ namespace Games.Tests
             Assert.Equal("Sicbo", Front());
             World.Do("drag SwipeArea 340 360");
             Assert.Equal("DragonTiger", Front());
+
+            // A drag past MaxDrag released over the same icon turns, it does not open the game.
+            GameObject icon = World.Get<GameIcon>("DragonTiger").gameObject;
+            Input.mousePosition = Camera.main.WorldToScreenPoint(icon.transform.position);
+            Engine.Send(icon, "OnMouseDown", null);
+            Engine.Frame();
+            Input.mousePosition += new Vector3(15, 0, 0);
+            Engine.Send(icon, "OnMouseDrag", null);
+            Engine.Frame();
+            Engine.Send(icon, "OnMouseUpAsButton", null);
+            Engine.Send(icon, "OnMouseUp", null);
+            Engine.Run(Commands.MaxRun);
+            Assert.Equal(LobbyScene, Engine.SceneName);
+            Assert.Equal("DragonTiger", Front());
         }
 
         [Theory]
