@@ -99,7 +99,7 @@ public class ContentScript : MonoBehaviour
 				{
 					// Sprites are indexed by child index, which assumes each child holds exactly
 					// one SpriteRenderer in the same order.
-					transform.GetComponentsInChildren<SpriteRenderer>()[i].color = Color.white;
+					transform.GetComponentsInChildren<SpriteRenderer>(true)[i].color = Color.white;
 				} // end if
 
 				highlightedSprite.SetActive(true);
@@ -109,6 +109,7 @@ public class ContentScript : MonoBehaviour
 		if (other.name == "SpriteCollider")
 		{
 			// Fades 0.25 alpha every 0.1 s, so full to clear takes four steps.
+			CancelInvoke("IncreaseAlpha");
 			InvokeRepeating("ReduceAlpha", 0, 0.1f);
 		} // end if
 	} // end OnTriggerEnter
@@ -135,7 +136,7 @@ public class ContentScript : MonoBehaviour
 			{
 				if (transform.GetChild(i).gameObject.activeInHierarchy)
 				{
-					transform.GetComponentsInChildren<SpriteRenderer>()[i].color = Color.grey;
+					transform.GetComponentsInChildren<SpriteRenderer>(true)[i].color = Color.grey;
 				} // end if
 
 				highlightedSprite.GetComponent<Image>().fillAmount = 0.0f;
@@ -146,6 +147,7 @@ public class ContentScript : MonoBehaviour
 
 		if (other.name == "SpriteCollider")
 		{
+			CancelInvoke("ReduceAlpha");
 			InvokeRepeating("IncreaseAlpha", 0, 0.1f);
 		} // end if
 	} // end OnTriggerExit
@@ -163,7 +165,7 @@ public class ContentScript : MonoBehaviour
 		{
 			if (transform.GetChild(i).gameObject.activeInHierarchy)
 			{
-				transform.GetComponentsInChildren<SpriteRenderer>()[i].color = changeColor;
+				transform.GetComponentsInChildren<SpriteRenderer>(true)[i].color = changeColor;
 			} // end if
 		} // end for
 		if (changeColor.a <= 0.0f)
@@ -180,7 +182,7 @@ public class ContentScript : MonoBehaviour
 		{
 			if (transform.GetChild(i).gameObject.activeInHierarchy)
 			{
-				transform.GetComponentsInChildren<SpriteRenderer>()[i].color = changeColor;
+				transform.GetComponentsInChildren<SpriteRenderer>(true)[i].color = changeColor;
 			} // end if
 		} // end for
 		if (changeColor.a >= 1.0f)

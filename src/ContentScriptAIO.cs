@@ -81,12 +81,13 @@ public class ContentScriptAIO : MonoBehaviour
                 {
                     // Index i into the sprite list matches child i only if each child has one
                     // SpriteRenderer.
-                    transform.GetComponentsInChildren<SpriteRenderer>()[i].color = Color.white;
+                    transform.GetComponentsInChildren<SpriteRenderer>(true)[i].color = Color.white;
                 } // end if
             } // end for
         } // end if
         if (other.name == "SpriteCollider")
         {
+            CancelInvoke("IncreaseAlpha");
             InvokeRepeating("ReduceAlpha", 0, 0.1f);
         } // end if
     } // end OnTriggerEnter
@@ -99,13 +100,14 @@ public class ContentScriptAIO : MonoBehaviour
             {
                 if (transform.GetChild(i).gameObject.activeInHierarchy)
                 {
-                    transform.GetComponentsInChildren<SpriteRenderer>()[i].color = Color.grey;
+                    transform.GetComponentsInChildren<SpriteRenderer>(true)[i].color = Color.grey;
                 } // end if
             } // end for
         } // end if
 
         if (other.name == "SpriteCollider")
         {
+            CancelInvoke("ReduceAlpha");
             InvokeRepeating("IncreaseAlpha", 0, 0.1f);
         } // end if
     } // end OnTriggerExit
@@ -126,7 +128,7 @@ public class ContentScriptAIO : MonoBehaviour
         {
             if (transform.GetChild(i).gameObject.activeInHierarchy)
             {
-                transform.GetComponentsInChildren<SpriteRenderer>()[i].color = changeColor;
+                transform.GetComponentsInChildren<SpriteRenderer>(true)[i].color = changeColor;
             } // end if
         } // end for
         if (changeColor.a <= 0.0f)
@@ -146,7 +148,7 @@ public class ContentScriptAIO : MonoBehaviour
         {
             if (transform.GetChild(i).gameObject.activeInHierarchy)
             {
-                transform.GetComponentsInChildren<SpriteRenderer>()[i].color = changeColor;
+                transform.GetComponentsInChildren<SpriteRenderer>(true)[i].color = changeColor;
             } // end if
         } // end for
         if (changeColor.a >= 1.0f)

@@ -22,6 +22,12 @@ namespace Games.Tests
             return World.Get<ContentSwipe>("Ring").GameIcon.Single(g => g.transform.Find("Sprite").GetComponent<SpriteRenderer>().color.a == 1).name;
         }
 
+        /// <summary>A ring A or B tile's icon sprite.</summary>
+        private static SpriteRenderer Icon(string tile)
+        {
+            return World.Get<MonoBehaviour>(tile).transform.Find("Icon").GetComponent<SpriteRenderer>();
+        }
+
         /// <summary>Logs in as demo from the login scene that is open now.</summary>
         private static string LogInAgain()
         {
@@ -91,11 +97,33 @@ namespace Games.Tests
         }
 
         [Fact]
+        public void AQuickSwipeOfRingAGreysTheTileLeavingTheFrontAndShowsTheOneLeavingTheBack()
+        {
+            World.Login();
+            // The front tile's hidden Platform comes before its icon.
+            World.Get<ContentScript>("A-MonkeyThunderbolt").transform.Find("Icon").SetAsLastSibling();
+            // A flick, pressed and released in one frame, while the back tiles still fade out.
+            GameObject ring = World.Get<ContentRotation>("A-Ring").gameObject;
+            Input.mousePosition = new Vector3(640, 252, 0);
+            Engine.Send(ring, "OnMouseDown", null);
+            Input.mousePosition = new Vector3(940, 252, 0);
+            Engine.Send(ring, "OnMouseUp", null);
+            World.Do("wait 2");
+            Assert.Equal(Color.grey, Icon("A-MonkeyThunderbolt").color);
+            Assert.Equal(1, Icon("A-SlotMachine").color.a);
+        }
+
+        [Fact]
         public void RingBTurnsByButtonsAndSwipeItsFrontTileSelectsAndATapStartsIt()
         {
             World.Login();
+            // The front tile has a hidden sprite before its icon; Baccarat is still fading out at the back.
+            Kit.Add<SpriteRenderer>("Badge", World.Get<ContentScriptAIO>("B-Sicbo").transform).gameObject.SetActive(false);
+            World.Get<ContentScriptAIO>("B-Sicbo").transform.Find("Icon").SetAsLastSibling();
             World.Do("click B-TweenLeft");
             World.Do("wait 2");
+            Assert.Equal(Color.grey, Icon("B-Sicbo").color);
+            Assert.Equal(1, Icon("B-Baccarat").color.a);
             Assert.Equal(1, Lobby().gameId);
             World.Do("click B-TweenRight");
             World.Do("wait 2");
