@@ -22,6 +22,12 @@ namespace Games.Tests
             return World.Get<ContentSwipe>("Ring").GameIcon.Single(g => g.transform.Find("Sprite").GetComponent<SpriteRenderer>().color.a == 1).name;
         }
 
+        /// <summary>A ring A or B tile's icon sprite.</summary>
+        private static SpriteRenderer Icon(string tile)
+        {
+            return World.Get<MonoBehaviour>(tile).transform.Find("Icon").GetComponent<SpriteRenderer>();
+        }
+
         /// <summary>Logs in as demo from the login scene that is open now.</summary>
         private static string LogInAgain()
         {
@@ -41,12 +47,28 @@ namespace Games.Tests
             Assert.Equal("Sicbo", Front());
             World.Do("drag SwipeArea 340 360");
             Assert.Equal("DragonTiger", Front());
+
+            // A drag past MaxDrag released over the same icon turns, it does not open the game.
+            GameObject icon = World.Get<GameIcon>("DragonTiger").gameObject;
+            Input.mousePosition = Camera.main.WorldToScreenPoint(icon.transform.position);
+            Engine.Send(icon, "OnMouseDown", null);
+            Engine.Frame();
+            Input.mousePosition += new Vector3(15, 0, 0);
+            Engine.Send(icon, "OnMouseDrag", null);
+            Engine.Frame();
+            Engine.Send(icon, "OnMouseUpAsButton", null);
+            Engine.Send(icon, "OnMouseUp", null);
+            Engine.Run(Commands.MaxRun);
+            Assert.Equal(LobbyScene, Engine.SceneName);
+            Assert.Equal("DragonTiger", Front());
         }
 
-        [Fact]
-        public void TappingRingCsFrontIconAuthenticatesTheGameAndTheLobbyReturnsToIt()
+        [Theory]
+        [InlineData("demo")]
+        [InlineData("blank")] // the server sends the kick field empty
+        public void TappingRingCsFrontIconAuthenticatesTheGameAndTheLobbyReturnsToIt(string user)
         {
-            World.Login();
+            World.Login(user, user);
             World.Do("click TurnLeft");
             World.Do("click TurnLeft");
             World.Do("tap Baccarat");
@@ -75,11 +97,33 @@ namespace Games.Tests
         }
 
         [Fact]
+        public void AQuickSwipeOfRingAGreysTheTileLeavingTheFrontAndShowsTheOneLeavingTheBack()
+        {
+            World.Login();
+            // The front tile's hidden Platform comes before its icon.
+            World.Get<ContentScript>("A-MonkeyThunderbolt").transform.Find("Icon").SetAsLastSibling();
+            // A flick, pressed and released in one frame, while the back tiles still fade out.
+            GameObject ring = World.Get<ContentRotation>("A-Ring").gameObject;
+            Input.mousePosition = new Vector3(640, 252, 0);
+            Engine.Send(ring, "OnMouseDown", null);
+            Input.mousePosition = new Vector3(940, 252, 0);
+            Engine.Send(ring, "OnMouseUp", null);
+            World.Do("wait 2");
+            Assert.Equal(Color.grey, Icon("A-MonkeyThunderbolt").color);
+            Assert.Equal(1, Icon("A-SlotMachine").color.a);
+        }
+
+        [Fact]
         public void RingBTurnsByButtonsAndSwipeItsFrontTileSelectsAndATapStartsIt()
         {
             World.Login();
+            // The front tile has a hidden sprite before its icon; Baccarat is still fading out at the back.
+            Kit.Add<SpriteRenderer>("Badge", World.Get<ContentScriptAIO>("B-Sicbo").transform).gameObject.SetActive(false);
+            World.Get<ContentScriptAIO>("B-Sicbo").transform.Find("Icon").SetAsLastSibling();
             World.Do("click B-TweenLeft");
             World.Do("wait 2");
+            Assert.Equal(Color.grey, Icon("B-Sicbo").color);
+            Assert.Equal(1, Icon("B-Baccarat").color.a);
             Assert.Equal(1, Lobby().gameId);
             World.Do("click B-TweenRight");
             World.Do("wait 2");
@@ -110,6 +154,29 @@ namespace Games.Tests
         {
             World.Login();
             World.AssertKicked("tap MonkeyThunderbolt");
+
+            // A kick whose reply is otherwise valid opens no game.
+            World.Login("kicked", "kicked");
+            string screen = World.Do("tap MonkeyThunderbolt");
+            Assert.Equal(LoginScene, Engine.SceneName);
+            Assert.Equal("You have been kicked, kick reason not specify.", World.Shown(screen, "NoticeMessage"));
+        }
+
+        [Fact]
+        public void ACommaLocaleReadsTheServersBalances()
+        {
+            World.Start(LoginScene);
+            World.CommaDecimals();
+            Assert.Equal("1000,00", World.Shown(LogInAgain(), "TextBalance"));
+            Commands.Tap("MonkeyThunderbolt");
+            for (int i = 0; i < 10 && Engine.SceneName == LobbyScene; i++)
+            {
+                Engine.Frame();
+            }
+            // As the game's scene opens, before it asks the server itself.
+            Assert.Equal("MonkeyThunderbolt", Engine.SceneName);
+            Assert.Equal(1000, MainController.Instance().balance);
+            Assert.Equal(200, MainController.Instance().balance2);
         }
 
         [Fact]
