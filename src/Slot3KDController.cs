@@ -371,9 +371,9 @@ public class Slot3KDController : MonoBehaviour
 			// The inner result is a JSON string inside the outer object, so it is parsed a second
 			// time as string pairs.
 			var result = JsonConvert.DeserializeObject<Dictionary<string, string>>(N["slotArcadeResult"].ToString());
-			// Key reads with an indexer throw KeyNotFoundException if the server leaves a key out,
-			// unlike the ContainsKey checks.
-			if (result["die"] != null && int.Parse(result["die"]) == 1)
+			// A reply may leave keys out (an error reply, say), so each key read before the spin is
+			// checked with ContainsKey first.
+			if (result.ContainsKey("die") && result["die"] != null && int.Parse(result["die"]) == 1)
 			{
 				print("the game is dead!");
 				ErrorNoticeController.Instance.DisplayError("Game is offline.");
@@ -389,10 +389,10 @@ public class Slot3KDController : MonoBehaviour
 				// whatever fields came back.
 				bEnterGame = false;
 			}
-			if (result["kick"] != null && int.Parse(result["kick"]) == 1)
+			if (result.ContainsKey("kick") && result["kick"] != null && int.Parse(result["kick"]) == 1)
 			{
 				print("Kick!");
-				if (result["kickMsg"] != null)
+				if (result.ContainsKey("kickMsg") && result["kickMsg"] != null)
 				{
 					if (result["kickMsg"].Length == 0)
 						ErrorNoticeController.Instance.DisplayError("You have been kicked. Kick reason not specify.");
@@ -432,7 +432,7 @@ public class Slot3KDController : MonoBehaviour
 
 			// The stored balance already includes this spin's result; Spin takes the stake off the
 			// shown text, and AfterEffect later shows the stored value.
-			if (result["playernewbalance"] != null)
+			if (result.ContainsKey("playernewbalance") && result["playernewbalance"] != null)
 				MainController.Instance().balance = float.Parse(result["playernewbalance"]);
 			else {
 				print("playernewbalance not found!");
@@ -440,12 +440,12 @@ public class Slot3KDController : MonoBehaviour
 			}
 
 			// A mismatched request id is only logged; the reply is still used.
-			if (result["requestid"] != null && !MainController.IsSameRequestID(result["requestid"]))
+			if (result.ContainsKey("requestid") && result["requestid"] != null && !MainController.IsSameRequestID(result["requestid"]))
 			{
 				print("different request id");
 			}
 
-			if (result["jackpot"] != null)
+			if (result.ContainsKey("jackpot") && result["jackpot"] != null)
 				TextJackpot.text = result["jackpot"];
 			else {
 				print("jackpot not found!");

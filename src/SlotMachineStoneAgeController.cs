@@ -665,10 +665,9 @@ public class SlotMachineStoneAgeController : MonoBehaviour {
 
             auth = (Dictionary<string, string>)JsonConvert.DeserializeObject(jsonReturn["slotArcadeResult"].ToString(), (typeof(Dictionary<string, string>)));
 
-            // The indexer reads "die", "kick" and the other keys directly, so a reply that lacks
-            // them throws KeyNotFoundException. Only "error", "displayresult" and "freespin" are
+            // A reply may leave keys out (an error reply, say), so each key read before the spin is
             // checked with ContainsKey first.
-            if (auth["die"] != null && int.Parse(auth["die"]) == 1)
+            if (auth.ContainsKey("die") && auth["die"] != null && int.Parse(auth["die"]) == 1)
             {
                 print("the game is dead!");
                 ErrorNoticeController.Instance.DisplayError("Game is offline.");
@@ -687,11 +686,11 @@ public class SlotMachineStoneAgeController : MonoBehaviour {
                 success = false;
             }
 
-            if (auth["kick"] != null && int.Parse(auth["kick"]) == 1)
+            if (auth.ContainsKey("kick") && auth["kick"] != null && int.Parse(auth["kick"]) == 1)
             {
                 //kicked out
                 print("Kick!");
-                if (auth["kickMsg"] != null)
+                if (auth.ContainsKey("kickMsg") && auth["kickMsg"] != null)
                 {
                     if (auth["kickMsg"].Length == 0)
                     {
@@ -744,7 +743,7 @@ public class SlotMachineStoneAgeController : MonoBehaviour {
                 freeSpin = 0;
             }
 
-            if (auth["playernewbalance"] != null)
+            if (auth.ContainsKey("playernewbalance") && auth["playernewbalance"] != null)
             {
                 MainController.Instance().balance = float.Parse(auth["playernewbalance"]);
 
@@ -755,7 +754,7 @@ public class SlotMachineStoneAgeController : MonoBehaviour {
                 ErrorNoticeController.Instance.DisplayError("Server error, please contact admin.");
             }
 
-            if (auth["playernewcredit"] != null)
+            if (auth.ContainsKey("playernewcredit") && auth["playernewcredit"] != null)
             {
                 MainController.Instance().balance2 = float.Parse(auth["playernewcredit"]);
             }
@@ -765,12 +764,12 @@ public class SlotMachineStoneAgeController : MonoBehaviour {
                 ErrorNoticeController.Instance.DisplayError("Server error, please contact admin.");
             }
 
-            if (auth["requestid"] != null && !MainController.IsSameRequestID(auth["requestid"]))
+            if (auth.ContainsKey("requestid") && auth["requestid"] != null && !MainController.IsSameRequestID(auth["requestid"]))
             {
                 print("different request id");
             }
 
-            if (auth["jackpot"] != null)
+            if (auth.ContainsKey("jackpot") && auth["jackpot"] != null)
             {
                 TextJackpot.text = auth["jackpot"];
             }
@@ -926,10 +925,10 @@ public class SlotMachineStoneAgeController : MonoBehaviour {
             auth = (Dictionary<string, string>)JsonConvert.DeserializeObject(jsonReturn["auth"].ToString(), (typeof(Dictionary<string, string>)));
 
             // As in ServerResult, a kick loads the login scene and reads nothing more.
-            if (auth["kick"] != null && int.Parse(auth["kick"]) == 1)
+            if (auth.ContainsKey("kick") && auth["kick"] != null && int.Parse(auth["kick"]) == 1)
             {
                 //kicked out
-                if (auth["kickMsg"] == null || auth["kickMsg"] == string.Empty)
+                if (!auth.ContainsKey("kickMsg") || auth["kickMsg"] == null || auth["kickMsg"] == string.Empty)
                 {
                     print("Kick reason not specify!");
                     ErrorNoticeController.Instance.DisplayError("You have been kicked, kick reason not specify.");
