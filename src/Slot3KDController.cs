@@ -941,8 +941,8 @@ public class Slot3KDController : MonoBehaviour
             }
 
             yield return new WaitForSeconds(2f);
-			// Called without the null check used above.
-			EffectController.SendMessage("HideFreeSpin");
+			if (EffectController != null)
+				EffectController.SendMessage("HideFreeSpin");
 		}
 		spinning = false;
 		middleEnable = true;

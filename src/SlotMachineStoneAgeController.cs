@@ -411,8 +411,8 @@ public class SlotMachineStoneAgeController : MonoBehaviour {
 
             yield return new WaitForSeconds(2f);
 
-            // Unlike the calls around it, this one has no null check on EffectController.
-            EffectController.SendMessage("HideFreeSpin");
+            if (EffectController != null)
+                EffectController.SendMessage("HideFreeSpin");
         }
 
         spinning = false;
