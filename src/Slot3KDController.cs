@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using Newtonsoft.Json;
 using TMPro;
 
@@ -433,7 +434,7 @@ public class Slot3KDController : MonoBehaviour
 			// The stored balance already includes this spin's result; Spin takes the stake off the
 			// shown text, and AfterEffect later shows the stored value.
 			if (result.ContainsKey("playernewbalance") && result["playernewbalance"] != null)
-				MainController.Instance().balance = float.Parse(result["playernewbalance"]);
+				MainController.Instance().balance = float.Parse(result["playernewbalance"], CultureInfo.InvariantCulture);
 			else {
 				print("playernewbalance not found!");
 				ErrorNoticeController.Instance.DisplayError("Server error, please contact admin.");
@@ -495,7 +496,7 @@ public class Slot3KDController : MonoBehaviour
 			else
 			{
 				if (result["winamt"] != null)
-					winAmount = float.Parse(result["winamt"]);
+					winAmount = float.Parse(result["winamt"], CultureInfo.InvariantCulture);
 				else {
 					print("winamt not found!");
 					ErrorNoticeController.Instance.DisplayError("Server error, please contact admin.");

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 
 using UnityEngine.UI;
 
@@ -745,7 +746,7 @@ public class SlotMachineStoneAgeController : MonoBehaviour {
 
             if (auth.ContainsKey("playernewbalance") && auth["playernewbalance"] != null)
             {
-                MainController.Instance().balance = float.Parse(auth["playernewbalance"]);
+                MainController.Instance().balance = float.Parse(auth["playernewbalance"], CultureInfo.InvariantCulture);
 
             }
             else
@@ -756,7 +757,7 @@ public class SlotMachineStoneAgeController : MonoBehaviour {
 
             if (auth.ContainsKey("playernewcredit") && auth["playernewcredit"] != null)
             {
-                MainController.Instance().balance2 = float.Parse(auth["playernewcredit"]);
+                MainController.Instance().balance2 = float.Parse(auth["playernewcredit"], CultureInfo.InvariantCulture);
             }
             else
             {
@@ -829,7 +830,7 @@ public class SlotMachineStoneAgeController : MonoBehaviour {
             {
                 if (auth["winamt"] != null)
                 {
-                    winAmount = float.Parse(auth["winamt"]);
+                    winAmount = float.Parse(auth["winamt"], CultureInfo.InvariantCulture);
                 }
                 else
                 {

@@ -48,8 +48,11 @@ namespace Games.Tests
         public void SpinLandsTheServersSymbolsAndCyclesItsWinningLines()
         {
             World.Open("Slot3KD", 1);
+            // On a comma-decimal device the server's dotted amounts keep their value.
+            World.CommaDecimals();
             string screen = World.Do("click ButtonSpin");
             Dictionary<string, string> r = replies.Last();
+            Assert.Equal(Money(r["playernewbalance"]), (decimal)MainController.Instance().balance);
             string[] symbols = r["displayresult"].Split(',');
             for (int i = 0; i < 15; i++)
             {

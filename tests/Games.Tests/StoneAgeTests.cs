@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Games.Tests
 {
-    public class StoneAgeTests
+    public class StoneAgeTests : SlotTests
     {
         private const string Scene = "SlotMachineStoneAge";
         private static SlotMachineStoneAgeController Game => World.Get<SlotMachineStoneAgeController>("StoneAge");
@@ -93,12 +93,17 @@ namespace Games.Tests
         public void SpinLandsTheServersSymbolsAndPaysItsLinesInTurn()
         {
             World.Open(Scene);
+            // On a comma-decimal device the server's dotted amounts keep their value.
+            World.CommaDecimals();
             string screen = "";
             for (int i = 0; i < 100 && Game.winAmount == 0; i++)
             {
                 screen = World.Do("click ButtonSpin");
             }
             AssertReelsShowServerSymbols();
+            Dictionary<string, string> r = replies.Last();
+            Assert.Equal(new[] { Money(r["winamt"]), Money(r["playernewbalance"]), Money(r["playernewcredit"]) },
+                new[] { (decimal)Game.winAmount, (decimal)MainController.Instance().balance, (decimal)MainController.Instance().balance2 });
             string win = Game.winAmount.ToString();
             AssertShown(screen, "TextWin", win, "AnimationWinText", "$ " + win, "TextWinAmount", "+ " + win,
                 "TextBalance", MainController.Instance().balance.ToString("f2"), "TextBalance2", MainController.Instance().balance2.ToString("f2"));
