@@ -979,7 +979,7 @@ public class Slot3KDController : MonoBehaviour
             }
 		}
 		InfoController.ChangeText(info);
-		ButtonSpin.SetActive(true);
+		ButtonSpin.SetActive(freeSpin == 0);
 		ButtonStopSpin.SetActive(false);
 		TextBalance.text = MainController.Instance().balance.ToString("f2");
 

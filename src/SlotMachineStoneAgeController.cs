@@ -191,7 +191,7 @@ public class SlotMachineStoneAgeController : MonoBehaviour {
             }
         }
         // Setting this before the request blocks a second PlaceBet until CheckWin clears it, or a
-        // connection failure does.
+        // connection failure or an error reply does.
         spinning = true;
 
         middleEnable = false;
@@ -451,7 +451,7 @@ public class SlotMachineStoneAgeController : MonoBehaviour {
 
         InfoController.ChangeText(s);
 
-        ButtonSpin.SetActive(true);
+        ButtonSpin.SetActive(freeSpin == 0);
 
         TextBalance.text = MainController.Instance().balance.ToString("f2");
         TextBalance2.text = MainController.Instance().balance2.ToString("f2");
@@ -642,12 +642,14 @@ public class SlotMachineStoneAgeController : MonoBehaviour {
         // one callback. Adding it twice without a reply in between would run it twice.
         SlotMachineApiController.myCallback -= ServerResult;
 
-        // On a connection failure, clear the spin flags so the player can retry. No balances or
-        // results are changed.
+        // On a connection failure, clear the spin flags so the player can retry, and show the
+        // stored balances in place of the stake preview. No balances or results are changed.
         if (r.IndexOf("connectionfail") > -1)
         {
             spinning = false;
             middleEnable = true;
+            TextBalance.text = MainController.Instance().balance.ToString("f2");
+            TextBalance2.text = MainController.Instance().balance2.ToString("f2");
             ErrorNoticeController.Instance.DisplayError("Unable to connect to the server. ");
             return;
         }
