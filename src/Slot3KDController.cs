@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using Newtonsoft.Json;
 using TMPro;
 
@@ -371,9 +372,9 @@ public class Slot3KDController : MonoBehaviour
 			// The inner result is a JSON string inside the outer object, so it is parsed a second
 			// time as string pairs.
 			var result = JsonConvert.DeserializeObject<Dictionary<string, string>>(N["slotArcadeResult"].ToString());
-			// Key reads with an indexer throw KeyNotFoundException if the server leaves a key out,
-			// unlike the ContainsKey checks.
-			if (result["die"] != null && int.Parse(result["die"]) == 1)
+			// A reply may leave keys out (an error reply, say), so each key read before the spin is
+			// checked with ContainsKey first.
+			if (result.ContainsKey("die") && result["die"] != null && int.Parse(result["die"]) == 1)
 			{
 				print("the game is dead!");
 				ErrorNoticeController.Instance.DisplayError("Game is offline.");
@@ -389,10 +390,10 @@ public class Slot3KDController : MonoBehaviour
 				// whatever fields came back.
 				bEnterGame = false;
 			}
-			if (result["kick"] != null && int.Parse(result["kick"]) == 1)
+			if (result.ContainsKey("kick") && result["kick"] != null && int.Parse(result["kick"]) == 1)
 			{
 				print("Kick!");
-				if (result["kickMsg"] != null)
+				if (result.ContainsKey("kickMsg") && result["kickMsg"] != null)
 				{
 					if (result["kickMsg"].Length == 0)
 						ErrorNoticeController.Instance.DisplayError("You have been kicked. Kick reason not specify.");
@@ -432,20 +433,20 @@ public class Slot3KDController : MonoBehaviour
 
 			// The stored balance already includes this spin's result; Spin takes the stake off the
 			// shown text, and AfterEffect later shows the stored value.
-			if (result["playernewbalance"] != null)
-				MainController.Instance().balance = float.Parse(result["playernewbalance"]);
+			if (result.ContainsKey("playernewbalance") && result["playernewbalance"] != null)
+				MainController.Instance().balance = float.Parse(result["playernewbalance"], CultureInfo.InvariantCulture);
 			else {
 				print("playernewbalance not found!");
 				ErrorNoticeController.Instance.DisplayError("Server error, please contact admin.");
 			}
 
 			// A mismatched request id is only logged; the reply is still used.
-			if (result["requestid"] != null && !MainController.IsSameRequestID(result["requestid"]))
+			if (result.ContainsKey("requestid") && result["requestid"] != null && !MainController.IsSameRequestID(result["requestid"]))
 			{
 				print("different request id");
 			}
 
-			if (result["jackpot"] != null)
+			if (result.ContainsKey("jackpot") && result["jackpot"] != null)
 				TextJackpot.text = result["jackpot"];
 			else {
 				print("jackpot not found!");
@@ -495,7 +496,7 @@ public class Slot3KDController : MonoBehaviour
 			else
 			{
 				if (result["winamt"] != null)
-					winAmount = float.Parse(result["winamt"]);
+					winAmount = float.Parse(result["winamt"], CultureInfo.InvariantCulture);
 				else {
 					print("winamt not found!");
 					ErrorNoticeController.Instance.DisplayError("Server error, please contact admin.");
@@ -941,8 +942,8 @@ public class Slot3KDController : MonoBehaviour
             }
 
             yield return new WaitForSeconds(2f);
-			// Called without the null check used above.
-			EffectController.SendMessage("HideFreeSpin");
+			if (EffectController != null)
+				EffectController.SendMessage("HideFreeSpin");
 		}
 		spinning = false;
 		middleEnable = true;
@@ -978,7 +979,7 @@ public class Slot3KDController : MonoBehaviour
             }
 		}
 		InfoController.ChangeText(info);
-		ButtonSpin.SetActive(true);
+		ButtonSpin.SetActive(freeSpin == 0);
 		ButtonStopSpin.SetActive(false);
 		TextBalance.text = MainController.Instance().balance.ToString("f2");
 

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 
 using UnityEngine.UI;
 
@@ -190,7 +191,7 @@ public class SlotMachineStoneAgeController : MonoBehaviour {
             }
         }
         // Setting this before the request blocks a second PlaceBet until CheckWin clears it, or a
-        // connection failure does.
+        // connection failure or an error reply does.
         spinning = true;
 
         middleEnable = false;
@@ -411,8 +412,8 @@ public class SlotMachineStoneAgeController : MonoBehaviour {
 
             yield return new WaitForSeconds(2f);
 
-            // Unlike the calls around it, this one has no null check on EffectController.
-            EffectController.SendMessage("HideFreeSpin");
+            if (EffectController != null)
+                EffectController.SendMessage("HideFreeSpin");
         }
 
         spinning = false;
@@ -450,7 +451,7 @@ public class SlotMachineStoneAgeController : MonoBehaviour {
 
         InfoController.ChangeText(s);
 
-        ButtonSpin.SetActive(true);
+        ButtonSpin.SetActive(freeSpin == 0);
 
         TextBalance.text = MainController.Instance().balance.ToString("f2");
         TextBalance2.text = MainController.Instance().balance2.ToString("f2");
@@ -641,12 +642,14 @@ public class SlotMachineStoneAgeController : MonoBehaviour {
         // one callback. Adding it twice without a reply in between would run it twice.
         SlotMachineApiController.myCallback -= ServerResult;
 
-        // On a connection failure, clear the spin flags so the player can retry. No balances or
-        // results are changed.
+        // On a connection failure, clear the spin flags so the player can retry, and show the
+        // stored balances in place of the stake preview. No balances or results are changed.
         if (r.IndexOf("connectionfail") > -1)
         {
             spinning = false;
             middleEnable = true;
+            TextBalance.text = MainController.Instance().balance.ToString("f2");
+            TextBalance2.text = MainController.Instance().balance2.ToString("f2");
             ErrorNoticeController.Instance.DisplayError("Unable to connect to the server. ");
             return;
         }
@@ -665,10 +668,9 @@ public class SlotMachineStoneAgeController : MonoBehaviour {
 
             auth = (Dictionary<string, string>)JsonConvert.DeserializeObject(jsonReturn["slotArcadeResult"].ToString(), (typeof(Dictionary<string, string>)));
 
-            // The indexer reads "die", "kick" and the other keys directly, so a reply that lacks
-            // them throws KeyNotFoundException. Only "error", "displayresult" and "freespin" are
+            // A reply may leave keys out (an error reply, say), so each key read before the spin is
             // checked with ContainsKey first.
-            if (auth["die"] != null && int.Parse(auth["die"]) == 1)
+            if (auth.ContainsKey("die") && auth["die"] != null && int.Parse(auth["die"]) == 1)
             {
                 print("the game is dead!");
                 ErrorNoticeController.Instance.DisplayError("Game is offline.");
@@ -687,11 +689,11 @@ public class SlotMachineStoneAgeController : MonoBehaviour {
                 success = false;
             }
 
-            if (auth["kick"] != null && int.Parse(auth["kick"]) == 1)
+            if (auth.ContainsKey("kick") && auth["kick"] != null && int.Parse(auth["kick"]) == 1)
             {
                 //kicked out
                 print("Kick!");
-                if (auth["kickMsg"] != null)
+                if (auth.ContainsKey("kickMsg") && auth["kickMsg"] != null)
                 {
                     if (auth["kickMsg"].Length == 0)
                     {
@@ -744,9 +746,9 @@ public class SlotMachineStoneAgeController : MonoBehaviour {
                 freeSpin = 0;
             }
 
-            if (auth["playernewbalance"] != null)
+            if (auth.ContainsKey("playernewbalance") && auth["playernewbalance"] != null)
             {
-                MainController.Instance().balance = float.Parse(auth["playernewbalance"]);
+                MainController.Instance().balance = float.Parse(auth["playernewbalance"], CultureInfo.InvariantCulture);
 
             }
             else
@@ -755,9 +757,9 @@ public class SlotMachineStoneAgeController : MonoBehaviour {
                 ErrorNoticeController.Instance.DisplayError("Server error, please contact admin.");
             }
 
-            if (auth["playernewcredit"] != null)
+            if (auth.ContainsKey("playernewcredit") && auth["playernewcredit"] != null)
             {
-                MainController.Instance().balance2 = float.Parse(auth["playernewcredit"]);
+                MainController.Instance().balance2 = float.Parse(auth["playernewcredit"], CultureInfo.InvariantCulture);
             }
             else
             {
@@ -765,12 +767,12 @@ public class SlotMachineStoneAgeController : MonoBehaviour {
                 ErrorNoticeController.Instance.DisplayError("Server error, please contact admin.");
             }
 
-            if (auth["requestid"] != null && !MainController.IsSameRequestID(auth["requestid"]))
+            if (auth.ContainsKey("requestid") && auth["requestid"] != null && !MainController.IsSameRequestID(auth["requestid"]))
             {
                 print("different request id");
             }
 
-            if (auth["jackpot"] != null)
+            if (auth.ContainsKey("jackpot") && auth["jackpot"] != null)
             {
                 TextJackpot.text = auth["jackpot"];
             }
@@ -830,7 +832,7 @@ public class SlotMachineStoneAgeController : MonoBehaviour {
             {
                 if (auth["winamt"] != null)
                 {
-                    winAmount = float.Parse(auth["winamt"]);
+                    winAmount = float.Parse(auth["winamt"], CultureInfo.InvariantCulture);
                 }
                 else
                 {
@@ -926,10 +928,10 @@ public class SlotMachineStoneAgeController : MonoBehaviour {
             auth = (Dictionary<string, string>)JsonConvert.DeserializeObject(jsonReturn["auth"].ToString(), (typeof(Dictionary<string, string>)));
 
             // As in ServerResult, a kick loads the login scene and reads nothing more.
-            if (auth["kick"] != null && int.Parse(auth["kick"]) == 1)
+            if (auth.ContainsKey("kick") && auth["kick"] != null && int.Parse(auth["kick"]) == 1)
             {
                 //kicked out
-                if (auth["kickMsg"] == null || auth["kickMsg"] == string.Empty)
+                if (!auth.ContainsKey("kickMsg") || auth["kickMsg"] == null || auth["kickMsg"] == string.Empty)
                 {
                     print("Kick reason not specify!");
                     ErrorNoticeController.Instance.DisplayError("You have been kicked, kick reason not specify.");
