@@ -12,8 +12,8 @@ public class BaccaratApi : MonoBehaviour
     public static Callback myCallback;
     private static BaccaratApi instance;
     /// <summary>
-    /// Shared static, so a second request started before the first retries makes those retries post
-    /// to the newest url.
+    /// Shared static, so a second request may overwrite it; a retry puts back its own request's
+    /// address before it reposts.
     /// </summary>
     private static string url;
    
@@ -61,7 +61,8 @@ public class BaccaratApi : MonoBehaviour
 
     IEnumerator PostWWW(WWWForm form)
     {
-            WWW www = new WWW(url, form);
+            string address = url;
+            WWW www = new WWW(address, form);
             yield return www;
             if (!string.IsNullOrEmpty(www.error))
             {
@@ -72,6 +73,7 @@ public class BaccaratApi : MonoBehaviour
                     // Each retry is a new coroutine; currentRetry is shared, so overlapping
                     // requests use one retry budget.
                     www.Dispose();
+                    url = address;
                     StartCoroutine("PostWWW", form);
                 }
                 else

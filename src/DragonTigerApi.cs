@@ -94,13 +94,12 @@ public delegate void  Callback(string fromserver);
 
 				else
 				{
-				          // The retry counter resets only when a callback is registered.
 				          if (myCallback != null)
 				          {
 			              myCallback(www.text);
+				          }
 					      currentRetry = 0 ;
 					      www.Dispose();
-				          }
 				}
 
 	}
