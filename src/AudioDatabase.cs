@@ -16,11 +16,10 @@ public class AudioDatabase : MonoBehaviour {
 	/// <summary>
 	/// Linear search by exact name; returns the first match, or null when no entry matches.
 	/// </summary>
-	public AudioClip GetAudioClip (string n) {
-		int i = 0;
+	public AudioClip GetAudioClip (string clipName) {
 		int leng = Audios.Length;
-		for (i=0; i<leng; ++i) {
-			if (Audios[i].Name == n) {
+		for (int i=0; i<leng; ++i) {
+			if (Audios[i].Name == clipName) {
 				return Audios[i].Audio;
 			}
 		}
