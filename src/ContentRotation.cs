@@ -146,7 +146,7 @@ public class ContentRotation : MonoBehaviour
             // whatever the swipe length.
             currentSwipe = new Vector3(secondPressPos.x - firstPressPos.x, secondPressPos.y - firstPressPos.y);
             currentSwipe.Normalize();
-            dragDirection = currentSwipe.x * 1.0f;
+            dragDirection = currentSwipe.x;
 
             // Only a mostly horizontal swipe (|x| > 0.8) moves the ring; a leftward swipe adds one
             // slot to every tile.

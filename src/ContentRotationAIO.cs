@@ -143,7 +143,7 @@ public class ContentRotationAIO : MonoBehaviour
         // Normalized, so only direction counts; x ranges from -1 (left) to 1 (right).
         currentSwipe = new Vector3(secondPressPos.x - firstPressPos.x, secondPressPos.y - firstPressPos.y);
         currentSwipe.Normalize();
-        dragDirection = currentSwipe.x * 1.0f;
+        dragDirection = currentSwipe.x;
 
         // Only a swipe with |x| above 0.8 shifts every tile by one slot.
         if (dragDirection < -0.8f)

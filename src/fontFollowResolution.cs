@@ -21,6 +21,6 @@ public class fontFollowResolution : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
 		// Height is recorded but only width drives the scale.
-		text.fontSize = Mathf.RoundToInt(size * Screen.width / (screenW * 1f));
+		text.fontSize = Mathf.RoundToInt(size * Screen.width / screenW);
 	}
 }
