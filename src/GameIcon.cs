@@ -51,13 +51,13 @@ public class GameIcon : MonoBehaviour
         }
         // The swipe force is pixels moved times seconds since the last drag frame; gaps over 1 s
         // count as 0, so a slow release does not turn the ring.
-        float n = Input.mousePosition.x - position_x;
-        float ts = Time.realtimeSinceStartup - timer;
-        if (ts > 1)
+        float distance = Input.mousePosition.x - position_x;
+        float elapsed = Time.realtimeSinceStartup - timer;
+        if (elapsed > 1)
         {
-            ts = 0;
+            elapsed = 0;
         }
-        p.SwipeForce(n * ts);
+        p.SwipeForce(distance * elapsed);
     }
 
     void OnMouseDrag()

@@ -19,11 +19,11 @@ public class SwipeDetector : MonoBehaviour
 	void OnMouseUp()
 	{
 		float distance = Input.mousePosition.x-position_x;
-		float t = Time.realtimeSinceStartup - timer;
+		float elapsed = Time.realtimeSinceStartup - timer;
 		
-		if (t>1)t=0;
+		if (elapsed>1)elapsed=0;
 		
-		p.SwipeForce(distance*t);
+		p.SwipeForce(distance*elapsed);
 	}
 	
 	void OnMouseDrag()
