@@ -70,8 +70,7 @@ public class ContentScript : MonoBehaviour
 		{
 			lerpAngle = 0;
 		} // end if
-		float d = Vector3.Distance(transform.position, lerpPos);
-		if (d < 0.05f)
+		if (Vector3.Distance(transform.position, lerpPos) < 0.05f)
 		{
 			contentRotScript.lerp = false;
 		} // end if

@@ -60,9 +60,8 @@ public class ContentScriptAIO : MonoBehaviour
         {
             lerpAngle = 0;
         } // end if
-        float d = Vector3.Distance(transform.position, lerpPos);
         // The first tile close enough stops lerping for the whole ring.
-        if (d < 0.05f)
+        if (Vector3.Distance(transform.position, lerpPos) < 0.05f)
         {
             contentRotScript.lerp = false;
         } // end if
