@@ -19,12 +19,11 @@ public class ContentSwipe : MonoBehaviour
     void Start()
     {
 
-        int i = 0;
         int n = transform.childCount;
         GameIcon = new GameObject[n];
 
 
-        for (; i < n; ++i)
+        for (int i = 0; i < n; ++i)
         {
             GameIcon[i] = transform.GetChild(i).gameObject;
         }
@@ -34,13 +33,13 @@ public class ContentSwipe : MonoBehaviour
         // A previous game of 0 means none; otherwise the ring turns so that icon faces front.
         if (MainController.Instance().previous_game != 0)
         {
-            foreach (GameObject g in GameIcon)
+            foreach (GameObject icon in GameIcon)
             {
-                if (g.GetComponent<GameIcon>().GameID == MainController.Instance().previous_game)
+                if (icon.GetComponent<GameIcon>().GameID == MainController.Instance().previous_game)
                 {
                     // Undoing the icon's y rotation brings it to local angle 0, the slot at -Range
                     // on z.
-                    transform.rotation = Quaternion.Euler(0, 360 - g.transform.rotation.eulerAngles.y, 0);
+                    transform.rotation = Quaternion.Euler(0, 360 - icon.transform.rotation.eulerAngles.y, 0);
                 }
             }
         }
@@ -49,21 +48,21 @@ public class ContentSwipe : MonoBehaviour
     }
 
     /// <summary>
-    /// Dims the current front icon and disables its collider before turning i slots.
+    /// Dims the current front icon and disables its collider before turning that many slots.
     /// </summary>
-    public void TurnButton(int i)
+    public void TurnButton(int slots)
     {
         front.transform.FindChild("Sprite").GetComponent<SpriteRenderer>().color = new Color(0.7f, 0.7f, 0.7f, 0.25f);
         front.GetComponent<BoxCollider2D>().enabled = false;
-        SwipeForce(i);
+        SwipeForce(slots);
 
 
     }
 
-    public void SwipeForce(float f)
+    public void SwipeForce(float force)
     {
 
-        int n = Mathf.FloorToInt(f);
+        int n = Mathf.FloorToInt(force);
         // Snaps the current angle to a whole slot, then turns n slots; with 6 icons (60 each) at y
         // = 130 and n = 1, it goes to (2 - 1) * 60 = 60.
         iTween.RotateTo(gameObject, iTween.Hash("y", (Mathf.RoundToInt(transform.rotation.eulerAngles.y / arc) - n) * arc,
@@ -72,16 +71,16 @@ public class ContentSwipe : MonoBehaviour
                                                 "oncomplete", "CheckMostFront"));
     }
 
-    public void MouseDrag(float f)
+    public void MouseDrag(float distance)
     {
         // Mobile drags turn one third as fast per pixel as desktop drags.
         if (Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.IPhonePlayer)
         {
-            transform.Rotate(0, -f * 0.1f, 0);
+            transform.Rotate(0, -distance * 0.1f, 0);
         }
         else
         {
-            transform.Rotate(0, -f * 0.3f, 0);
+            transform.Rotate(0, -distance * 0.3f, 0);
         }
         front.transform.FindChild("Sprite").GetComponent<SpriteRenderer>().color = new Color(0.7f, 0.7f, 0.7f, 0.25f);
         front.GetComponent<BoxCollider2D>().enabled = false;
