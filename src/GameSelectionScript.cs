@@ -37,7 +37,7 @@ public class GameSelectionScript : MonoBehaviour
         // lobby must not create a second copy.
         if(!GameObject.Find("BGM"))
         {
-            GameObject go = (GameObject)Instantiate(BGM);
+            GameObject go = Instantiate(BGM);
             go.name = "BGM";
             go.GetComponent<AudioSource>().enabled = true;
             DontDestroyOnLoad(go);
@@ -65,9 +65,9 @@ public class GameSelectionScript : MonoBehaviour
         Application.LoadLevelAsync("Login_" + MainController.Project);
     }
 
-    public void Selected(bool t)
+    public void Selected(bool selected)
     {
-        load = t;
+        load = selected;
     }
 
     public void LoadThisGame()
@@ -79,13 +79,13 @@ public class GameSelectionScript : MonoBehaviour
     /// The first tap on a game only records it. A second tap on the same id starts loading, and
     /// only while load is set. Load is then cleared so a further tap cannot start a second login.
     /// </summary>
-    public void SelectGame (int g)
+    public void SelectGame (int id)
     {
-        if(gameId == 0 || gameId != g)
+        if(gameId == 0 || gameId != id)
         {
-            gameId = g;
+            gameId = id;
         }
-        else if (gameId == g && load)
+        else if (gameId == id && load)
         {        
             LoadGame();
             load = false;
@@ -180,9 +180,9 @@ public class GameSelectionScript : MonoBehaviour
     /// Returns an empty string on success, otherwise the message to show. Balance and credit are
     /// written to MainController only when every earlier check passed.
     /// </summary>
-    private string Authenticate(string s, int gid)
+    private string Authenticate(string reply, int gid)
     {
-        Dictionary<string, object> data = JsonConvert.DeserializeObject<Dictionary<string, object>>(s);
+        Dictionary<string, object> data = JsonConvert.DeserializeObject<Dictionary<string, object>>(reply);
         if(data.ContainsKey("gameAuth"))
         {
             print (data["gameAuth"]);
@@ -282,11 +282,11 @@ public class GameSelectionScript : MonoBehaviour
     /// Scenes missing from the build are fetched through BundleManager. In both branches the lobby
     /// music is destroyed so it does not play over the game.
     /// </summary>
-    private void DownloadGame(string g, string sn)
+    private void DownloadGame(string link, string sceneName)
     {
-        if(!Application.CanStreamedLevelBeLoaded(sn))
+        if(!Application.CanStreamedLevelBeLoaded(sceneName))
         {
-            StartCoroutine(BundleManager.Instance.LoadScene(g, sn));
+            StartCoroutine(BundleManager.Instance.LoadScene(link, sceneName));
             if(GameObject.Find("BGM"))
             {
                 Destroy(GameObject.Find("BGM"));
@@ -298,7 +298,7 @@ public class GameSelectionScript : MonoBehaviour
             {
                 Destroy(GameObject.Find("BGM"));
             }
-            Application.LoadLevelAsync(sn);
+            Application.LoadLevelAsync(sceneName);
         }
     }
 }
