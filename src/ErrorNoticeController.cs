@@ -29,8 +29,8 @@ public class ErrorNoticeController : MonoBehaviour {
 	/// <summary>
 	/// A later message replaces the one shown.
 	/// </summary>
-	public void DisplayError(string s) {
-		Message.text = s;
+	public void DisplayError(string message) {
+		Message.text = message;
 		Notice.SetActive(true);
 	}
 
