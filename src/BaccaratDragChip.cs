@@ -17,7 +17,7 @@ public class BaccaratDragChip : MonoBehaviour, IBeginDragHandler, IDragHandler, 
         {
             GetComponent<UnityEngine.UI.Toggle>().isOn = true;
         }
-        chip = Instantiate(ChipPrefab) as GameObject;
+        chip = Instantiate(ChipPrefab);
         chip.GetComponent<BaccaratChip>().ChangeSprite(ChipIndex);
         chip.transform.localScale = new Vector3(1.25f, 1.25f, 1.0f);
         chip.name = "chip";

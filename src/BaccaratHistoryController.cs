@@ -113,7 +113,7 @@ public class BaccaratHistoryController : MonoBehaviour
             List<Image> temp2 = new List<Image>();
             for (int row = 0; row < maxrow; row++)
             {
-                GameObject tempobj = Instantiate(SlotPrefab) as GameObject;
+                GameObject tempobj = Instantiate(SlotPrefab);
                 tempobj.transform.SetParent(HistorySheet.transform);
                 tempobj.transform.localScale = new Vector3(1.0f, 1.0f, 1.0f);
                 tempobj.name = "icon" + col + " - " + row;

@@ -431,8 +431,8 @@ public class BaccaratMain : MonoBehaviour
         for (int i = 0; i < PlayerCards.Length; i++)
         {
 
-            PlayerCards[i].transform.position = new Vector3((float)(-15 - (i * 1)), 0.75f, PlayerCards[i].transform.position.z);
-            BankerCards[i].transform.position = new Vector3((float)(15 + (i * 1)), 0.75f, BankerCards[i].transform.position.z);
+            PlayerCards[i].transform.position = new Vector3(-15 - i, 0.75f, PlayerCards[i].transform.position.z);
+            BankerCards[i].transform.position = new Vector3(15 + i, 0.75f, BankerCards[i].transform.position.z);
 
             PlayerCards[i].Reset();
             BankerCards[i].Reset();
@@ -827,13 +827,13 @@ public class BaccaratMain : MonoBehaviour
         for (int i = 0; i < PlayerCards.Length; i++)
         {
 
-            GameObject obj1 = (GameObject)Instantiate(CardPrefab);
-            obj1.transform.position = new Vector3(9999, 0f, (float)(-i));
+            GameObject obj1 = Instantiate(CardPrefab);
+            obj1.transform.position = new Vector3(9999, 0f, -i);
             PlayerCards[i] = obj1.GetComponent<BaccaratCard>();
             obj1.name = "PlayerCard " + (i + 1);
 
-            GameObject obj2 = (GameObject)Instantiate(CardPrefab);
-            obj2.transform.position = new Vector3(9999, 0f, (float)(-i));
+            GameObject obj2 = Instantiate(CardPrefab);
+            obj2.transform.position = new Vector3(9999, 0f, -i);
             BankerCards[i] = obj2.GetComponent<BaccaratCard>();
             obj2.name = "BankerCard " + (i + 1);
         }
