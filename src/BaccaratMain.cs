@@ -325,8 +325,7 @@ public class BaccaratMain : MonoBehaviour
         ComputeBalance();
         CancelButton.SetActive(false);
         DealButton.SetActive(false);
-        GameObject[] ar = GameObject.FindGameObjectsWithTag("BetButton");
-        foreach (GameObject obj in ar)
+        foreach (GameObject obj in GameObject.FindGameObjectsWithTag("BetButton"))
         {
             obj.GetComponent<BaccaratBetButton>().Reset();
         }
@@ -349,15 +348,13 @@ public class BaccaratMain : MonoBehaviour
         }
         else
         {
-            int i = 0;
-
             // The current bet starts from copies of the saved lists, so chips added after a rebet
             // stay out of the saved round until the next deal.
             currentAreaBet = new List<int>(prevAreaBet);
             currentChipIndex = new List<int>(prevChipIndex);
             totalBet = previousBet;
 
-            for (i = 0; i < prevAreaBet.Count; i++)
+            for (int i = 0; i < prevAreaBet.Count; i++)
             {
                 this.GetComponent<AudioSource>().PlayOneShot(this.AudioPlaceBet);
                 switch (prevAreaBet[i])
@@ -420,8 +417,7 @@ public class BaccaratMain : MonoBehaviour
         DealButton.SetActive(false);
         EventSystem.SetActive(true);
 
-        GameObject[] ar = GameObject.FindGameObjectsWithTag("BetButton");
-        foreach (GameObject obj in ar)
+        foreach (GameObject obj in GameObject.FindGameObjectsWithTag("BetButton"))
         {
             obj.GetComponent<BaccaratBetButton>().Reset();
             obj.GetComponent<Button>().interactable = true;
@@ -455,8 +451,7 @@ public class BaccaratMain : MonoBehaviour
         EventSystem.SetActive(false);
         CancelButton.SetActive(false);
         DealButton.SetActive(false);
-        GameObject[] ar = GameObject.FindGameObjectsWithTag("BetButton");
-        foreach (GameObject obj in ar)
+        foreach (GameObject obj in GameObject.FindGameObjectsWithTag("BetButton"))
         {
             obj.GetComponent<Button>().interactable = false;
         }
