@@ -822,21 +822,21 @@ public class BaccaratMain : MonoBehaviour
         for (int i = 0; i < PlayerCards.Length; i++)
         {
 
-            GameObject obj1 = Instantiate(CardPrefab);
-            obj1.transform.position = new Vector3(9999, 0f, -i);
-            PlayerCards[i] = obj1.GetComponent<BaccaratCard>();
-            obj1.name = "PlayerCard " + (i + 1);
+            GameObject playerCard = Instantiate(CardPrefab);
+            playerCard.transform.position = new Vector3(9999, 0f, -i);
+            PlayerCards[i] = playerCard.GetComponent<BaccaratCard>();
+            playerCard.name = "PlayerCard " + (i + 1);
 
-            GameObject obj2 = Instantiate(CardPrefab);
-            obj2.transform.position = new Vector3(9999, 0f, -i);
-            BankerCards[i] = obj2.GetComponent<BaccaratCard>();
-            obj2.name = "BankerCard " + (i + 1);
+            GameObject bankerCard = Instantiate(CardPrefab);
+            bankerCard.transform.position = new Vector3(9999, 0f, -i);
+            BankerCards[i] = bankerCard.GetComponent<BaccaratCard>();
+            bankerCard.name = "BankerCard " + (i + 1);
         }
     }
 
     /// <summary>
-    /// Handles both the opening history request (empty result, so bonus stays true and only history
-    /// is shown) and a deal reply (non-empty result, which starts the animation).
+    /// Handles both the opening history request (empty result, so historyOnly stays true and only
+    /// history is shown) and a deal reply (non-empty result, which starts the animation).
     /// </summary>
     public void ReturnedResult(string s)
     {
@@ -890,7 +890,7 @@ public class BaccaratMain : MonoBehaviour
             }
             //Check logout status ends
 
-            bool bonus = true;
+            bool historyOnly = true;
 
             if (slotArcadeResult.ContainsKey("result"))
             {
@@ -901,7 +901,7 @@ public class BaccaratMain : MonoBehaviour
                     else
                     {
                         this.winner = int.Parse(slotArcadeResult["result"].ToString());
-                        bonus = false;
+                        historyOnly = false;
                     }
                 }
                 else {
@@ -948,8 +948,8 @@ public class BaccaratMain : MonoBehaviour
                 MainController.Instance().balance2 = double.Parse(slotArcadeResult["playernewcredit"]);
             }
 
-            print("history  " + bonus);
-            if (!bonus)
+            print("history  " + historyOnly);
+            if (!historyOnly)
             {
                 if (!slotArcadeResult.ContainsKey("winamt"))
                 {
