@@ -103,17 +103,17 @@ public class BaccaratMain : MonoBehaviour
     /// Reads the server's logout reply; if the player was kicked, it goes to login, otherwise it
     /// stores the returned account fields and returns to the game list.
     /// </summary>
-    public void ExitResult(string s)
+    public void ExitResult(string reply)
     {
         EventSystem.SetActive(true);
         BaccaratApi.myCallback -= ExitResult;
-        if (s.IndexOf("connectionfail") > -1)
+        if (reply.IndexOf("connectionfail") > -1)
         {
             Application.LoadLevelAsync("GameContent_"+MainController.Project);
             ErrorNoticeController.Instance.DisplayError("Unable to connect to the server. ");
             return;
         }
-        var json = JsonConvert.DeserializeObject<Dictionary<string, object>>(s);
+        var json = JsonConvert.DeserializeObject<Dictionary<string, object>>(reply);
         if (json.ContainsKey("auth"))
         {
             print(json["auth"]);
@@ -214,9 +214,9 @@ public class BaccaratMain : MonoBehaviour
     /// Area codes: 0 player, 1 tie, 2 banker. Player and banker bets exclude each other; tie can be
     /// combined with either.
     /// </summary>
-    public void PlaceBet(int v)
+    public void PlaceBet(int area)
     {
-        switch (v)
+        switch (area)
         {
             case 0:
                 if (bankerBet > 0)
@@ -253,7 +253,7 @@ public class BaccaratMain : MonoBehaviour
 
         this.GetComponent<AudioSource>().PlayOneShot(this.AudioPlaceBet);
 
-        switch (v)
+        switch (area)
         {
             case 0:
                 playerBet += currentChipValue;
@@ -269,7 +269,7 @@ public class BaccaratMain : MonoBehaviour
                 break;
         }
         // The area and chip lists record each chip in order so Rebet can replay them.
-        currentAreaBet.Add(v);
+        currentAreaBet.Add(area);
         currentChipIndex.Add(this.chipIndex);
         totalBet = playerBet + tieBet + bankerBet;
         // The bet is drawn from balance2 first and only the shortfall from balance, e.g. balance2
@@ -288,11 +288,11 @@ public class BaccaratMain : MonoBehaviour
         RebetButton.SetActive(false);
     }
 
-    public void ChangeChipValue(int v)
+    public void ChangeChipValue(int index)
     {
         this.GetComponent<AudioSource>().PlayOneShot(this.AudioPlaceBet);
-        currentChipValue = ChipValue[v];
-        this.chipIndex = v;
+        currentChipValue = ChipValue[index];
+        this.chipIndex = index;
     }
 
     public void NextMatch()
@@ -464,11 +464,12 @@ public class BaccaratMain : MonoBehaviour
     }
 
     /// <summary>
-    /// Builds a hand whose outcome matches the server's result i, rolling fresh cards and retrying
-    /// until the rolled winner equals i (1 player, 2 tie, 3 banker, as returned by WinnerDecider).
+    /// Builds a hand whose outcome matches the server's result serverWinner, rolling fresh cards and
+    /// retrying until the rolled winner equals it (1 player, 2 tie, 3 banker, as returned by
+    /// WinnerDecider).
     /// Each retry is a recursive call, so the stack grows with the number of attempts.
     /// </summary>
-    void GenerateResult(int i)
+    void GenerateResult(int serverWinner)
     {
 
         // Slot 2 is the optional third card; zero marks "not drawn", which ShowCards tests with
@@ -543,11 +544,11 @@ public class BaccaratMain : MonoBehaviour
 
         }
 
-        // A value of i outside 1..3 never matches, so the recursion would not end; the server
-        // result is passed here unchecked.
-        if (i != winner)
+        // A value of serverWinner outside 1..3 never matches, so the recursion would not end; the
+        // server result is passed here unchecked.
+        if (serverWinner != winner)
         {
-            GenerateResult(i);
+            GenerateResult(serverWinner);
         }
         else
         {
@@ -838,20 +839,20 @@ public class BaccaratMain : MonoBehaviour
     /// Handles both the opening history request (empty result, so historyOnly stays true and only
     /// history is shown) and a deal reply (non-empty result, which starts the animation).
     /// </summary>
-    public void ReturnedResult(string s)
+    public void ReturnedResult(string reply)
     {
-        print(s);
+        print(reply);
         // The handler unsubscribes first so each request triggers it once.
         BaccaratApi.myCallback -= ReturnedResult;
         if(LoadingController.Instance())
             LoadingController.Instance().HideLoading();
-        if (s.IndexOf("connectionfail") > -1)
+        if (reply.IndexOf("connectionfail") > -1)
         {
             ReopenBets();
             ErrorNoticeController.Instance.DisplayError("Unable to connect to the server. ");
             return;
         }
-        var json = JsonConvert.DeserializeObject<Dictionary<string, object>>(s);
+        var json = JsonConvert.DeserializeObject<Dictionary<string, object>>(reply);
 
         if (json.ContainsKey("slotArcadeResult"))
         {
