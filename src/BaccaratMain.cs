@@ -297,7 +297,7 @@ public class BaccaratMain : MonoBehaviour
 
     public void NextMatch()
     {
-        Demo();
+        RequestResult();
     }
 
     /// <summary>
@@ -310,7 +310,7 @@ public class BaccaratMain : MonoBehaviour
         previousBet = totalBet;
         prevAreaBet = new List<int>(currentAreaBet);
         prevChipIndex = new List<int>(currentChipIndex);
-        Demo();
+        RequestResult();
     }
 
     public void CancelBet()
@@ -446,7 +446,7 @@ public class BaccaratMain : MonoBehaviour
     /// Disables input and every bet button until the server reply arrives; the odds and stakes are
     /// sent as player_tie_banker joined by underscores.
     /// </summary>
-    void Demo()
+    void RequestResult()
     {
         EventSystem.SetActive(false);
         CancelButton.SetActive(false);
@@ -982,9 +982,9 @@ public class BaccaratMain : MonoBehaviour
     }
 
     /// <summary>
-    /// Undoes Demo's lock when a reply brings no round (a failed, refused or unreadable deal, or
-    /// the opening history): input and the bet buttons come back, and deal and cancel show while a
-    /// bet is placed.
+    /// Undoes RequestResult's lock when a reply brings no round (a failed, refused or unreadable
+    /// deal, or the opening history): input and the bet buttons come back, and deal and cancel show
+    /// while a bet is placed.
     /// </summary>
     void ReopenBets()
     {
