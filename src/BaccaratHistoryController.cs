@@ -34,14 +34,14 @@ public class BaccaratHistoryController : MonoBehaviour
         return false;
     }
 
-    public void AssignResultHistory(string r)
+    public void AssignResultHistory(string history)
     {
-        print(r + "    " + r.Length);
-        // r.Length is evaluated before the null test, so a null string throws here.
-        if (r.Length > 0 && r != null)
+        print(history + "    " + history.Length);
+        // history.Length is evaluated before the null test, so a null string throws here.
+        if (history.Length > 0 && history != null)
         {
             // Separators removed; at most 21 digits, filling the 7x3 grid.
-            string tempresult = r.Replace("|", string.Empty);
+            string tempresult = history.Replace("|", string.Empty);
             if (tempresult.Length > 21)
             {
                 tempresult = tempresult.Substring(0, 21);
@@ -109,19 +109,19 @@ public class BaccaratHistoryController : MonoBehaviour
         int maxcol = 7;
         for (int col = 0; col < maxcol; col++)
         {
-            List<int> temp = new List<int>();
-            List<Image> temp2 = new List<Image>();
+            List<int> slotResults = new List<int>();
+            List<Image> slotIcons = new List<Image>();
             for (int row = 0; row < maxrow; row++)
             {
-                GameObject tempobj = Instantiate(SlotPrefab);
-                tempobj.transform.SetParent(HistorySheet.transform);
-                tempobj.transform.localScale = new Vector3(1.0f, 1.0f, 1.0f);
-                tempobj.name = "icon" + col + " - " + row;
-                temp2.Add(tempobj.GetComponent<Image>());
-                temp.Add(0);
+                GameObject slot = Instantiate(SlotPrefab);
+                slot.transform.SetParent(HistorySheet.transform);
+                slot.transform.localScale = new Vector3(1.0f, 1.0f, 1.0f);
+                slot.name = "icon" + col + " - " + row;
+                slotIcons.Add(slot.GetComponent<Image>());
+                slotResults.Add(0);
             }
-            result.Add(temp);
-            icon.Add(temp2);
+            result.Add(slotResults);
+            icon.Add(slotIcons);
         }
     }
 }
