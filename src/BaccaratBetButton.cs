@@ -13,9 +13,9 @@ public class BaccaratBetButton : MonoBehaviour
 	
 	}
 
-    public void PlaceChip(Vector2 v, int index)
+    public void PlaceChip(Vector2 start, int index)
     {
-        GameObject chip = Instantiate (ChipPrefab, new Vector3(v.x, v.y, 0), Quaternion.identity) as GameObject;
+        GameObject chip = Instantiate (ChipPrefab, new Vector3(start.x, start.y, 0), Quaternion.identity) as GameObject;
         chip.GetComponent<BaccaratChip>().ChangeSprite(index);
         chip.transform.SetParent(transform);
         // Chip lands at a random spot in a MaxWidth x MaxHeight box centred on the button.

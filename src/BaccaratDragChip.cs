@@ -38,27 +38,27 @@ public class BaccaratDragChip : MonoBehaviour, IBeginDragHandler, IDragHandler, 
         // table.
         if (chip.GetComponent<BaccaratChip>().BetArea == true)
         {
-            GameObject[] bet = GameObject.FindGameObjectsWithTag("BetButton");
-            if (bet.Length > 0)
+            GameObject[] betButtons = GameObject.FindGameObjectsWithTag("BetButton");
+            if (betButtons.Length > 0)
             {
-                BaccaratBetButton closest = bet[0].GetComponent<BaccaratBetButton>();
+                BaccaratBetButton closest = betButtons[0].GetComponent<BaccaratBetButton>();
                 float dist = 0;
                 Vector2 position = new Vector2(chip.transform.position.x, chip.transform.position.y);
-                for (int i = 0; i < bet.Length; i++)
+                for (int i = 0; i < betButtons.Length; i++)
                 {
-                    // dist 0 marks no distance yet, so bet[0] is measured first; a chip exactly on
+                    // dist 0 marks no distance yet, so betButtons[0] is measured first; a chip exactly on
                     // a later button can still make that button the new start.
                     if (dist == 0)
                     {
-                        dist = Vector2.Distance(position, new Vector2(bet[i].transform.position.x, bet[i].transform.position.y));
+                        dist = Vector2.Distance(position, new Vector2(betButtons[i].transform.position.x, betButtons[i].transform.position.y));
                     }
                     else
                     {
-                        float temp = Vector2.Distance(position, new Vector2(bet[i].transform.position.x, bet[i].transform.position.y));
+                        float temp = Vector2.Distance(position, new Vector2(betButtons[i].transform.position.x, betButtons[i].transform.position.y));
                         if (temp < dist)
                         {
                             dist = temp;
-                            closest = bet[i].GetComponent<BaccaratBetButton>();
+                            closest = betButtons[i].GetComponent<BaccaratBetButton>();
                         }
                     }
                 }
