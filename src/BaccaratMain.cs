@@ -103,17 +103,17 @@ public class BaccaratMain : MonoBehaviour
     /// Reads the server's logout reply; if the player was kicked, it goes to login, otherwise it
     /// stores the returned account fields and returns to the game list.
     /// </summary>
-    public void ExitResult(string s)
+    public void ExitResult(string reply)
     {
         EventSystem.SetActive(true);
         BaccaratApi.myCallback -= ExitResult;
-        if (s.IndexOf("connectionfail") > -1)
+        if (reply.IndexOf("connectionfail") > -1)
         {
             Application.LoadLevelAsync("GameContent_"+MainController.Project);
             ErrorNoticeController.Instance.DisplayError("Unable to connect to the server. ");
             return;
         }
-        var json = JsonConvert.DeserializeObject<Dictionary<string, object>>(s);
+        var json = JsonConvert.DeserializeObject<Dictionary<string, object>>(reply);
         if (json.ContainsKey("auth"))
         {
             print(json["auth"]);
@@ -214,9 +214,9 @@ public class BaccaratMain : MonoBehaviour
     /// Area codes: 0 player, 1 tie, 2 banker. Player and banker bets exclude each other; tie can be
     /// combined with either.
     /// </summary>
-    public void PlaceBet(int v)
+    public void PlaceBet(int area)
     {
-        switch (v)
+        switch (area)
         {
             case 0:
                 if (bankerBet > 0)
@@ -253,7 +253,7 @@ public class BaccaratMain : MonoBehaviour
 
         this.GetComponent<AudioSource>().PlayOneShot(this.AudioPlaceBet);
 
-        switch (v)
+        switch (area)
         {
             case 0:
                 playerBet += currentChipValue;
@@ -269,7 +269,7 @@ public class BaccaratMain : MonoBehaviour
                 break;
         }
         // The area and chip lists record each chip in order so Rebet can replay them.
-        currentAreaBet.Add(v);
+        currentAreaBet.Add(area);
         currentChipIndex.Add(this.chipIndex);
         totalBet = playerBet + tieBet + bankerBet;
         // The bet is drawn from balance2 first and only the shortfall from balance, e.g. balance2
@@ -288,16 +288,16 @@ public class BaccaratMain : MonoBehaviour
         RebetButton.SetActive(false);
     }
 
-    public void ChangeChipValue(int v)
+    public void ChangeChipValue(int index)
     {
         this.GetComponent<AudioSource>().PlayOneShot(this.AudioPlaceBet);
-        currentChipValue = ChipValue[v];
-        this.chipIndex = v;
+        currentChipValue = ChipValue[index];
+        this.chipIndex = index;
     }
 
     public void NextMatch()
     {
-        Demo();
+        RequestResult();
     }
 
     /// <summary>
@@ -310,7 +310,7 @@ public class BaccaratMain : MonoBehaviour
         previousBet = totalBet;
         prevAreaBet = new List<int>(currentAreaBet);
         prevChipIndex = new List<int>(currentChipIndex);
-        Demo();
+        RequestResult();
     }
 
     public void CancelBet()
@@ -325,8 +325,7 @@ public class BaccaratMain : MonoBehaviour
         ComputeBalance();
         CancelButton.SetActive(false);
         DealButton.SetActive(false);
-        GameObject[] ar = GameObject.FindGameObjectsWithTag("BetButton");
-        foreach (GameObject obj in ar)
+        foreach (GameObject obj in GameObject.FindGameObjectsWithTag("BetButton"))
         {
             obj.GetComponent<BaccaratBetButton>().Reset();
         }
@@ -349,15 +348,13 @@ public class BaccaratMain : MonoBehaviour
         }
         else
         {
-            int i = 0;
-
             // The current bet starts from copies of the saved lists, so chips added after a rebet
             // stay out of the saved round until the next deal.
             currentAreaBet = new List<int>(prevAreaBet);
             currentChipIndex = new List<int>(prevChipIndex);
             totalBet = previousBet;
 
-            for (i = 0; i < prevAreaBet.Count; i++)
+            for (int i = 0; i < prevAreaBet.Count; i++)
             {
                 this.GetComponent<AudioSource>().PlayOneShot(this.AudioPlaceBet);
                 switch (prevAreaBet[i])
@@ -420,8 +417,7 @@ public class BaccaratMain : MonoBehaviour
         DealButton.SetActive(false);
         EventSystem.SetActive(true);
 
-        GameObject[] ar = GameObject.FindGameObjectsWithTag("BetButton");
-        foreach (GameObject obj in ar)
+        foreach (GameObject obj in GameObject.FindGameObjectsWithTag("BetButton"))
         {
             obj.GetComponent<BaccaratBetButton>().Reset();
             obj.GetComponent<Button>().interactable = true;
@@ -431,8 +427,8 @@ public class BaccaratMain : MonoBehaviour
         for (int i = 0; i < PlayerCards.Length; i++)
         {
 
-            PlayerCards[i].transform.position = new Vector3((float)(-15 - (i * 1)), 0.75f, PlayerCards[i].transform.position.z);
-            BankerCards[i].transform.position = new Vector3((float)(15 + (i * 1)), 0.75f, BankerCards[i].transform.position.z);
+            PlayerCards[i].transform.position = new Vector3(-15 - i, 0.75f, PlayerCards[i].transform.position.z);
+            BankerCards[i].transform.position = new Vector3(15 + i, 0.75f, BankerCards[i].transform.position.z);
 
             PlayerCards[i].Reset();
             BankerCards[i].Reset();
@@ -450,13 +446,12 @@ public class BaccaratMain : MonoBehaviour
     /// Disables input and every bet button until the server reply arrives; the odds and stakes are
     /// sent as player_tie_banker joined by underscores.
     /// </summary>
-    void Demo()
+    void RequestResult()
     {
         EventSystem.SetActive(false);
         CancelButton.SetActive(false);
         DealButton.SetActive(false);
-        GameObject[] ar = GameObject.FindGameObjectsWithTag("BetButton");
-        foreach (GameObject obj in ar)
+        foreach (GameObject obj in GameObject.FindGameObjectsWithTag("BetButton"))
         {
             obj.GetComponent<Button>().interactable = false;
         }
@@ -469,11 +464,12 @@ public class BaccaratMain : MonoBehaviour
     }
 
     /// <summary>
-    /// Builds a hand whose outcome matches the server's result i, rolling fresh cards and retrying
-    /// until the rolled winner equals i (1 player, 2 tie, 3 banker, as returned by WinnerDecider).
+    /// Builds a hand whose outcome matches the server's result serverWinner, rolling fresh cards and
+    /// retrying until the rolled winner equals it (1 player, 2 tie, 3 banker, as returned by
+    /// WinnerDecider).
     /// Each retry is a recursive call, so the stack grows with the number of attempts.
     /// </summary>
-    void GenerateResult(int i)
+    void GenerateResult(int serverWinner)
     {
 
         // Slot 2 is the optional third card; zero marks "not drawn", which ShowCards tests with
@@ -548,11 +544,11 @@ public class BaccaratMain : MonoBehaviour
 
         }
 
-        // A value of i outside 1..3 never matches, so the recursion would not end; the server
-        // result is passed here unchecked.
-        if (i != winner)
+        // A value of serverWinner outside 1..3 never matches, so the recursion would not end; the
+        // server result is passed here unchecked.
+        if (serverWinner != winner)
         {
-            GenerateResult(i);
+            GenerateResult(serverWinner);
         }
         else
         {
@@ -827,36 +823,36 @@ public class BaccaratMain : MonoBehaviour
         for (int i = 0; i < PlayerCards.Length; i++)
         {
 
-            GameObject obj1 = (GameObject)Instantiate(CardPrefab);
-            obj1.transform.position = new Vector3(9999, 0f, (float)(-i));
-            PlayerCards[i] = obj1.GetComponent<BaccaratCard>();
-            obj1.name = "PlayerCard " + (i + 1);
+            GameObject playerCard = Instantiate(CardPrefab);
+            playerCard.transform.position = new Vector3(9999, 0f, -i);
+            PlayerCards[i] = playerCard.GetComponent<BaccaratCard>();
+            playerCard.name = "PlayerCard " + (i + 1);
 
-            GameObject obj2 = (GameObject)Instantiate(CardPrefab);
-            obj2.transform.position = new Vector3(9999, 0f, (float)(-i));
-            BankerCards[i] = obj2.GetComponent<BaccaratCard>();
-            obj2.name = "BankerCard " + (i + 1);
+            GameObject bankerCard = Instantiate(CardPrefab);
+            bankerCard.transform.position = new Vector3(9999, 0f, -i);
+            BankerCards[i] = bankerCard.GetComponent<BaccaratCard>();
+            bankerCard.name = "BankerCard " + (i + 1);
         }
     }
 
     /// <summary>
-    /// Handles both the opening history request (empty result, so bonus stays true and only history
-    /// is shown) and a deal reply (non-empty result, which starts the animation).
+    /// Handles both the opening history request (empty result, so historyOnly stays true and only
+    /// history is shown) and a deal reply (non-empty result, which starts the animation).
     /// </summary>
-    public void ReturnedResult(string s)
+    public void ReturnedResult(string reply)
     {
-        print(s);
+        print(reply);
         // The handler unsubscribes first so each request triggers it once.
         BaccaratApi.myCallback -= ReturnedResult;
         if(LoadingController.Instance())
             LoadingController.Instance().HideLoading();
-        if (s.IndexOf("connectionfail") > -1)
+        if (reply.IndexOf("connectionfail") > -1)
         {
             ReopenBets();
             ErrorNoticeController.Instance.DisplayError("Unable to connect to the server. ");
             return;
         }
-        var json = JsonConvert.DeserializeObject<Dictionary<string, object>>(s);
+        var json = JsonConvert.DeserializeObject<Dictionary<string, object>>(reply);
 
         if (json.ContainsKey("slotArcadeResult"))
         {
@@ -895,7 +891,7 @@ public class BaccaratMain : MonoBehaviour
             }
             //Check logout status ends
 
-            bool bonus = true;
+            bool historyOnly = true;
 
             if (slotArcadeResult.ContainsKey("result"))
             {
@@ -906,7 +902,7 @@ public class BaccaratMain : MonoBehaviour
                     else
                     {
                         this.winner = int.Parse(slotArcadeResult["result"].ToString());
-                        bonus = false;
+                        historyOnly = false;
                     }
                 }
                 else {
@@ -953,8 +949,8 @@ public class BaccaratMain : MonoBehaviour
                 MainController.Instance().balance2 = double.Parse(slotArcadeResult["playernewcredit"]);
             }
 
-            print("history  " + bonus);
-            if (!bonus)
+            print("history  " + historyOnly);
+            if (!historyOnly)
             {
                 if (!slotArcadeResult.ContainsKey("winamt"))
                 {
@@ -986,9 +982,9 @@ public class BaccaratMain : MonoBehaviour
     }
 
     /// <summary>
-    /// Undoes Demo's lock when a reply brings no round (a failed, refused or unreadable deal, or
-    /// the opening history): input and the bet buttons come back, and deal and cancel show while a
-    /// bet is placed.
+    /// Undoes RequestResult's lock when a reply brings no round (a failed, refused or unreadable
+    /// deal, or the opening history): input and the bet buttons come back, and deal and cancel show
+    /// while a bet is placed.
     /// </summary>
     void ReopenBets()
     {
