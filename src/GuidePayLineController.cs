@@ -24,7 +24,7 @@ public class GuidePayLineController : MonoBehaviour {
 		print(lines);
 		for(int i = 0; i < lines; i++)
 		{
-			GameObject payline = Instantiate(PayLinePrefab) as GameObject;
+			GameObject payline = Instantiate(PayLinePrefab);
 			// Line labels are 1-based.
 			payline.GetComponent<GuidePayLineDisplay>().TextLine.text = "LINE " + (i + 1);
 			

@@ -18,7 +18,7 @@ public class SlotMachineApiController : MonoBehaviour
 	public static SlotMachineApiController Instance ()
     {
 		if (instance == null) {
-			instance = new GameObject("SlotAPI").AddComponent<SlotMachineApiController>() as SlotMachineApiController;	
+			instance = new GameObject("SlotAPI").AddComponent<SlotMachineApiController>();	
 		}
 		
 		return instance;

@@ -948,7 +948,7 @@ public class SlotMachineMainController : MonoBehaviour {
 		
 		for(int i = 0; i < TotalReel; i++)
 	    {
-	        GameObject clone = Instantiate(ReelPrefab) as GameObject;
+	        GameObject clone = Instantiate(ReelPrefab);
 	        clone.transform.SetParent(ReelHolder.transform);
 	        clone.transform.localScale = new Vector3(1f,1f,1f);
 		
