@@ -329,17 +329,14 @@ public class SlotMachineController : MonoBehaviour
 		PayLineController.ShowBetLine(currentLine);
 		PayLineController.HideBetLine();
 
-		int i=0;
-
 		// split result by ','
 		string[] resultList = result.Split(',');
 
-		for(i=0;i<TotalReel; i++)
+		for(int i=0;i<TotalReel; i++)
 		{
 			List<int> singleResult = new List<int>();
 
-			int x =0;
-			for(x=0;x<TotalRow;x++)
+			for(int x=0;x<TotalRow;x++)
 			{
 				int n = i + (TotalReel*x);
 				singleResult.Insert(0,ConvertToNum(resultList[n]));
@@ -379,9 +376,7 @@ public class SlotMachineController : MonoBehaviour
 			"volume",0,
 			"easetype","linear"));
 
-		int i=0;
-
-		for(i=0;i<TotalReel;i++)
+		for(int i=0;i<TotalReel;i++)
 		{
 
 			reels[i].GetComponent<SlotMachineReelControllerv2>().StopReelSpin();
@@ -418,7 +413,7 @@ public class SlotMachineController : MonoBehaviour
 			{
 				// Second value is the count-up time: 0.8 seconds per winning line, so 3 lines take
 				// 2.4 seconds.
-				EffectController.SendMessage("WinCredit",new object[]{winAmount,(float)lineResult.Length*(float)0.8f});
+				EffectController.SendMessage("WinCredit",new object[]{winAmount,lineResult.Length*0.8f});
 			}
 
 			yield return new WaitForSeconds(0.1f);
@@ -704,7 +699,7 @@ public class SlotMachineController : MonoBehaviour
 		}
 	}
 
-	public void ServerResult(string r)
+	public void ServerResult(string reply)
 	{
 		if(LoadingController.Instance())
 		{
@@ -715,7 +710,7 @@ public class SlotMachineController : MonoBehaviour
 		
 		// Transport failure: the spin state and the balances shown are reset so the player can try
 		// again.
-		if(r.IndexOf("connectionfail")>-1)
+		if(reply.IndexOf("connectionfail")>-1)
 		{
 			spinning = false;
 			middleEnable = true;
@@ -728,7 +723,7 @@ public class SlotMachineController : MonoBehaviour
 		bool success = true;
 		bool isHistory = false;
 		
-		Dictionary<string, object> dict = Newtonsoft.Json.JsonConvert.DeserializeObject<Dictionary<string, object>>(r);
+		Dictionary<string, object> dict = Newtonsoft.Json.JsonConvert.DeserializeObject<Dictionary<string, object>>(reply);
 		
 		if(dict.ContainsKey("slotArcadeResult"))
 		{
@@ -1004,8 +999,7 @@ public class SlotMachineController : MonoBehaviour
 		reels = new List<GameObject>();
 		for(int i=0;i<TotalReel;i++)
 		{
-			GameObject go = GameObject.Instantiate(ReelPrefab);
-			reels.Add(go);
+			reels.Add(GameObject.Instantiate(ReelPrefab));
 			reels[i].transform.SetParent(ReelHolder.transform);
 			reels[i].transform.localScale = new Vector3(1,1,1);
 		}
@@ -1158,10 +1152,9 @@ public class SlotMachineController : MonoBehaviour
 		// Win lines are 1-based, SlotLine is 0-based.
 		i--;
 		Dictionary<int,int> iconCount = new Dictionary<int, int>();
-		int x;
 		int wildcount = 0;
 		string[] line = LineManager.SlotLine[i].PositionLine.Split(',');
-		for(x=0;x<line.Length;x++)
+		for(int x=0;x<line.Length;x++)
 		{
 			int iconResult = reels[x].GetComponent<SlotMachineReelControllerv2>().result[int.Parse(line[x])];
 			if(iconCount.ContainsKey(iconResult))
@@ -1192,9 +1185,9 @@ public class SlotMachineController : MonoBehaviour
 			{
 				// Icons light up left to right, stopping at the first reel that neither matches
 				// nor is wild.
-				for(x=0;x<line.Length;x++)
+				for(int x=0;x<line.Length;x++)
 				{
-					if(reels[x].GetComponent<SlotMachineReelControllerv2>().result[int.Parse(line[x])]==int.Parse(entry.Key+"")||
+					if(reels[x].GetComponent<SlotMachineReelControllerv2>().result[int.Parse(line[x])]==entry.Key||
 					   reels[x].GetComponent<SlotMachineReelControllerv2>().result[int.Parse(line[x])]==11)
 					{
 						// ReelIconRef is offset by one from result, presumably an extra icon above
