@@ -120,7 +120,7 @@ public class SlotMachineMainController : MonoBehaviour {
 		
 		TextWin.text = "0";
 		
-		if((int)MainController.Instance().CurrentLanguage == 0)
+		if(MainController.Instance().CurrentLanguage == MainController.Language.English)
 		{
 			TextInfo.text = "Welcome!";
 		}
@@ -530,7 +530,7 @@ public class SlotMachineMainController : MonoBehaviour {
 		{
 			GetComponent<AudioSource>().PlayOneShot(WinFreeSpinClip);
 			
-			if((int)MainController.Instance().CurrentLanguage == 0)
+			if(MainController.Instance().CurrentLanguage == MainController.Language.English)
 			{
 				TextInfo.text = "Congratulation! You have win " + freeSpin + " free spin!";
 			}
@@ -566,7 +566,7 @@ public class SlotMachineMainController : MonoBehaviour {
 			GetComponent<AudioSource>().PlayOneShot(WinClip);
 			
 			
-			if((int)MainController.Instance().CurrentLanguage == 0)
+			if(MainController.Instance().CurrentLanguage == MainController.Language.English)
 			{
 				TextInfo.text = "Win Line : " + winRow;
 			}
@@ -593,7 +593,7 @@ public class SlotMachineMainController : MonoBehaviour {
 				LineController.ShowOnlyNumber(true,i);
 			}
 			
-			if((int)MainController.Instance().CurrentLanguage == 0)
+			if(MainController.Instance().CurrentLanguage == MainController.Language.English)
 			{
 				TextInfo.text = "Better luck next time  : )";	
 			}
@@ -755,7 +755,7 @@ public class SlotMachineMainController : MonoBehaviour {
 						LineController.ShowLine(true,i);
 					}
 					
-					if((int)MainController.Instance().CurrentLanguage == 0)
+					if(MainController.Instance().CurrentLanguage == MainController.Language.English)
 					{
 						TextInfo.text += " You have " + freeSpin + " free spin remaining.";
 					}
@@ -819,7 +819,7 @@ public class SlotMachineMainController : MonoBehaviour {
 		}
 		else if(valid)
 		{
-			if((int)MainController.Instance().CurrentLanguage == 0)
+			if(MainController.Instance().CurrentLanguage == MainController.Language.English)
 			{
 				TextInfo.text = "~ Good Luck ~";
 			}
