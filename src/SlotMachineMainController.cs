@@ -129,8 +129,7 @@ public class SlotMachineMainController : MonoBehaviour {
 			TextInfo.text = "欢迎！";
 		}
 		
-		GameObject g = new GameObject("SpinAudioSource");
-		SpinAudioSource = g.AddComponent<AudioSource>();
+		SpinAudioSource = new GameObject("SpinAudioSource").AddComponent<AudioSource>();
 		
 		SpinAudioSource.playOnAwake = false;
 		SpinAudioSource.clip = SpinningClip;
@@ -218,18 +217,18 @@ public class SlotMachineMainController : MonoBehaviour {
 	}
 	#endregion
 
-	public void ExitResult(string s)
+	public void ExitResult(string reply)
 	{
 		SlotMachineApiController.myCallback -= ExitResult;
 		// The API layer reports a failed connection as a string containing "connectionfail"
 		// instead of JSON.
-		if(s.IndexOf("connectionfail") > -1)//check if cannot connect
+		if(reply.IndexOf("connectionfail") > -1)//check if cannot connect
 		{
 			Application.LoadLevelAsync("GameContent_" + MainController.Project);
 			ErrorNoticeController.Instance.DisplayError("Unable to connect to the server. ");
 			return;
 		}
-		Dictionary<string,object> _Jsons = JsonConvert.DeserializeObject<Dictionary<string,object>>(s);
+		Dictionary<string,object> _Jsons = JsonConvert.DeserializeObject<Dictionary<string,object>>(reply);
 		
 		if(_Jsons.ContainsKey("auth"))
 		{
@@ -421,18 +420,18 @@ public class SlotMachineMainController : MonoBehaviour {
 		
         for(int i = 0; i < TotalReel; i++)
         {
-            List<int> temp = new List<int>();
+            List<int> reelResult = new List<int>();
             for(int j = 0; j < TotalRow; j++)
             {
                 // The server string is row-major: cell (reel i, row j) is at i + TotalReel*j. With
                 // 5 reels, reel 1 row 2 is index 11.
-                int a = i + (TotalReel * j);
+                int cell = i + (TotalReel * j);
                 // Inserting at the front reverses the rows, so the last server row comes first in
                 // the list.
-                temp.Insert(0, Instance().ConvertToNum(resultIcons[a]));
+                reelResult.Insert(0, Instance().ConvertToNum(resultIcons[cell]));
             }
             
-            ReelList[i].GetComponent<SlotMachineReelController>().SetReelResult(temp,i);
+            ReelList[i].GetComponent<SlotMachineReelController>().SetReelResult(reelResult,i);
         }
 	}
 
@@ -517,8 +516,6 @@ public class SlotMachineMainController : MonoBehaviour {
 	
 	private IEnumerator ComputeResult()
 	{
-		int i = 0;
-		
 		yield return new WaitForSeconds(1f);
 		
 		TextBalance.text = MainController.Instance().balance.ToString("f2");
@@ -558,7 +555,7 @@ public class SlotMachineMainController : MonoBehaviour {
 			lineResult = winRow.Split(new char[1]{','});
 			currentLineIndex = 0;
 			
-			for(i = 1; i<= currentLine;i++)
+			for(int i = 1; i<= currentLine;i++)
 			{
 				LineController.ShowLine(false,i);
 			}
@@ -588,7 +585,7 @@ public class SlotMachineMainController : MonoBehaviour {
 		}
 		else
 		{
-			for(i = 1; i <= currentLine; i++)
+			for(int i = 1; i <= currentLine; i++)
 			{
 				LineController.ShowOnlyNumber(true,i);
 			}
@@ -647,11 +644,11 @@ public class SlotMachineMainController : MonoBehaviour {
 		SlotMachineApiController.myCallback += ServerResult;
 	}
 	
-	public void ServerResult(string r)
+	public void ServerResult(string reply)
 	{
 		SlotMachineApiController.myCallback -= ServerResult;
 		
-		if(r.IndexOf("connectionfail") > -1)//check if cannot connect
+		if(reply.IndexOf("connectionfail") > -1)//check if cannot connect
 		{
 			spinning = false;
 			ButtonCenter.GetComponent<Button>().interactable = true;
@@ -662,7 +659,7 @@ public class SlotMachineMainController : MonoBehaviour {
 		bool valid = true;
 		bool FromHistory = false;
 		
-		Dictionary<string,object> _Jsons = JsonConvert.DeserializeObject<Dictionary<string,object>>(r);
+		Dictionary<string,object> _Jsons = JsonConvert.DeserializeObject<Dictionary<string,object>>(reply);
 		
 		if(_Jsons.ContainsKey("slotArcadeResult"))
 		{
@@ -967,17 +964,17 @@ public class SlotMachineMainController : MonoBehaviour {
 	
 	private List<List<int>> GenerateResult()
 	{
-		List<List<int>> r = new List<List<int>>();
+		List<List<int>> results = new List<List<int>>();
 		for(int i =0; i< TotalReel; i++)
 		{
-			List<int> l = new List<int>();
+			List<int> reel = new List<int>();
 			for(int j = 0; j < TotalRow; j++)
 			{
-				l.Add(Random.Range(0,MaxIcon));
+				reel.Add(Random.Range(0,MaxIcon));
 			}
-			r.Add(l);
+			results.Add(reel);
 		}
-		return r;
+		return results;
 	}
 	#endregion
 	
