@@ -86,11 +86,11 @@ public class SlotMachineReelController : MonoBehaviour {
     void Swingback() {
 
         gameObject.GetComponent<RectTransform>().anchoredPosition = new Vector2(gameObject.GetComponent<RectTransform>().anchoredPosition.x, 0);
-        int c = SlotMachineMainController.Instance().MaxIcon;
+        int iconCount = SlotMachineMainController.Instance().MaxIcon;
 
         // Icons are placed back on their starting slots from Init; this loops up to MaxIcon, which
         // is also the count of icons created.
-        for(int i = 0; i < c; i++) {
+        for(int i = 0; i < iconCount; i++) {
             reelIcon[i].GetComponent<RectTransform>().anchoredPosition = new Vector2(0, (i - offset) * reelIconHeight);
         }
 
@@ -111,8 +111,8 @@ public class SlotMachineReelController : MonoBehaviour {
         iTween.ValueTo(gameObject, iTween.Hash("from", 0, "to", SlotMachineMainController.Instance().MaxReelSpinSpeed, "time", 1, "onupdate", "UpdateSpeed", "easetype", iTween.EaseType.easeOutQuad, "delay", (delay * .25f)));
     }
 
-    public void SetReelResult(List<int> r, int delay) {
-        result = r;
+    public void SetReelResult(List<int> reelResult, int delay) {
+        result = reelResult;
         Invoke("StopReel", (delay * .25f));
     }
     
@@ -133,14 +133,14 @@ public class SlotMachineReelController : MonoBehaviour {
     void Init() {
         reelIconHeight = SlotMachineMainController.Instance().ReelIconPrefab.GetComponent<RectTransform>().rect.height;
 
-        int c = SlotMachineMainController.Instance().MaxIcon;
+        int iconCount = SlotMachineMainController.Instance().MaxIcon;
 
         // offset is half the icon count rounded down, which puts the middle icon at y 0. With 5
         // icons it is 2, so the slots run from -2 to 2 icon heights.
-        offset = (int)(c % 2 != 0 ? (c-1) * .5f : c*.5f);
+        offset = (int)(iconCount % 2 != 0 ? (iconCount-1) * .5f : iconCount*.5f);
 
-        for(int i = 0; i < c; i++) {
-            GameObject icon = Instantiate<GameObject>(SlotMachineMainController.Instance().ReelIconPrefab);
+        for(int i = 0; i < iconCount; i++) {
+            GameObject icon = Instantiate(SlotMachineMainController.Instance().ReelIconPrefab);
             // Names count from 1 - offset so the name check in FixedUpdate finds the icon for each
             // result index.
             icon.name = "icon " + (i - offset + 1);
