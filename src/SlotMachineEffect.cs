@@ -17,17 +17,17 @@ public class SlotMachineEffect : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// o[0] is the amount counted up to and o[1] the duration in seconds, both converted from boxed
+	/// args[0] is the amount counted up to and args[1] the duration in seconds, both converted from boxed
 	/// floats.
 	/// </summary>
-	public void WinCredit(object[] o)
+	public void WinCredit(object[] args)
 	{
 		GroupWin.SetActive(true);
 
 		iTween.ValueTo(gameObject,iTween.Hash(
 			"from",0,
-			"to",System.Convert.ToSingle(o[0]),
-			"time",System.Convert.ToSingle(o[1]),
+			"to",System.Convert.ToSingle(args[0]),
+			"time",System.Convert.ToSingle(args[1]),
 			"onupdate","UpdateWinText")
 		);
 	}
@@ -69,21 +69,21 @@ public class SlotMachineEffect : MonoBehaviour {
 		GroupFreeSpin.SetActive(false);
 	}
 
-	public void ToggleAutoSpin(bool b)
+	public void ToggleAutoSpin(bool on)
 	{
-		GroupAutoSpin.GetComponent<Animator>().enabled = b;
+		GroupAutoSpin.GetComponent<Animator>().enabled = on;
 	}
 
 	public void AnimateBalance()
 	{
-		float b = float.Parse(TextBalance.text);
-		float w = float.Parse(TextTotalWin.text);
+		float balance = float.Parse(TextBalance.text);
+		float win = float.Parse(TextTotalWin.text);
 
 		// Duration grows with the win, 1 second plus 1 ms per unit; a 500 win takes 1.5 seconds.
 		iTween.ValueTo(gameObject,iTween.Hash(
-			"from",b,
-			"to",(b+w),
-			"time",(1+(w*0.001f)),
+			"from",balance,
+			"to",(balance+win),
+			"time",(1+(win*0.001f)),
 			"easetype","linear",
 			"onupdate","AnimatingBalance"));
 	}
