@@ -32,11 +32,11 @@ public delegate void  Callback(string fromserver);
 		return instance;
 	}
 
-	public static void GetResult(string ssid , string playerid ,int  slotid , int isfreegame ,string requestid, string payrate,string betamt){
+	public static void GetResult(string ssid , string playerid ,int  gameid , int isfreegame ,string requestid, string payrate,string betamt){
 		WWWForm sendform = new WWWForm ();
 		sendform.AddField ("ssid", ssid);
 		sendform.AddField ("playerid", playerid);
-		sendform.AddField ("gameid", slotid);
+		sendform.AddField ("gameid", gameid);
 		sendform.AddField ("isfreegame", isfreegame);
 		sendform.AddField ("requestid", requestid);
 		sendform.AddField ("payrate", payrate);
