@@ -178,13 +178,13 @@ public class DragonTigerMain : MonoBehaviour
     }
 
     /// <summary>
-    /// Input stays disabled until ExitResult runs; 2 is the same game id as GameID.
+    /// Input stays disabled until ExitResult runs.
     /// </summary>
     public void ExitGame() {
         EventSystem.SetActive(false);
         LoadingController.Instance().ShowLoading();
         DragonTigerApi.myCallback += ExitResult;
-        DragonTigerApi.ExitGame(MainController.Instance().ssid, MainController.Instance().username, 2);
+        DragonTigerApi.ExitGame(MainController.Instance().ssid, MainController.Instance().username, GameID);
     }
     /// <summary>
     /// The handler unsubscribes first so a later callback on the shared event does not run it
@@ -775,7 +775,7 @@ public class DragonTigerMain : MonoBehaviour
     void GetUserHistory()
     {
         DragonTigerApi.myCallback += HistoryResult;
-        DragonTigerApi.GetResult(MainController.Instance().ssid, MainController.Instance().playerid, 2, MainController.Instance().lockfreespinmode, MainController.GenerateRequestID(), "0", "0");
+        DragonTigerApi.GetResult(MainController.Instance().ssid, MainController.Instance().playerid, GameID, MainController.Instance().lockfreespinmode, MainController.GenerateRequestID(), "0", "0");
     }
 
     public void HistoryResult(string s)
@@ -853,11 +853,11 @@ public class DragonTigerMain : MonoBehaviour
         string currentBet = tigerBet + "_" + tieBet + "_" + dragonBet;
         DragonTigerApi.myCallback += ReturnedResult;
         print(MainController.Instance().playerid);
-        print(2);
+        print(GameID);
         print(MainController.Instance().lockfreespinmode);
         print(MainController.GenerateRequestID());
         // Another request id is generated for the call itself, after the one printed above.
-        DragonTigerApi.GetResult(MainController.Instance().ssid, MainController.Instance().playerid, 2, MainController.Instance().lockfreespinmode, MainController.GenerateRequestID(), payRate, currentBet);
+        DragonTigerApi.GetResult(MainController.Instance().ssid, MainController.Instance().playerid, GameID, MainController.Instance().lockfreespinmode, MainController.GenerateRequestID(), payRate, currentBet);
     }
 
     public void ReturnedResult(string s)
