@@ -433,12 +433,11 @@ public class DragonTigerMain : MonoBehaviour
             return;
         }
 
-        int i = 0;
         saveBetAreas = new List<int>(previousBetAreas);
         saveBetChips = new List<int>(previousBetChips);
         totalBet = previousBet;
 
-        for (i = 0; i < previousBetAreas.Count; ++i)
+        for (int i = 0; i < previousBetAreas.Count; ++i)
         {
             Audio.PlayOneShot(ChipPlaced);
 
@@ -535,13 +534,13 @@ public class DragonTigerMain : MonoBehaviour
     /// </summary>
     IEnumerator WinnerAnimation(Image winnerImage)
     {
-        (BlinkingBG.GetComponent<Animator>() as Animator).enabled = true;
+        BlinkingBG.GetComponent<Animator>().enabled = true;
         winnerImage.enabled = true;
-        (winnerImage.GetComponent<Animator>() as Animator).enabled = true;
+        winnerImage.GetComponent<Animator>().enabled = true;
         yield return new WaitForSeconds(2f);
-        (winnerImage.GetComponent<Animator>() as Animator).enabled = false;
+        winnerImage.GetComponent<Animator>().enabled = false;
         winnerImage.enabled = false;
-        (BlinkingBG.GetComponent<Animator>() as Animator).enabled = false;
+        BlinkingBG.GetComponent<Animator>().enabled = false;
         BlinkingBG.color = new Color(0, 0, 0, 0);
     }
 
