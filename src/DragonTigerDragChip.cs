@@ -18,7 +18,7 @@ public class DragonTigerDragChip : MonoBehaviour , IBeginDragHandler, IDragHandl
 		if(!GetComponent<UnityEngine.UI.Toggle>().isOn) {
 			GetComponent<UnityEngine.UI.Toggle>().isOn = true;
 		}
-		chip = Instantiate(ChipPrefab) as GameObject;
+		chip = Instantiate(ChipPrefab);
 		chip.GetComponent<DragonTigerChip>().ChangeSprite(ChipIndex);
 		chip.GetComponent<DragonTigerChip>().BetArea = -1;
 		chip.transform.localScale = new Vector3(1.25f,1.25f,1);
