@@ -42,15 +42,15 @@ public class DragonTigerHistoryController : MonoBehaviour {
 		print(r+ "    " + r.Length);
 		// An empty string leaves earlier results and only redraws.
 		if(r.Length > 0 && r != null){
-			string g = r.Replace("|" , string.Empty);
+			string digits = r.Replace("|" , string.Empty);
 			// Separators are removed and at most 14 digits kept, one per slot.
-			if(g.Length > 14){
-				g = g.Substring(0,14);
+			if(digits.Length > 14){
+				digits = digits.Substring(0,14);
 			}
-			for(int i =0  ; i < g.Length ; i ++){
+			for(int i =0  ; i < digits.Length ; i ++){
 				// Reads digits from the end, filling slot pairs in order: i = 3 gives column 1,
 				// row 1 from the fourth-last digit.
-				result[i / result[0].Count][i % result[0].Count] = int.Parse(g.Substring(g.Length -1 - i, 1));
+				result[i / result[0].Count][i % result[0].Count] = int.Parse(digits.Substring(digits.Length -1 - i, 1));
 			}
 
 		}
@@ -100,18 +100,18 @@ public class DragonTigerHistoryController : MonoBehaviour {
 
 		for(int i = 0 ; i  < COLUMN ; i ++){
 
-			List<int> newEmptyList1 = new List<int>();
-			List<Image> newEmptyList2 = new List<Image>();
+			List<int> columnResults = new List<int>();
+			List<Image> columnIcons = new List<Image>();
 			for(int j =0  ; j < ROW ; j ++){
-				GameObject g = Instantiate (SlotPrefab);
-				g.transform.SetParent(HistorySheet.transform);
-				g.transform.localScale = new Vector3(1,1,1);
-				g.name = "icon"+ i+ " - "+ j;
-				newEmptyList2.Add(g.GetComponent<Image>());
-				newEmptyList1.Add(0);
+				GameObject slot = Instantiate (SlotPrefab);
+				slot.transform.SetParent(HistorySheet.transform);
+				slot.transform.localScale = new Vector3(1,1,1);
+				slot.name = "icon"+ i+ " - "+ j;
+				columnIcons.Add(slot.GetComponent<Image>());
+				columnResults.Add(0);
 			}
-			result.Add(newEmptyList1);
-			icon.Add(newEmptyList2);
+			result.Add(columnResults);
+			icon.Add(columnIcons);
 		}
 
 	}
