@@ -286,9 +286,9 @@ public class DragonTigerMain : MonoBehaviour
     /// Areas: 0 = dragon, 1 = tie, 2 = tiger. Dragon and tiger cannot both be bet in one round; tie
     /// can go with either.
     /// </summary>
-    public void PlaceBet(int v)
+    public void PlaceBet(int area)
     {
-        switch (v)
+        switch (area)
         {
             case 0: //Dragon
                 if (tigerBet > 0)
@@ -352,7 +352,7 @@ public class DragonTigerMain : MonoBehaviour
         // Reached only after every check passes, so the sound means the chip was accepted.
         Audio.PlayOneShot(ChipPlaced);
 
-        switch (v)
+        switch (area)
         {
             case 0:
                 dragonBet += currentChipValue;
@@ -368,7 +368,7 @@ public class DragonTigerMain : MonoBehaviour
                 break;
         }
         // Area and chip index are recorded in order so Deal can store them for Rebet to replay.
-        saveBetAreas.Add(v);
+        saveBetAreas.Add(area);
         saveBetChips.Add(chipIndex);
 
         totalBet = dragonBet + tieBet + tigerBet;
@@ -398,13 +398,13 @@ public class DragonTigerMain : MonoBehaviour
     }
 
     /// <summary>
-    /// v indexes both ChipValue and ChipReferencePoint, so both arrays must have the same length.
+    /// index points into both ChipValue and ChipReferencePoint, so both arrays must have the same length.
     /// </summary>
-    public void ChangeChipValue(int v)
+    public void ChangeChipValue(int index)
     {
         Audio.PlayOneShot(ChipSelected);
-        currentChipValue = ChipValue[v];
-        chipIndex = v;
+        currentChipValue = ChipValue[index];
+        chipIndex = index;
     }
 
     public void NextMatch()
