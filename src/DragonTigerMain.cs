@@ -409,7 +409,7 @@ public class DragonTigerMain : MonoBehaviour
 
     public void NextMatch()
     {
-        Demo();
+        StartRound();
     }
 
     /// <summary>
@@ -525,7 +525,7 @@ public class DragonTigerMain : MonoBehaviour
         previousBet = totalBet;
         previousBetAreas = saveBetAreas;
         previousBetChips = saveBetChips;
-        Demo();
+        StartRound();
     }
 
     /// <summary>
@@ -603,7 +603,7 @@ public class DragonTigerMain : MonoBehaviour
     /// <summary>
     /// Input stays off until ReturnedResult handles a failure or ShowResult ends with Reset.
     /// </summary>
-    void Demo()
+    void StartRound()
     {
         Audio.PlayOneShot(Button);
         EventSystem.SetActive(false);
