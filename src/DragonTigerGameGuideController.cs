@@ -29,9 +29,9 @@ public class DragonTigerGameGuideController : MonoBehaviour {
 
 	}
 
-	public void NextPage (int i)
+	public void NextPage (int step)
 	{
-		currentPage += i;
+		currentPage += step;
 		ShowPage (currentPage);
 		// Buttons are only toggled at the ends or one step in, so paging is expected to move one
 		// page at a time.
