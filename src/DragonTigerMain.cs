@@ -178,13 +178,13 @@ public class DragonTigerMain : MonoBehaviour
     }
 
     /// <summary>
-    /// Input stays disabled until ExitResult runs; 2 is the same game id as GameID.
+    /// Input stays disabled until ExitResult runs.
     /// </summary>
     public void ExitGame() {
         EventSystem.SetActive(false);
         LoadingController.Instance().ShowLoading();
         DragonTigerApi.myCallback += ExitResult;
-        DragonTigerApi.ExitGame(MainController.Instance().ssid, MainController.Instance().username, 2);
+        DragonTigerApi.ExitGame(MainController.Instance().ssid, MainController.Instance().username, GameID);
     }
     /// <summary>
     /// The handler unsubscribes first so a later callback on the shared event does not run it
@@ -286,9 +286,9 @@ public class DragonTigerMain : MonoBehaviour
     /// Areas: 0 = dragon, 1 = tie, 2 = tiger. Dragon and tiger cannot both be bet in one round; tie
     /// can go with either.
     /// </summary>
-    public void PlaceBet(int v)
+    public void PlaceBet(int area)
     {
-        switch (v)
+        switch (area)
         {
             case 0: //Dragon
                 if (tigerBet > 0)
@@ -352,7 +352,7 @@ public class DragonTigerMain : MonoBehaviour
         // Reached only after every check passes, so the sound means the chip was accepted.
         Audio.PlayOneShot(ChipPlaced);
 
-        switch (v)
+        switch (area)
         {
             case 0:
                 dragonBet += currentChipValue;
@@ -368,7 +368,7 @@ public class DragonTigerMain : MonoBehaviour
                 break;
         }
         // Area and chip index are recorded in order so Deal can store them for Rebet to replay.
-        saveBetAreas.Add(v);
+        saveBetAreas.Add(area);
         saveBetChips.Add(chipIndex);
 
         totalBet = dragonBet + tieBet + tigerBet;
@@ -398,18 +398,18 @@ public class DragonTigerMain : MonoBehaviour
     }
 
     /// <summary>
-    /// v indexes both ChipValue and ChipReferencePoint, so both arrays must have the same length.
+    /// index points into both ChipValue and ChipReferencePoint, so both arrays must have the same length.
     /// </summary>
-    public void ChangeChipValue(int v)
+    public void ChangeChipValue(int index)
     {
         Audio.PlayOneShot(ChipSelected);
-        currentChipValue = ChipValue[v];
-        chipIndex = v;
+        currentChipValue = ChipValue[index];
+        chipIndex = index;
     }
 
     public void NextMatch()
     {
-        Demo();
+        StartRound();
     }
 
     /// <summary>
@@ -433,12 +433,11 @@ public class DragonTigerMain : MonoBehaviour
             return;
         }
 
-        int i = 0;
         saveBetAreas = new List<int>(previousBetAreas);
         saveBetChips = new List<int>(previousBetChips);
         totalBet = previousBet;
 
-        for (i = 0; i < previousBetAreas.Count; ++i)
+        for (int i = 0; i < previousBetAreas.Count; ++i)
         {
             Audio.PlayOneShot(ChipPlaced);
 
@@ -526,7 +525,7 @@ public class DragonTigerMain : MonoBehaviour
         previousBet = totalBet;
         previousBetAreas = saveBetAreas;
         previousBetChips = saveBetChips;
-        Demo();
+        StartRound();
     }
 
     /// <summary>
@@ -535,13 +534,13 @@ public class DragonTigerMain : MonoBehaviour
     /// </summary>
     IEnumerator WinnerAnimation(Image winnerImage)
     {
-        (BlinkingBG.GetComponent<Animator>() as Animator).enabled = true;
+        BlinkingBG.GetComponent<Animator>().enabled = true;
         winnerImage.enabled = true;
-        (winnerImage.GetComponent<Animator>() as Animator).enabled = true;
+        winnerImage.GetComponent<Animator>().enabled = true;
         yield return new WaitForSeconds(2f);
-        (winnerImage.GetComponent<Animator>() as Animator).enabled = false;
+        winnerImage.GetComponent<Animator>().enabled = false;
         winnerImage.enabled = false;
-        (BlinkingBG.GetComponent<Animator>() as Animator).enabled = false;
+        BlinkingBG.GetComponent<Animator>().enabled = false;
         BlinkingBG.color = new Color(0, 0, 0, 0);
     }
 
@@ -604,7 +603,7 @@ public class DragonTigerMain : MonoBehaviour
     /// <summary>
     /// Input stays off until ReturnedResult handles a failure or ShowResult ends with Reset.
     /// </summary>
-    void Demo()
+    void StartRound()
     {
         Audio.PlayOneShot(Button);
         EventSystem.SetActive(false);
@@ -775,7 +774,7 @@ public class DragonTigerMain : MonoBehaviour
     void GetUserHistory()
     {
         DragonTigerApi.myCallback += HistoryResult;
-        DragonTigerApi.GetResult(MainController.Instance().ssid, MainController.Instance().playerid, 2, MainController.Instance().lockfreespinmode, MainController.GenerateRequestID(), "0", "0");
+        DragonTigerApi.GetResult(MainController.Instance().ssid, MainController.Instance().playerid, GameID, MainController.Instance().lockfreespinmode, MainController.GenerateRequestID(), "0", "0");
     }
 
     public void HistoryResult(string s)
@@ -853,11 +852,11 @@ public class DragonTigerMain : MonoBehaviour
         string currentBet = tigerBet + "_" + tieBet + "_" + dragonBet;
         DragonTigerApi.myCallback += ReturnedResult;
         print(MainController.Instance().playerid);
-        print(2);
+        print(GameID);
         print(MainController.Instance().lockfreespinmode);
         print(MainController.GenerateRequestID());
         // Another request id is generated for the call itself, after the one printed above.
-        DragonTigerApi.GetResult(MainController.Instance().ssid, MainController.Instance().playerid, 2, MainController.Instance().lockfreespinmode, MainController.GenerateRequestID(), payRate, currentBet);
+        DragonTigerApi.GetResult(MainController.Instance().ssid, MainController.Instance().playerid, GameID, MainController.Instance().lockfreespinmode, MainController.GenerateRequestID(), payRate, currentBet);
     }
 
     public void ReturnedResult(string s)
