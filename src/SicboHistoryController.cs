@@ -59,14 +59,14 @@ public class SicboHistoryController : MonoBehaviour {
 		}
 	}
 
-	public void AddHistory(int[] i)
+	public void AddHistory(int[] dice)
 	{
-		GameObject history = Instantiate(PrefabHistory) as GameObject;
+		GameObject history = Instantiate(PrefabHistory);
 		historyList.Add(history);
 		history.transform.SetParent(transform);
 		history.transform.localScale = new Vector3(1f, 1f, 1f);
 		history.transform.SetAsLastSibling();
-		history.GetComponent<SicboHistoryPanel>().Assign(i);
+		history.GetComponent<SicboHistoryPanel>().Assign(dice);
 
 		// Trims the oldest panels so that at most MaxHistory remain. Panel 0 is always the oldest.
 		while(historyList.Count > MaxHistory)
@@ -82,10 +82,10 @@ public class SicboHistoryController : MonoBehaviour {
 
 	private int[] StringToInt(string[] s)
 	{
-		int [] i = new int[s.Length];
+		int [] values = new int[s.Length];
 		for(int j = 0; j < s.Length; j++)
-			i[j] = int.Parse(s[j]);
+			values[j] = int.Parse(s[j]);
 
-		return i;
+		return values;
 	}
 }
