@@ -65,12 +65,12 @@ public class SicboBetButton : MonoBehaviour {
             chipHolder = transform.FindChild("Holder").gameObject;
         }
 
-		GameObject g = (GameObject) Instantiate (SicboAssetManager.Instance.ChipBoardPrefab);
+		GameObject chip = Instantiate (SicboAssetManager.Instance.ChipBoardPrefab);
 
-		g.transform.SetParent (chipHolder.transform);
-        g.transform.localPosition = Vector3.zero;
-        g.transform.localScale = new Vector3(1, 1, 1);
-		g.GetComponent<UnityEngine.UI.Image> ().sprite = SicboAssetManager.Instance.Chips [i];
+		chip.transform.SetParent (chipHolder.transform);
+        chip.transform.localPosition = Vector3.zero;
+        chip.transform.localScale = new Vector3(1, 1, 1);
+		chip.GetComponent<UnityEngine.UI.Image> ().sprite = SicboAssetManager.Instance.Chips [i];
 
 	}
 
@@ -83,21 +83,21 @@ public class SicboBetButton : MonoBehaviour {
 	{
 		int l = SicboAssetManager.Instance.ValueInterval.Length - 1;
 
-		int b = currentBet;
+		int remaining = currentBet;
 		for (; l >= 0; l--)
         {
 			if (l == 0)
             {
-				for (; b > 0; b--)
+				for (; remaining > 0; remaining--)
 					AddChipBoard (l);
 			}
 			else
             {
-				int a = b / SicboAssetManager.Instance.ValueInterval [l];
+				int count = remaining / SicboAssetManager.Instance.ValueInterval [l];
 
-				b -= a * SicboController.Instance.BetValue[l];
+				remaining -= count * SicboController.Instance.BetValue[l];
 
-				for (; a > 0; a--)
+				for (; count > 0; count--)
 					AddChipBoard (l);
             }
         }
