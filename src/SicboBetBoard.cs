@@ -24,14 +24,13 @@ public class SicboBetBoard : MonoBehaviour
 
         GameObject[] buttons = GameObject.FindGameObjectsWithTag("BetButton");
 
-        int l = buttons.Length;
-        for (int i = 0; i < l; i++ )
+        for (int i = 0; i < buttons.Length; i++ )
         {
-            int c = buttons[i].GetComponent<SicboBetButton>().GetCurrentBet();
-            if (c > 0)
+            int bet = buttons[i].GetComponent<SicboBetButton>().GetCurrentBet();
+            if (bet > 0)
             {
                 betdata[0] += (betdata[0] == string.Empty ? string.Empty : "_") + BetTypeToString(buttons[i].GetComponent<SicboBetButton>());
-                betdata[1] += (betdata[1] == string.Empty ? string.Empty : "_") + c;
+                betdata[1] += (betdata[1] == string.Empty ? string.Empty : "_") + bet;
             }
         }
 
@@ -114,10 +113,10 @@ public class SicboBetBoard : MonoBehaviour
     }
 
     /// <summary>
-    /// i is a two-digit string whose digits must match the button's Value in order, so "12" and
+    /// digits is a two-digit string whose digits must match the button's Value in order, so "12" and
     /// "21" differ.
     /// </summary>
-    public SicboBetButton GetAnyTwo(string i)
+    public SicboBetButton GetAnyTwo(string digits)
     {
         if (AnyTwo.Length == 15)
         {
@@ -125,7 +124,7 @@ public class SicboBetBoard : MonoBehaviour
             for (int j = 0; j < AnyTwo.Length; j++)
             {
                 if (
-                    AnyTwo[j].Value.SequenceEqual(new int[] { int.Parse(i[0].ToString()), int.Parse(i[1].ToString()) })
+                    AnyTwo[j].Value.SequenceEqual(new int[] { int.Parse(digits[0].ToString()), int.Parse(digits[1].ToString()) })
                     )
                 {
                     return AnyTwo[j];
@@ -174,12 +173,12 @@ public class SicboBetBoard : MonoBehaviour
             
         }
 
-        DisableBetButton(true);
+        EnableBetButton(true);
     }
 
     public void NoMoreBet()
     {
-        DisableBetButton(false);
+        EnableBetButton(false);
     }
 
     /// <summary>
@@ -230,7 +229,7 @@ public class SicboBetBoard : MonoBehaviour
     /// <summary>
     /// Turns the clickable state on or off and resets each button's animation to "Normal".
     /// </summary>
-    void DisableBetButton(bool bet)
+    void EnableBetButton(bool bet)
     {
         GameObject[] buttons = GameObject.FindGameObjectsWithTag("BetButton");
 
