@@ -22,23 +22,22 @@ public class SicboAudioController : MonoBehaviour
 
     /// <summary>
     /// Voices each die 0.5 s apart. After 1 s it says small or big for totals 4 to 17, with 11 and
-    /// above counting as big. Triples get no small or big call, and t must hold at least 3 faces
+    /// above counting as big. Triples get no small or big call, and dice must hold at least 3 faces
     /// from 1 to 6.
     /// </summary>
-    public IEnumerator VoiceResult(int[] t)
+    public IEnumerator VoiceResult(int[] dice)
     {
-        int i = 0;
         int total = 0;
-        for (i = 0; i < t.Length; i++)
+        for (int i = 0; i < dice.Length; i++)
         {
             yield return new WaitForSeconds(0.5f);
-            SourceEffect.PlayOneShot(DiceNumber[t[i]-1]);
-            total += t[i];
+            SourceEffect.PlayOneShot(DiceNumber[dice[i]-1]);
+            total += dice[i];
         }
 
         yield return new WaitForSeconds(1);
 
-        if(t[0] == t[1] && t[0] == t[2])
+        if(dice[0] == dice[1] && dice[0] == dice[2])
         {
         }
         else if(total >= 4 && total <= 17)
