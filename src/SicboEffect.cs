@@ -26,8 +26,8 @@ public class SicboEffect : MonoBehaviour {
 
 	void Start()
 	{
-		foreach(Image i in ResultDice)
-			i.enabled = false;
+		foreach(Image die in ResultDice)
+			die.enabled = false;
 
 		CameraParticle.SetActive(false);
 	}
@@ -37,9 +37,9 @@ public class SicboEffect : MonoBehaviour {
 		
 	}
 
-	public void SetTotalBet(int f)
+	public void SetTotalBet(int totalBet)
 	{
-		TextTotalBet.text = f.ToString();
+		TextTotalBet.text = totalBet.ToString();
 	}
 
 	public void SetBalance(float f)
@@ -171,14 +171,14 @@ public class SicboEffect : MonoBehaviour {
 		SicboController.Instance.CheckResult();
 	}
 
-	public void AssignRedDice(int[] result2)
+	public void AssignRedDice(int[] dice)
 	{
 		for(int i = 0; i < ResultDice.Length; i++)
 		{
 			ResultDice[i].enabled = true;
-			// Uses the same 1-based face mapping as the history dice. result2 must have at least
+			// Uses the same 1-based face mapping as the history dice. dice must have at least
 			// as many entries as ResultDice.
-			ResultDice[i].sprite = SicboAssetManager.Instance.RedDie[result2[i] - 1];
+			ResultDice[i].sprite = SicboAssetManager.Instance.RedDie[dice[i] - 1];
 		}
 	}
 
