@@ -104,10 +104,10 @@ public class SicboController : MonoBehaviour {
 		SicboAudioController.Instance.SicboNoMoreBet();
 		Board.NoMoreBet();
 		string[] betsData = Board.GetBetsData();
-		string url1 = betsData[0];
-		string url2 = betsData[1];
-		print(url1);
-		print(url2);
+		string betTypes = betsData[0];
+		string betAmounts = betsData[1];
+		print(betTypes);
+		print(betAmounts);
 
 		EventSystem.SetActive(false);
 		HistoryController.CloseHistory();
@@ -125,11 +125,11 @@ public class SicboController : MonoBehaviour {
 		Board.ClearBet();
 	}
 
-	public void ChangeBetValue(int i)
+	public void ChangeBetValue(int step)
 	{
-		if(chipIndex + i >= 0 && chipIndex + i <= BetValue.Length - 1)
+		if(chipIndex + step >= 0 && chipIndex + step <= BetValue.Length - 1)
 		{
-			chipIndex += i;
+			chipIndex += step;
 			SicboAudioController.Instance.SicboButtonPressed();
 			EffectController.SendMessage("ChangeChip", chipIndex);
 		}
