@@ -26,15 +26,15 @@ public class SicboApiController : MonoBehaviour
         return instance;
     }
 
-    public static void GetResult(string ssid, string playerid, int slotid, int isfreegame, string requestid, string payrate, string betamt)
+    public static void GetResult(string ssid, string playerid, int gameid, int isfreegame, string requestid, string bettype, string betamt)
     {
         WWWForm form = new WWWForm();
         form.AddField("ssid", ssid);
         form.AddField("playerid", playerid);
-        form.AddField("gameid", slotid);
+        form.AddField("gameid", gameid);
         form.AddField("isfreegame", isfreegame);
         form.AddField("requestid", requestid);
-        form.AddField("bettype", payrate);
+        form.AddField("bettype", bettype);
         form.AddField("betamt", betamt);
 
         // url is static and shared, so a new request replaces it; a pending retry puts back its
