@@ -11,13 +11,13 @@ public class DiceTest : MonoBehaviour {
     /// Collects three picked faces, then hides the dice and sends them as a demo result. A fourth
     /// pick starts a new set.
     /// </summary>
-    public void AssignNumber(int i)
+    public void AssignNumber(int face)
     {
         if (DNumber.Count == 3)
             DNumber.Clear();
 
-        print(i);
-        DNumber.Add(i);
+        print(face);
+        DNumber.Add(face);
 
         if(DNumber.Count == 3)
         {

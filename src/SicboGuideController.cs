@@ -6,8 +6,8 @@ public class SicboGuideController : MonoBehaviour {
 	/// <summary>
 	/// Shows or hides the pay-rate panel.
 	/// </summary>
-	public void ShowPayRate(bool b)
+	public void ShowPayRate(bool show)
 	{
-		PayRate.SetActive(b);
+		PayRate.SetActive(show);
 	}
 }
