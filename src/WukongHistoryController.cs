@@ -15,20 +15,19 @@ public class WukongHistoryController : MonoBehaviour {
 		if (h.Length <= 0)	return;
 		string[] resultArr = h.Split(',');
 
-		int s = 0;
 		// At most the first 8 comma-separated results are shown.
-		int Leng = resultArr.Length < 8 ? resultArr.Length : 8;
-		int Leng2 = 0;
-		for (s=0; s<Leng; ++s) {
+		int shownCount = resultArr.Length < 8 ? resultArr.Length : 8;
+		int fieldCount = 0;
+		for (int s=0; s<shownCount; ++s) {
 			// An empty entry is skipped; its slot is still made below when a later entry needs it.
 			if (resultArr[s] == string.Empty) continue;
-			string[] resultArr2 = resultArr[s].Split('#');
+			string[] fields = resultArr[s].Split('#');
 			//split # to get type, color, pbt
-			Leng2 = resultArr2.Length;
+			fieldCount = fields.Length;
 			while (s >= historyMicro.Count) {
 				AddHistoryMicro();
 			}
-			historyMicro[s].GetComponent<WuKongHistoryMicro>().SetProperties(resultArr2);
+			historyMicro[s].GetComponent<WuKongHistoryMicro>().SetProperties(fields);
 		}
 	}
 
@@ -37,10 +36,10 @@ public class WukongHistoryController : MonoBehaviour {
 	}
 
 	private void AddHistoryMicro () {
-		GameObject g = Instantiate(HistoryMicro);
-		g.transform.SetParent(Holder.transform);
-		g.transform.localScale = new Vector3(1, 1, 1);
+		GameObject micro = Instantiate(HistoryMicro);
+		micro.transform.SetParent(Holder.transform);
+		micro.transform.localScale = new Vector3(1, 1, 1);
 		
-		historyMicro.Add(g);
+		historyMicro.Add(micro);
 	}
 }
