@@ -24,8 +24,7 @@ public class WukongJackpotReelController : MonoBehaviour {
 
 	void Start () {
 		ReelIconRef = new GameObject[gameObject.transform.childCount];
-		int i = 0;
-		for (i=0; i<ReelIconRef.Length; ++i) {
+		for (int i=0; i<ReelIconRef.Length; ++i) {
 			ReelIconRef[i] = gameObject.transform.GetChild(i).gameObject;
 		}
 		print(ReelIconRef.Length);
@@ -43,24 +42,23 @@ public class WukongJackpotReelController : MonoBehaviour {
 		showResult = true;
 	}
 
-	public void AssignResult (int i, float j) {
+	public void AssignResult (int newResult, float spinTime) {
 		// Before the new result is stored, slot 1 is set to the previous result, or to 0 on the
 		// first spin.
 		ReelIconRef[1].GetComponent<WukongJackpotIcon>().AssignIcon(result == -1 ? 0 : result);
-		result = i;
+		result = newResult;
 		showResult = false;
 		currentSpeed = InitSpeed;
-		Invoke("StopReelSpin", j);
+		Invoke("StopReelSpin", spinTime);
 	}
 
 	void FixedUpdate () {
 		// Zero speed means the reel is idle; AssignResult starts it.
 		if (currentSpeed == 0)	return;
 
-		int i = 0;
-		float f = Time.deltaTime;
-		for (i=0; i<ReelIconRef.Length; ++i) {
-			ReelIconRef[i].GetComponent<RectTransform>().anchoredPosition += new Vector2 (0, currentSpeed * f);
+		float dt = Time.deltaTime;
+		for (int i=0; i<ReelIconRef.Length; ++i) {
+			ReelIconRef[i].GetComponent<RectTransform>().anchoredPosition += new Vector2 (0, currentSpeed * dt);
 			// Icons past either limit jump by the strip length so the reel loops.
 			if (ReelIconRef[i].GetComponent<RectTransform>().anchoredPosition.y > max) {
 				ReelIconRef[i].GetComponent<RectTransform>().anchoredPosition = ReelIconRef[i].GetComponent<RectTransform>().anchoredPosition - new Vector2(0, len);
@@ -87,16 +85,16 @@ public class WukongJackpotReelController : MonoBehaviour {
 		ArrangeIcon(true);
 	}
 
-	void ArrangeIcon (bool t) {
+	void ArrangeIcon (bool resetReel) {
 		transform.position = new Vector3(transform.position.x, transform.position.y, 0);
 		// Sort by height so the array order matches what is on screen; then stack them one height
 		// apart from -1 upward.
 		ReelIconRef = ReelIconRef.OrderBy(icon => icon.GetComponent<RectTransform>().anchoredPosition.y).ToArray();
-		int i=0, len = (int)ReelIconRef[0].GetComponent<RectTransform>().rect.height;
-		for (i = ReelIconRef.Length - 1; i >= 0; --i) {
-			ReelIconRef[i].GetComponent<RectTransform>().anchoredPosition = new Vector2(0, (i-1) * len);
+		int height = (int)ReelIconRef[0].GetComponent<RectTransform>().rect.height;
+		for (int i = ReelIconRef.Length - 1; i >= 0; --i) {
+			ReelIconRef[i].GetComponent<RectTransform>().anchoredPosition = new Vector2(0, (i-1) * height);
 		}
-		if (t) {
+		if (resetReel) {
 			gameObject.GetComponent<RectTransform>().anchoredPosition = new Vector2(gameObject.GetComponent<RectTransform>().anchoredPosition.x, 0);
 		}
 	}
