@@ -106,8 +106,8 @@ public class WuKongBetButton : MonoBehaviour {
 		}
 	}
 
-	public void Rebet (float i) {
-		currentBet = i;
+	public void Rebet (float bet) {
+		currentBet = bet;
 		Bet.text = currentBet.ToString();
 	}
 

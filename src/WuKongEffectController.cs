@@ -16,11 +16,11 @@ public class WuKongEffectController : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Speed is eased up by i over one second, added to the current value.
+	/// Speed is eased up by amount over one second, added to the current value.
 	/// </summary>
-	public void BackgroundSpeedUp (float i) {
+	public void BackgroundSpeedUp (float amount) {
 		iTween.ValueTo(gameObject, iTween.Hash ("from", BackgroundController.Speed, 
-			"to", BackgroundController.Speed + i, "time", 1, "onupdate", "UpdateBackgroundSpeed"));
+			"to", BackgroundController.Speed + amount, "time", 1, "onupdate", "UpdateBackgroundSpeed"));
 	}
 
 	private void UpdateBackgroundSpeed (float v) {

@@ -24,12 +24,12 @@ public class WuKongSpinIcon : MonoBehaviour {
 	/// True shows the icon normally; false masks it, enlarges it to 1.2 and greys it to half
 	/// brightness.
 	/// </summary>
-	public void HideMask (bool b) {
-		RefMask.gameObject.SetActive(!b);
-		float scale = b ? 1 : 1.2f;
+	public void HideMask (bool hide) {
+		RefMask.gameObject.SetActive(!hide);
+		float scale = hide ? 1 : 1.2f;
 		gameObject.transform.localScale = new Vector3(scale, scale, scale);
 
-		float color = b ? 1 : 0.5f;
+		float color = hide ? 1 : 0.5f;
 		// Needs RefBackground set, unlike Start, which allows it to be null.
 		RefIcon.color = RefBackground.color = new Color(color, color, color, 1);;
 	}

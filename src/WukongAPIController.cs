@@ -20,12 +20,12 @@ public class WukongAPIController : MonoBehaviour {
 		return instance;
 	}
 
-	public static void GetResult (string ssid, string playerid, int isdemoacc, int slotid, int isfreegame, string requestid, string payrate, string betamt) {
+	public static void GetResult (string ssid, string playerid, int isdemoacc, int gameid, int isfreegame, string requestid, string payrate, string betamt) {
 		WWWForm form = new WWWForm();
 		form.AddField ("ssid", ssid);
 		form.AddField ("playerid", playerid);
 		form.AddField ("isdemoacc", isdemoacc);
-		form.AddField ("gameid", slotid);
+		form.AddField ("gameid", gameid);
 		form.AddField ("isfreegame", isfreegame);
 		form.AddField ("requestid", requestid);
 		form.AddField ("payrate", payrate);
