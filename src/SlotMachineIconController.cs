@@ -68,7 +68,7 @@ public class SlotMachineIconController : MonoBehaviour {
 			animating = true;
 			// Each frame is 1/TotalFrame wide and each icon row 1/(TotalIcon+1) high; with 12
 			// icons that is 1/13 of the height.
-			MainSprite.uvRect = new Rect(0f,MainSprite.uvRect.y,(float)(1f/TotalFrame),(float) (1f / (TotalIcon + 1)));
+			MainSprite.uvRect = new Rect(0f,MainSprite.uvRect.y,1f/TotalFrame,1f / (TotalIcon + 1));
 		
 			while(animating)
 			{
@@ -80,10 +80,10 @@ public class SlotMachineIconController : MonoBehaviour {
 				if(BackgroundASP != null)
 				{	
 					// Keeps the background strip on the same frame as the main sprite.
-					BackgroundASP.uvRect = new Rect( (float)i / (float) TotalFrame , BackgroundASP.uvRect.y , BackgroundASP.uvRect.width, BackgroundASP.uvRect.height);
+					BackgroundASP.uvRect = new Rect( (float)i / TotalFrame , BackgroundASP.uvRect.y , BackgroundASP.uvRect.width, BackgroundASP.uvRect.height);
 				}
 				
-				MainSprite.uvRect = new Rect((float)i / (float) TotalFrame,MainSprite.uvRect.y,MainSprite.uvRect.width,MainSprite.uvRect.height);
+				MainSprite.uvRect = new Rect((float)i / TotalFrame,MainSprite.uvRect.y,MainSprite.uvRect.width,MainSprite.uvRect.height);
 						
 				// FPS must be above zero; zero would make the wait infinite.
 				yield return new WaitForSeconds ( 1f / FPS );

@@ -71,10 +71,10 @@ public class SlotMachineReelIconController : MonoBehaviour {
         }
         
         if(BackgroundASP!=null) {
-            BackgroundASP.uvRect = new Rect((float)currentFrame / (float)TotalFrame, BackgroundASP.uvRect.y, BackgroundASP.uvRect.width, BackgroundASP.uvRect.height);
+            BackgroundASP.uvRect = new Rect((float)currentFrame / TotalFrame, BackgroundASP.uvRect.y, BackgroundASP.uvRect.width, BackgroundASP.uvRect.height);
         }
 
-        MainSprite.uvRect = new Rect((float)currentFrame / (float)TotalFrame, MainSprite.uvRect.y, MainSprite.uvRect.width, MainSprite.uvRect.height);
+        MainSprite.uvRect = new Rect((float)currentFrame / TotalFrame, MainSprite.uvRect.y, MainSprite.uvRect.width, MainSprite.uvRect.height);
         currentFrame++;
     }
 }
