@@ -19,13 +19,13 @@ public class SlotMachineLineController : MonoBehaviour {
 		// controller's Awake to have run so Instance() is set.
 		for(int i =1; i <= SlotMachineMainController.Instance().MaxLine; i++)
 		{
-			GameObject obj = LineNumber.transform.FindChild(string.Empty + i).gameObject;
-			number.Add(obj);
-			obj.SetActive(false);
+			GameObject numberObject = LineNumber.transform.FindChild(string.Empty + i).gameObject;
+			number.Add(numberObject);
+			numberObject.SetActive(false);
 			
-			GameObject obj2 = LineIndicator.transform.FindChild(string.Empty + i).gameObject;
-			indicator.Add(obj2);
-			obj2.SetActive(false);
+			GameObject indicatorObject = LineIndicator.transform.FindChild(string.Empty + i).gameObject;
+			indicator.Add(indicatorObject);
+			indicatorObject.SetActive(false);
 		}
 	}
 	
