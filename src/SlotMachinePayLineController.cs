@@ -39,9 +39,7 @@ public class SlotMachinePayLineController : MonoBehaviour {
 
     public void ShowAllWinLine(string[] r)
     {
-        int i = 0;
-        int c = r.Length;
-        for (i = 0; i < c; i++)
+        for (int i = 0; i < r.Length; i++)
         {
             // Entries must be 1-based line numbers in text form; int.Parse throws on anything
             // else.
@@ -83,26 +81,26 @@ public class SlotMachinePayLineController : MonoBehaviour {
         {
             // PositionLine lists one 1-based row per reel, separated by commas; row 1 maps to y 0.
             string[] s = lineManager.SlotLine[i - 1].PositionLine.Split(',');
-            int p = s.Length + 2;
+            int points = s.Length + 2;
 
             // xx is the x of the first reel, centred on zero. With 5 reels and Size.x 100 it is
             // -200; even counts use 0.55 of the reel count instead of half.
             int xx = -(int)(((s.Length % 2 == 1 ? (s.Length - 1) * .5f : s.Length * .55f))*Size.x);
 
-            GameObject h = Instantiate<GameObject>(Holder);
-            h.transform.SetParent(Parent != null ? Parent.transform : this.transform);
-            h.transform.localScale = new Vector3(1, 1, 1);
-            h.transform.localPosition = Vector3.zero;
-            h.name = "Line " + i;
+            GameObject lineHolder = Instantiate(Holder);
+            lineHolder.transform.SetParent(Parent != null ? Parent.transform : this.transform);
+            lineHolder.transform.localScale = new Vector3(1, 1, 1);
+            lineHolder.transform.localPosition = Vector3.zero;
+            lineHolder.name = "Line " + i;
 
-            HolderLine[i - 1] = h;
+            HolderLine[i - 1] = lineHolder;
 
-            // One segment per reel: j = -1 is the left lead-in, j = p - 3 the right lead-out, and
+            // One segment per reel: j = -1 is the left lead-in, j = points - 3 the right lead-out, and
             // the rest join reel j to reel j+1.
-            for (var j = -1; j < p -2; j++)
+            for (var j = -1; j < points -2; j++)
             {
                 GameObject o = SpawnLineRenderer();
-                o.transform.SetParent(h.transform);
+                o.transform.SetParent(lineHolder.transform);
                 // Each line sits at z = -i, so lines with higher numbers draw at a different depth
                 // and do not fight over the same z.
                 o.transform.localPosition = Vector3.zero + new Vector3(0, 0, -i);
@@ -119,7 +117,7 @@ public class SlotMachinePayLineController : MonoBehaviour {
                     }
                     o.GetComponent<LineRenderer>().SetPosition(1, new Vector3(xx + (j + 1) * Size.x, Size.y * (int.Parse(s[j + 1]) - 1), 0f));
                 }
-                else if(j == p - 3) {
+                else if(j == points - 3) {
                     o.GetComponent<LineRenderer>().SetPosition(0, new Vector3(xx + j * Size.x, Size.y * (int.Parse(s[j]) - 1), 0f));
                     // Lines in the second half end at their number label on the right; the rest
                     // end half a reel past the last one.
@@ -152,18 +150,18 @@ public class SlotMachinePayLineController : MonoBehaviour {
 
     private GameObject SpawnLineRenderer()
     {
-        GameObject g = Instantiate<GameObject>(PayLine);
+        GameObject line = Instantiate(PayLine);
         if (Parent != null)
         {
-            g.transform.SetParent(Parent.transform);
+            line.transform.SetParent(Parent.transform);
         }
         else
         {
-            g.transform.SetParent(this.transform);
+            line.transform.SetParent(this.transform);
         }
-        g.transform.localScale = new Vector3(1, 1, 1);
-        g.transform.position = Vector3.zero;
-        g.GetComponent<LineRenderer>().SetVertexCount(2);
-        return g;
+        line.transform.localScale = new Vector3(1, 1, 1);
+        line.transform.position = Vector3.zero;
+        line.GetComponent<LineRenderer>().SetVertexCount(2);
+        return line;
     }
 }
