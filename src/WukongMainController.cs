@@ -172,39 +172,39 @@ public class WukongMainController : MonoBehaviour {
 			ErrorNoticeController.Instance.DisplayError("Server error, please contact admin");
 			return;
 		}
-		Dictionary<string, string> r = JsonConvert.DeserializeObject<Dictionary<string, string>>(json["slotArcadeResult"].ToString());
-		if (r.ContainsKey("die") && r["die"] != null && int.Parse(r["die"]) == 1) {
+		Dictionary<string, string> reply = JsonConvert.DeserializeObject<Dictionary<string, string>>(json["slotArcadeResult"].ToString());
+		if (reply.ContainsKey("die") && reply["die"] != null && int.Parse(reply["die"]) == 1) {
 			ErrorNoticeController.Instance.DisplayError("Game is offline.");
 			Application.LoadLevelAsync("GameContent_" + MainController.Project);
 			return;
 		}
-		if (r.ContainsKey("error") && r["error"] != null) {
-			ErrorNoticeController.Instance.DisplayError(r["error"]);
+		if (reply.ContainsKey("error") && reply["error"] != null) {
+			ErrorNoticeController.Instance.DisplayError(reply["error"]);
 		}
-		if (r.ContainsKey("kick") && r["kick"] != null && int.Parse(r["kick"]) == 1) {
-			ErrorNoticeController.Instance.DisplayError(string.IsNullOrEmpty(r["kickMsg"]) ? "You have been kicked. Kick reason not specify." : r["kickMsg"]);
+		if (reply.ContainsKey("kick") && reply["kick"] != null && int.Parse(reply["kick"]) == 1) {
+			ErrorNoticeController.Instance.DisplayError(string.IsNullOrEmpty(reply["kickMsg"]) ? "You have been kicked. Kick reason not specify." : reply["kickMsg"]);
 			Application.LoadLevelAsync("Login_" + MainController.Project);
 			return;
 		}
 		// A missing or different request id is only logged, as in the other tables.
-		if (!r.ContainsKey("requestid") || !MainController.IsSameRequestID(r["requestid"])) {
+		if (!reply.ContainsKey("requestid") || !MainController.IsSameRequestID(reply["requestid"])) {
 			print("Different request id!");
 		}
-		if (!r.ContainsKey("result") || !r.ContainsKey("history") || !r.ContainsKey("playernewbalance") || !r.ContainsKey("playernewcredit")) {
+		if (!reply.ContainsKey("result") || !reply.ContainsKey("history") || !reply.ContainsKey("playernewbalance") || !reply.ContainsKey("playernewcredit")) {
 			ErrorNoticeController.Instance.DisplayError("Server error, please contact admin");
 			return;
 		}
-		result = r["result"];
-		history = r["history"] ?? string.Empty;
-		MainController.Instance().balance = double.Parse(r["playernewbalance"]);
-		MainController.Instance().balance2 = double.Parse(r["playernewcredit"]);
+		result = reply["result"];
+		history = reply["history"] ?? string.Empty;
+		MainController.Instance().balance = double.Parse(reply["playernewbalance"]);
+		MainController.Instance().balance2 = double.Parse(reply["playernewcredit"]);
 		if (string.IsNullOrEmpty(result)) {
 			HistoryController.UpdateHistory(history);
 			ShowCredit();
 			return;
 		}
-		jackpot = r.ContainsKey("jackpot") ? int.Parse(r["jackpot"]) : 0;
-		totalWin = r.ContainsKey("winamt") ? double.Parse(r["winamt"]) : 0;
+		jackpot = reply.ContainsKey("jackpot") ? int.Parse(reply["jackpot"]) : 0;
+		totalWin = reply.ContainsKey("winamt") ? double.Parse(reply["winamt"]) : 0;
 		EventSystem.SetActive(false);
 		StartCoroutine(PlayRound());
 	}
@@ -213,8 +213,8 @@ public class WukongMainController : MonoBehaviour {
 	/// About 3.5 s of ring, the win shown, 3 s of the balance counting up, then the next round.
 	/// </summary>
 	IEnumerator PlayRound() {
-		string[] p = result.Split('#');
-		int icon = int.Parse(p[0]), colour = int.Parse(p[1]), pbt = int.Parse(p[2]);
+		string[] fields = result.Split('#');
+		int icon = int.Parse(fields[0]), colour = int.Parse(fields[1]), pbt = int.Parse(fields[2]);
 		foreach (WuKongBetButton b in BetButtons) b.ResultScreen();
 		EffectController.BackgroundSpeedUp(BackgroundSpeed);
 		JackpotReel.AssignResult(jackpot, 2);
@@ -235,10 +235,10 @@ public class WukongMainController : MonoBehaviour {
 		foreach (WuKongBetButton b in BetButtons) {
 			if (b.IsPBT ? b.Type == pbt : b.Type == icon && b.Colour == colour) {
 				b.Win();
-				if (!b.IsPBT) p[2] = b.GetPayRate().ToString();
+				if (!b.IsPBT) fields[2] = b.GetPayRate().ToString();
 			}
 		}
-		WinBadge.SetWinProperties(p);
+		WinBadge.SetWinProperties(fields);
 		TextWin.text = totalWin.ToString("f2");
 		EffectController.AnimateBalace((float)totalWin);
 		HistoryController.UpdateHistory(history);
