@@ -5,12 +5,12 @@ public class InfoDisplayController : MonoBehaviour {
 
 	public TextMeshProUGUI InfoText;
 
-	public void ChangeText(string t)
+	public void ChangeText(string text)
 	{
 		// Stops any previous scroll and resets the position before the new text is shown.
 		iTween.Stop(InfoText.gameObject);
 		InfoText.rectTransform.anchoredPosition = Vector2.zero;
-		InfoText.text = t;
+		InfoText.text = text;
 		// Waits 0.5 s so the text layout can update preferredHeight before it is measured.
 		Invoke("Check", 0.5f);
 	}

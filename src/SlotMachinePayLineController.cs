@@ -37,14 +37,14 @@ public class SlotMachinePayLineController : MonoBehaviour {
         visibleWinLine = i;
     }
 
-    public void ShowAllWinLine(string[] r)
+    public void ShowAllWinLine(string[] lineNumbers)
     {
-        for (int i = 0; i < r.Length; i++)
+        for (int i = 0; i < lineNumbers.Length; i++)
         {
             // Entries must be 1-based line numbers in text form; int.Parse throws on anything
             // else.
-            ShowLine(int.Parse(r[i]));
-            ShowNumber(true, int.Parse(r[i]));
+            ShowLine(int.Parse(lineNumbers[i]));
+            ShowNumber(true, int.Parse(lineNumbers[i]));
         }
     }
 

@@ -7,13 +7,13 @@ public class WukongHistoryController : MonoBehaviour {
 
 	private List<GameObject> historyMicro;
 	
-	public void UpdateHistory (string h) {
+	public void UpdateHistory (string history) {
 		if (historyMicro == null) {
 			historyMicro = new List<GameObject>();
 		}
 		// An empty string leaves the existing entries untouched.
-		if (h.Length <= 0)	return;
-		string[] resultArr = h.Split(',');
+		if (history.Length <= 0)	return;
+		string[] resultArr = history.Split(',');
 
 		// At most the first 8 comma-separated results are shown.
 		int shownCount = resultArr.Length < 8 ? resultArr.Length : 8;
