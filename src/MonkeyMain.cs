@@ -169,7 +169,7 @@ public class MonkeyMain : MonoBehaviour {
     // The callback is a shared static event, so each handler unsubscribes itself when called, to
     // avoid firing again on later replies.
     MonkeyApiController.myCallback += ExitResult;
-    MonkeyApiController.ExitGame(MainController.Instance().ssid, MainController.Instance().username, 1);
+    MonkeyApiController.ExitGame(MainController.Instance().ssid, MainController.Instance().username, SLOTID);
   }
   public void ExitResult(string s) {
     EventSystem.SetActive(true);
@@ -667,7 +667,7 @@ public class MonkeyMain : MonoBehaviour {
     EventSystem.SetActive(false);
     LoadingController.Instance().ShowLoading();
     MonkeyApiController.myCallback += GetMonkeyResultResult;
-    MonkeyApiController.GetResult(MainController.Instance().ssid, MainController.Instance().playerid, 0, 1, 0, MainController.GenerateRequestID(), payout, amount);
+    MonkeyApiController.GetResult(MainController.Instance().ssid, MainController.Instance().playerid, 0, SLOTID, 0, MainController.GenerateRequestID(), payout, amount);
   }
   public void GetMonkeyResultResult(string result) {
     EventSystem.SetActive(true);
