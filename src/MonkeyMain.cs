@@ -171,22 +171,22 @@ public class MonkeyMain : MonoBehaviour {
     MonkeyApiController.myCallback += ExitResult;
     MonkeyApiController.ExitGame(MainController.Instance().ssid, MainController.Instance().username, SLOTID);
   }
-  public void ExitResult(string s) {
+  public void ExitResult(string reply) {
     EventSystem.SetActive(true);
     LoadingController.Instance().ShowLoading();
     MonkeyApiController.myCallback -= ExitResult;
 
     // A connection failure still leaves for the game list rather than keeping the player here.
-    if(s.IndexOf("connectionfail") > -1) {
+    if(reply.IndexOf("connectionfail") > -1) {
       Application.LoadLevelAsync("GameContent_" + MainController.Project);
       ErrorNoticeController.Instance.DisplayError("Unable to connect to the server. ");
       return;
     }
 
-    Dictionary<string, object> ob = JsonConvert.DeserializeObject<Dictionary<string, object>>(s);
-    if(ob.ContainsKey("auth")) {
-      print(ob["auth"]);
-      Dictionary<string, string> auth = JsonConvert.DeserializeObject<Dictionary<string, string>>(ob["auth"].ToString());
+    Dictionary<string, object> json = JsonConvert.DeserializeObject<Dictionary<string, object>>(reply);
+    if(json.ContainsKey("auth")) {
+      print(json["auth"]);
+      Dictionary<string, string> auth = JsonConvert.DeserializeObject<Dictionary<string, string>>(json["auth"].ToString());
 
       // A kick sends the player to login and skips the other auth checks.
       if(auth.ContainsKey("kick") && int.Parse(auth["kick"]) == 1) {
@@ -669,22 +669,22 @@ public class MonkeyMain : MonoBehaviour {
     MonkeyApiController.myCallback += GetMonkeyResultResult;
     MonkeyApiController.GetResult(MainController.Instance().ssid, MainController.Instance().playerid, 0, SLOTID, 0, MainController.GenerateRequestID(), payout, amount);
   }
-  public void GetMonkeyResultResult(string result) {
+  public void GetMonkeyResultResult(string reply) {
     EventSystem.SetActive(true);
     LoadingController.Instance().HideLoading();
     MonkeyApiController.myCallback -= GetMonkeyResultResult;
     
-    if(result.IndexOf("connectionfail") > -1) {
+    if(reply.IndexOf("connectionfail") > -1) {
       ErrorNoticeController.Instance.DisplayError("Unable to connect to the server. ");
       return;
     }
 
-    print(result);
+    print(reply);
 
-    Dictionary<string, object> ob = JsonConvert.DeserializeObject<Dictionary<string, object>>(result);
-    if(ob.ContainsKey("slotArcadeResult")) {
-      print(ob["slotArcadeResult"]);
-      Dictionary<string, string> r = JsonConvert.DeserializeObject<Dictionary<string, string>>(ob["slotArcadeResult"].ToString());
+    Dictionary<string, object> json = JsonConvert.DeserializeObject<Dictionary<string, object>>(reply);
+    if(json.ContainsKey("slotArcadeResult")) {
+      print(json["slotArcadeResult"]);
+      Dictionary<string, string> r = JsonConvert.DeserializeObject<Dictionary<string, string>>(json["slotArcadeResult"].ToString());
       
       // A reply whose request id does not match the last one generated is dropped before any
       // balance or result is read.
