@@ -280,9 +280,9 @@ public class MonkeyMain : MonoBehaviour {
     StartCoroutine("BetScreenTransition");
   }
 
-  public void ChangeBetAmount(int i) {
+  public void ChangeBetAmount(int amount) {
     this.GetComponent<AudioSource>().Play();
-    BetAmount = i;
+    BetAmount = amount;
   }
 
   public void EndRace() {
@@ -412,8 +412,8 @@ public class MonkeyMain : MonoBehaviour {
 
     GetMonkeyResult(old, bet);
   }
-  public void CancelBet(int i) {
-    TotalBet -= i;
+  public void CancelBet(int amount) {
+    TotalBet -= amount;
 
     // Stakes draw on balance2 first; any excess is shown as taken from balance. For example
     // balance2 5, total bet 8: balance2 shows 0.00 and balance shows 3 less.
@@ -626,10 +626,10 @@ public class MonkeyMain : MonoBehaviour {
       g.SetActive(false);
     }
   }
-  public void BetPlaced(float i) {
+  public void BetPlaced(float amount) {
     this.GetComponent<AudioSource>().PlayOneShot(AddBetClip);
 
-    TotalBet += i;
+    TotalBet += amount;
 
     if(MainController.Instance().balance2 < TotalBet) {
       Credit2Text.text = (0).ToString("f2");
@@ -639,9 +639,9 @@ public class MonkeyMain : MonoBehaviour {
     }
   }
 
-  public void RegisterBetHistory(MonkeyBetButton b, int i) {
-    betList.Add(b);
-    amountList.Add(i);
+  public void RegisterBetHistory(MonkeyBetButton button, int amount) {
+    betList.Add(button);
+    amountList.Add(amount);
     UndoButton.GetComponent<Button>().interactable = true;
   }
   /// <summary>
