@@ -395,22 +395,22 @@ public class MonkeyMain : MonoBehaviour {
     BetScreen.GetComponent<AudioSource>().Stop();
     this.GetComponent<AudioSource>().Play();
 
-    string old = "";
+    string payout = "";
     string bet = "";
 
     for(int i = 0; i < BetButtons.Length; i++) {
-      old += BetButtons[i].GetComponent<MonkeyBetButton>().GetPayout().ToString();
+      payout += BetButtons[i].GetComponent<MonkeyBetButton>().GetPayout().ToString();
       bet += BetButtons[i].GetComponent<MonkeyBetButton>().GetCurrentBet().ToString();
       if(i + 1 < BetButtons.Length) {
-        old += "_";
+        payout += "_";
         bet += "_";
       }
     }
 
-    print(old);
+    print(payout);
     print(bet);
 
-    GetMonkeyResult(old, bet);
+    GetMonkeyResult(payout, bet);
   }
   public void CancelBet(int amount) {
     TotalBet -= amount;
@@ -551,13 +551,13 @@ public class MonkeyMain : MonoBehaviour {
 
     float offset = camWidth / TotalMonkey * 0.9f;
 
-    string[] temp = serverResult.Split('_');
+    string[] parts = serverResult.Split('_');
 
     // The server result is "first_second_free", e.g. "3_5_0": monkey 3 wins, monkey 5 is second,
     // no free monkey. Indices are 1-based monkey numbers, so monkey i in the loop is i + 1.
-    result[0] = int.Parse(temp[0]);
-    result[1] = int.Parse(temp[1]);
-    result[2] = int.Parse(temp[2]);
+    result[0] = int.Parse(parts[0]);
+    result[1] = int.Parse(parts[1]);
+    result[2] = int.Parse(parts[2]);
 
     for(int i = 0; i < TotalMonkey; i++) {
       // Stopping each tween before setup keeps a tween from the previous race from running over
