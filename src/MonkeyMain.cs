@@ -248,32 +248,32 @@ public class MonkeyMain : MonoBehaviour {
     MonkeyRaceBackground.SetActive(false);
     HistoryScreen.gameObject.transform.root.gameObject.SetActive(true);
 
-    float[] p = new float[4];
+    float[] payouts = new float[4];
 
     foreach(GameObject g in BetButtons) {
       g.GetComponent<Button>().interactable = false;
 
       // A button name can list the pair in either order, so both "Bet a-b" and "Bet b-a" are
-      // checked. p[0] is the winning pair, p[1] winner with free monkey, p[2] second with free
-      // monkey, p[3] the jackpot.
+      // checked. payouts[0] is the winning pair, payouts[1] winner with free monkey, payouts[2]
+      // second with free monkey, payouts[3] the jackpot.
       if(g.name == ("Bet " + result[0] + "-" + result[1]) || g.name == ("Bet " + result[1] + "-" + result[0])) {
-        p[0] = g.GetComponent<MonkeyBetButton>().GetPayout();
+        payouts[0] = g.GetComponent<MonkeyBetButton>().GetPayout();
         g.GetComponent<MonkeyBetButton>().ChangeSprite(1);
       } else if(g.name == ("Bet " + result[0] + "-" + result[2]) || g.name == ("Bet " + result[2] + "-" + result[0])) {
-        p[1] = g.GetComponent<MonkeyBetButton>().GetPayout();
+        payouts[1] = g.GetComponent<MonkeyBetButton>().GetPayout();
         g.GetComponent<MonkeyBetButton>().ChangeSprite(1);
       } else if(g.name == ("Bet " + result[2] + "-" + result[1]) || g.name == ("Bet " + result[1] + "-" + result[2])) {
-        p[2] = g.GetComponent<MonkeyBetButton>().GetPayout();
+        payouts[2] = g.GetComponent<MonkeyBetButton>().GetPayout();
         g.GetComponent<MonkeyBetButton>().ChangeSprite(1);
       }
     }
 
     if(jackpot > 0) {
-      p[3] = jackpot;
+      payouts[3] = jackpot;
     }
 
     // Newest result goes first in resultPayout.
-    resultPayout.Insert(0, p);
+    resultPayout.Insert(0, payouts);
     WinText.text = ((int)winAmount).ToString();
 
     UpdateHistory();
