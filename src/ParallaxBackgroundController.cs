@@ -14,12 +14,11 @@ public class ParallaxBackgroundController : MonoBehaviour {
 			// same scale.
 			scale = Tools.GetCameraHeight () / Background[0].BackgroundWidth.x;;
 
-			int Leng = Background.Length;
-			int i = 0;
-			float h = Tools.GetCameraWidth() * 0.5f;
+			int count = Background.Length;
+			float halfWidth = Tools.GetCameraWidth() * 0.5f;
 			// A piece past this x wraps back by the total strip length.
-			interChange = h + Background[0].BackgroundWidth.x * scale;
-			for (i=0; i<Leng; ++i) {
+			interChange = halfWidth + Background[0].BackgroundWidth.x * scale;
+			for (int i=0; i<count; ++i) {
 				Background[i].gameObject.transform.localScale = new Vector3(scale, scale, scale);
 				Background[i].BackgroundWidth = new Vector2(
 					Background[i].BackgroundWidth.x * scale,
@@ -27,7 +26,7 @@ public class ParallaxBackgroundController : MonoBehaviour {
 				// The first piece starts at half the camera width; each later one sits directly to
 				// the left of the previous.
 				Background[i].transform.position = new Vector3(
-					i == 0 ? h : Background[i-1].transform.position.x - Background[i-1].BackgroundWidth.x,
+					i == 0 ? halfWidth : Background[i-1].transform.position.x - Background[i-1].BackgroundWidth.x,
 					0, Background[i].transform.position.z);
 				totalLength += Background[i].BackgroundWidth.x;
 			}
@@ -35,12 +34,11 @@ public class ParallaxBackgroundController : MonoBehaviour {
 	}
 	
 	void LateUpdate () {
-		int i = 0;
-		int Leng = Background.Length;
-		float s = Speed * Time.deltaTime;
+		int count = Background.Length;
+		float shift = Speed * Time.deltaTime;
 
-		for (i=0; i<Leng; ++i) {
-			Background[i].transform.position += new Vector3(s, 0, 0);
+		for (int i=0; i<count; ++i) {
+			Background[i].transform.position += new Vector3(shift, 0, 0);
 			// Wrapping only checks the right edge, so pieces only wrap when Speed is positive.
 			if (Background[i].transform.position.x >= interChange) {
 				Background[i].transform.position -= new Vector3(totalLength, 0, 0);
