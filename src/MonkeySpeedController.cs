@@ -62,23 +62,23 @@ public class MonkeySpeedController : MonoBehaviour
 		}
 		// Each step gets its share within plus or minus 25%. The leftover is then spread evenly so
 		// the steps sum exactly to t and d.
-		float tempTime = t / amount;
+		float stepTime = t / amount;
 
         if (phaseOne)
         {
             remainingDistance = MonkeyMain.Instance().Distance * Random.Range(0.4f, 0.6f);
         }
         float d = phaseOne ? MonkeyMain.Instance().Distance - remainingDistance : remainingDistance;
-		float tempD = d / amount;
+		float stepDistance = d / amount;
 
 		for (int i = 0; i < amount; i++) {
             float x = 0;
 
-            x = Random.Range(tempTime * 0.75f, tempTime * 1.25f);
+            x = Random.Range(stepTime * 0.75f, stepTime * 1.25f);
 			timeInterval.Add (x);
 			t -= x;
 
-			x = Random.Range (tempD * 0.75f, tempD * 1.25f);
+			x = Random.Range (stepDistance * 0.75f, stepDistance * 1.25f);
 			distanceInterval.Add (x);
 			d -= x;
 		}
@@ -96,9 +96,9 @@ public class MonkeySpeedController : MonoBehaviour
 		if (!phaseOne)
 			AssignSpeed ();
 	}
-	public void Ready(int i)
+	public void Ready(int stage)
 	{
-		switch (i) {
+		switch (stage) {
 		case 0:
 			GetComponent<MonkeySpriteController> ().PlayAnimation ("monkey_idle");
 			break;
@@ -165,14 +165,14 @@ public class MonkeySpeedController : MonoBehaviour
         }
 	}
 
-    public void SetLoadingMoveSpeed(float i)
+    public void SetLoadingMoveSpeed(float moveSpeed)
     {
-        speed = i;
+        speed = moveSpeed;
     }
 
-    public void SetLoadingMoveDirection(int i)
+    public void SetLoadingMoveDirection(int moveDirection)
     {
-        direction = i;
+        direction = moveDirection;
     }
 
     public void LoadingAnimation(float delta)
