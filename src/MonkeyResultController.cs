@@ -33,7 +33,7 @@ public class MonkeyResultController : MonoBehaviour
     /// Waits 2 s, starts ShowWukong, waits 2 s more, then fills the sprite over 1 s before rolling
     /// digits.
     /// </summary>
-    public IEnumerator SetJackpot(int j)
+    public IEnumerator SetJackpot(int amount)
     {
         yield return new WaitForSeconds(2);
         MonkeyMain.Instance().StartCoroutine("ShowWukong");
@@ -62,13 +62,13 @@ public class MonkeyResultController : MonoBehaviour
             if (delay > 0.65f)
                 break;
         }
-        Jackpot.text = j.ToString();
+        Jackpot.text = amount.ToString();
     }
 
     /// <summary>
     /// Same timing as SetJackpot, with rolled digits from 1 to 6 instead of 1 to 9.
     /// </summary>
-    public IEnumerator SetFreeMonkey(int i)
+    public IEnumerator SetFreeMonkey(int freeMonkey)
     {
         yield return new WaitForSeconds(2);
         MonkeyMain.Instance().StartCoroutine("ShowWukong");
@@ -94,7 +94,7 @@ public class MonkeyResultController : MonoBehaviour
 			if (delay > 0.65f)
 				break;
         }
-		FreeMonkeyText.text = i.ToString ();
+		FreeMonkeyText.text = freeMonkey.ToString ();
     }
 
     void UpdateFillAmount(float value)

@@ -44,10 +44,10 @@ public class MonkeySpriteController : MonoBehaviour {
         }	
 	}
 
-    public void PlayBackSpeed(float s)
+    public void PlayBackSpeed(float speed)
     {
-        print(s);
-        animator.speed = s;
+        print(speed);
+        animator.speed = speed;
     }
 
 	void CheckAnimator()
