@@ -40,11 +40,11 @@ public class MonkeyBambooGenerator : MonoBehaviour {
 		float top = startPoint + distance + Tools.GetCameraHeight();
 		int needed = (int)System.Math.Ceiling((top - transform.position.y) / SegmentHeight) + 1;
 		for (int i = segments.Count; i < needed; i++) {
-			GameObject g = Instantiate(SegmentPrefab);
-			g.transform.SetParent(transform);
-			g.transform.localScale = new Vector3(1, 1, 1);
-			g.name = "Bamboo " + i;
-			segments.Add(g);
+			GameObject segment = Instantiate(SegmentPrefab);
+			segment.transform.SetParent(transform);
+			segment.transform.localScale = new Vector3(1, 1, 1);
+			segment.name = "Bamboo " + i;
+			segments.Add(segment);
 		}
 		for (int i = 0; i < segments.Count; i++) {
 			segments[i].transform.localPosition = new Vector3(0, i * SegmentHeight, 0);

@@ -11,10 +11,10 @@ public class MonkeyHistoryPanel : MonoBehaviour {
 	public Text FreeText;
 
 	/// <summary>
-	/// r is one result as the server writes it, "first_second_free", e.g. "3_5_0" (free 0 = none).
+	/// result is one result as the server writes it, "first_second_free", e.g. "3_5_0" (free 0 = none).
 	/// </summary>
-	public void Assign(string r) {
-		string[] parts = r.Split('_');
+	public void Assign(string result) {
+		string[] parts = result.Split('_');
 		int first = int.Parse(parts[0]);
 		int second = int.Parse(parts[1]);
 		int free = parts.Length > 2 ? int.Parse(parts[2]) : 0;

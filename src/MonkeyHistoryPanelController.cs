@@ -23,20 +23,20 @@ public class MonkeyHistoryPanelController : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// h is the server's history: results "first_second_free" separated by commas, newest first,
+	/// history is the server's history: results "first_second_free" separated by commas, newest first,
 	/// e.g. "3_5_0,2_6_4". An empty history leaves the rows as they are. At most MaxHistory rows
 	/// are shown; rows left over from a longer history are hidden.
 	/// </summary>
-	public void UpdateHistory(string h) {
+	public void UpdateHistory(string history) {
 		if (rows == null) {
 			rows = new List<MonkeyHistoryPanel>();
 		}
-		if (string.IsNullOrEmpty(h)) {
+		if (string.IsNullOrEmpty(history)) {
 			return;
 		}
 
 		List<string> entries = new List<string>();
-		foreach (string e in h.Split(',')) {
+		foreach (string e in history.Split(',')) {
 			if (e.Trim() != string.Empty) {
 				entries.Add(e.Trim());
 			}
@@ -75,10 +75,10 @@ public class MonkeyHistoryPanelController : MonoBehaviour {
 	}
 
 	void AddRow() {
-		GameObject g = Instantiate(RowPrefab);
-		g.transform.SetParent(Holder);
-		g.transform.localScale = new Vector3(1, 1, 1);
-		g.name = "History " + rows.Count;
-		rows.Add(g.GetComponent<MonkeyHistoryPanel>());
+		GameObject row = Instantiate(RowPrefab);
+		row.transform.SetParent(Holder);
+		row.transform.localScale = new Vector3(1, 1, 1);
+		row.name = "History " + rows.Count;
+		rows.Add(row.GetComponent<MonkeyHistoryPanel>());
 	}
 }
