@@ -453,13 +453,13 @@ public class MonkeyMain : MonoBehaviour {
 
     // Payrate comes from the button for the first and second monkeys, tried in both name orders;
     // StartRace must run only after SetupMonkeys has filled result.
-    GameObject obj = GameObject.Find("Bet " + result[0] + "-" + result[1]);
+    GameObject winningButton = GameObject.Find("Bet " + result[0] + "-" + result[1]);
 
-    if(obj == null) {
-      obj = GameObject.Find("Bet " + result[1] + "-" + result[0]);
+    if(winningButton == null) {
+      winningButton = GameObject.Find("Bet " + result[1] + "-" + result[0]);
     }
 
-    payrate = obj.GetComponent<MonkeyBetButton>().GetPayout();
+    payrate = winningButton.GetComponent<MonkeyBetButton>().GetPayout();
 
     MonkeyRaceBackground.GetComponent<RectTransform>().anchoredPosition = Vector2.zero;
     MonkeyRaceBackground.SetActive(true);
