@@ -169,24 +169,24 @@ public class MonkeyMain : MonoBehaviour {
     // The callback is a shared static event, so each handler unsubscribes itself when called, to
     // avoid firing again on later replies.
     MonkeyApiController.myCallback += ExitResult;
-    MonkeyApiController.ExitGame(MainController.Instance().ssid, MainController.Instance().username, 1);
+    MonkeyApiController.ExitGame(MainController.Instance().ssid, MainController.Instance().username, SLOTID);
   }
-  public void ExitResult(string s) {
+  public void ExitResult(string reply) {
     EventSystem.SetActive(true);
     LoadingController.Instance().ShowLoading();
     MonkeyApiController.myCallback -= ExitResult;
 
     // A connection failure still leaves for the game list rather than keeping the player here.
-    if(s.IndexOf("connectionfail") > -1) {
+    if(reply.IndexOf("connectionfail") > -1) {
       Application.LoadLevelAsync("GameContent_" + MainController.Project);
       ErrorNoticeController.Instance.DisplayError("Unable to connect to the server. ");
       return;
     }
 
-    Dictionary<string, object> ob = JsonConvert.DeserializeObject<Dictionary<string, object>>(s);
-    if(ob.ContainsKey("auth")) {
-      print(ob["auth"]);
-      Dictionary<string, string> auth = JsonConvert.DeserializeObject<Dictionary<string, string>>(ob["auth"].ToString());
+    Dictionary<string, object> json = JsonConvert.DeserializeObject<Dictionary<string, object>>(reply);
+    if(json.ContainsKey("auth")) {
+      print(json["auth"]);
+      Dictionary<string, string> auth = JsonConvert.DeserializeObject<Dictionary<string, string>>(json["auth"].ToString());
 
       // A kick sends the player to login and skips the other auth checks.
       if(auth.ContainsKey("kick") && int.Parse(auth["kick"]) == 1) {
@@ -248,41 +248,41 @@ public class MonkeyMain : MonoBehaviour {
     MonkeyRaceBackground.SetActive(false);
     HistoryScreen.gameObject.transform.root.gameObject.SetActive(true);
 
-    float[] p = new float[4];
+    float[] payouts = new float[4];
 
     foreach(GameObject g in BetButtons) {
       g.GetComponent<Button>().interactable = false;
 
       // A button name can list the pair in either order, so both "Bet a-b" and "Bet b-a" are
-      // checked. p[0] is the winning pair, p[1] winner with free monkey, p[2] second with free
-      // monkey, p[3] the jackpot.
+      // checked. payouts[0] is the winning pair, payouts[1] winner with free monkey, payouts[2]
+      // second with free monkey, payouts[3] the jackpot.
       if(g.name == ("Bet " + result[0] + "-" + result[1]) || g.name == ("Bet " + result[1] + "-" + result[0])) {
-        p[0] = g.GetComponent<MonkeyBetButton>().GetPayout();
+        payouts[0] = g.GetComponent<MonkeyBetButton>().GetPayout();
         g.GetComponent<MonkeyBetButton>().ChangeSprite(1);
       } else if(g.name == ("Bet " + result[0] + "-" + result[2]) || g.name == ("Bet " + result[2] + "-" + result[0])) {
-        p[1] = g.GetComponent<MonkeyBetButton>().GetPayout();
+        payouts[1] = g.GetComponent<MonkeyBetButton>().GetPayout();
         g.GetComponent<MonkeyBetButton>().ChangeSprite(1);
       } else if(g.name == ("Bet " + result[2] + "-" + result[1]) || g.name == ("Bet " + result[1] + "-" + result[2])) {
-        p[2] = g.GetComponent<MonkeyBetButton>().GetPayout();
+        payouts[2] = g.GetComponent<MonkeyBetButton>().GetPayout();
         g.GetComponent<MonkeyBetButton>().ChangeSprite(1);
       }
     }
 
     if(jackpot > 0) {
-      p[3] = jackpot;
+      payouts[3] = jackpot;
     }
 
     // Newest result goes first in resultPayout.
-    resultPayout.Insert(0, p);
+    resultPayout.Insert(0, payouts);
     WinText.text = ((int)winAmount).ToString();
 
     UpdateHistory();
     StartCoroutine("BetScreenTransition");
   }
 
-  public void ChangeBetAmount(int i) {
+  public void ChangeBetAmount(int amount) {
     this.GetComponent<AudioSource>().Play();
-    BetAmount = i;
+    BetAmount = amount;
   }
 
   public void EndRace() {
@@ -395,25 +395,25 @@ public class MonkeyMain : MonoBehaviour {
     BetScreen.GetComponent<AudioSource>().Stop();
     this.GetComponent<AudioSource>().Play();
 
-    string old = "";
+    string payout = "";
     string bet = "";
 
     for(int i = 0; i < BetButtons.Length; i++) {
-      old += BetButtons[i].GetComponent<MonkeyBetButton>().GetPayout().ToString();
+      payout += BetButtons[i].GetComponent<MonkeyBetButton>().GetPayout().ToString();
       bet += BetButtons[i].GetComponent<MonkeyBetButton>().GetCurrentBet().ToString();
       if(i + 1 < BetButtons.Length) {
-        old += "_";
+        payout += "_";
         bet += "_";
       }
     }
 
-    print(old);
+    print(payout);
     print(bet);
 
-    GetMonkeyResult(old, bet);
+    GetMonkeyResult(payout, bet);
   }
-  public void CancelBet(int i) {
-    TotalBet -= i;
+  public void CancelBet(int amount) {
+    TotalBet -= amount;
 
     // Stakes draw on balance2 first; any excess is shown as taken from balance. For example
     // balance2 5, total bet 8: balance2 shows 0.00 and balance shows 3 less.
@@ -453,13 +453,13 @@ public class MonkeyMain : MonoBehaviour {
 
     // Payrate comes from the button for the first and second monkeys, tried in both name orders;
     // StartRace must run only after SetupMonkeys has filled result.
-    GameObject obj = GameObject.Find("Bet " + result[0] + "-" + result[1]);
+    GameObject winningButton = GameObject.Find("Bet " + result[0] + "-" + result[1]);
 
-    if(obj == null) {
-      obj = GameObject.Find("Bet " + result[1] + "-" + result[0]);
+    if(winningButton == null) {
+      winningButton = GameObject.Find("Bet " + result[1] + "-" + result[0]);
     }
 
-    payrate = obj.GetComponent<MonkeyBetButton>().GetPayout();
+    payrate = winningButton.GetComponent<MonkeyBetButton>().GetPayout();
 
     MonkeyRaceBackground.GetComponent<RectTransform>().anchoredPosition = Vector2.zero;
     MonkeyRaceBackground.SetActive(true);
@@ -551,13 +551,13 @@ public class MonkeyMain : MonoBehaviour {
 
     float offset = camWidth / TotalMonkey * 0.9f;
 
-    string[] temp = serverResult.Split('_');
+    string[] parts = serverResult.Split('_');
 
     // The server result is "first_second_free", e.g. "3_5_0": monkey 3 wins, monkey 5 is second,
     // no free monkey. Indices are 1-based monkey numbers, so monkey i in the loop is i + 1.
-    result[0] = int.Parse(temp[0]);
-    result[1] = int.Parse(temp[1]);
-    result[2] = int.Parse(temp[2]);
+    result[0] = int.Parse(parts[0]);
+    result[1] = int.Parse(parts[1]);
+    result[2] = int.Parse(parts[2]);
 
     for(int i = 0; i < TotalMonkey; i++) {
       // Stopping each tween before setup keeps a tween from the previous race from running over
@@ -626,10 +626,10 @@ public class MonkeyMain : MonoBehaviour {
       g.SetActive(false);
     }
   }
-  public void BetPlaced(float i) {
+  public void BetPlaced(float amount) {
     this.GetComponent<AudioSource>().PlayOneShot(AddBetClip);
 
-    TotalBet += i;
+    TotalBet += amount;
 
     if(MainController.Instance().balance2 < TotalBet) {
       Credit2Text.text = (0).ToString("f2");
@@ -639,9 +639,9 @@ public class MonkeyMain : MonoBehaviour {
     }
   }
 
-  public void RegisterBetHistory(MonkeyBetButton b, int i) {
-    betList.Add(b);
-    amountList.Add(i);
+  public void RegisterBetHistory(MonkeyBetButton button, int amount) {
+    betList.Add(button);
+    amountList.Add(amount);
     UndoButton.GetComponent<Button>().interactable = true;
   }
   /// <summary>
@@ -667,24 +667,24 @@ public class MonkeyMain : MonoBehaviour {
     EventSystem.SetActive(false);
     LoadingController.Instance().ShowLoading();
     MonkeyApiController.myCallback += GetMonkeyResultResult;
-    MonkeyApiController.GetResult(MainController.Instance().ssid, MainController.Instance().playerid, 0, 1, 0, MainController.GenerateRequestID(), payout, amount);
+    MonkeyApiController.GetResult(MainController.Instance().ssid, MainController.Instance().playerid, 0, SLOTID, 0, MainController.GenerateRequestID(), payout, amount);
   }
-  public void GetMonkeyResultResult(string result) {
+  public void GetMonkeyResultResult(string reply) {
     EventSystem.SetActive(true);
     LoadingController.Instance().HideLoading();
     MonkeyApiController.myCallback -= GetMonkeyResultResult;
     
-    if(result.IndexOf("connectionfail") > -1) {
+    if(reply.IndexOf("connectionfail") > -1) {
       ErrorNoticeController.Instance.DisplayError("Unable to connect to the server. ");
       return;
     }
 
-    print(result);
+    print(reply);
 
-    Dictionary<string, object> ob = JsonConvert.DeserializeObject<Dictionary<string, object>>(result);
-    if(ob.ContainsKey("slotArcadeResult")) {
-      print(ob["slotArcadeResult"]);
-      Dictionary<string, string> r = JsonConvert.DeserializeObject<Dictionary<string, string>>(ob["slotArcadeResult"].ToString());
+    Dictionary<string, object> json = JsonConvert.DeserializeObject<Dictionary<string, object>>(reply);
+    if(json.ContainsKey("slotArcadeResult")) {
+      print(json["slotArcadeResult"]);
+      Dictionary<string, string> r = JsonConvert.DeserializeObject<Dictionary<string, string>>(json["slotArcadeResult"].ToString());
       
       // A reply whose request id does not match the last one generated is dropped before any
       // balance or result is read.
