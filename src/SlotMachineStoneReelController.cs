@@ -73,9 +73,9 @@ public class SlotMachineStoneReelController : MonoBehaviour {
 		}
     }
 
-    public void AssignResult(int i, List<int> o) {
-        index = i;
-        result = o;
+    public void AssignResult(int reelIndex, List<int> icons) {
+        index = reelIndex;
+        result = icons;
         for(int j = 0; j < result.Count; j++) {
         	// Results are written from the second child onward, so child count must exceed
         	// result.Count or this indexes past the array.
@@ -92,9 +92,8 @@ public class SlotMachineStoneReelController : MonoBehaviour {
 
 		if(currentSpeed == 0) return;
 
-		int i = 0;
 		float deltaTime = Time.deltaTime;
-		for(i = 0; i < ReelIconRef.Length; i++) {
+		for(int i = 0; i < ReelIconRef.Length; i++) {
 			ReelIconRef[i].GetComponent<RectTransform>().anchoredPosition += Vector2.up * currentSpeed * deltaTime;
 			if(ReelIconRef[i].GetComponent<RectTransform>().anchoredPosition.y > max) {
 				ReelIconRef[i].GetComponent<RectTransform>().anchoredPosition -= Vector2.up * len;			
@@ -117,22 +116,21 @@ public class SlotMachineStoneReelController : MonoBehaviour {
 		}
 	}
 
-	void ArrangeIcon(bool t) {
+	void ArrangeIcon(bool bounce) {
 		transform.position = new Vector3(transform.position.x, transform.position.y, 0);
 
 		// Icons are sorted by height so the lowest one ends at slot -2 and the stack is rebuilt
 		// evenly.
 		ReelIconRef = ReelIconRef.OrderBy( icon => icon.GetComponent<RectTransform>().anchoredPosition.y ).ToArray();
 
-		int i = 0;
 		int iconHeight = (int)ReelIconRef[0].GetComponent<RectTransform>().rect.height;
 
-		for(i = ReelIconRef.Length - 1; i >= 0 ; i --) {
+		for(int i = ReelIconRef.Length - 1; i >= 0 ; i --) {
 			ReelIconRef[i].GetComponent<RectTransform>().anchoredPosition = new Vector2(0, (-2 + i) * iconHeight);
 		}
 
 
-        if(t) {
+        if(bounce) {
         	// The short punch is the bounce when the reel lands.
         	iTween.PunchPosition(IconHolder, iTween.Hash("y", -.5f, "time", .3f, "easetype", "linear"));
         }
