@@ -62,10 +62,10 @@ public class Slot3KDReelController : MonoBehaviour
 	/// Icons from index 1 are painted with the result, so the child count must be at least
 	/// result.Count + 1.
 	/// </summary>
-	public void AssignResult (int i, List<int> o)
+	public void AssignResult (int reelIndex, List<int> icons)
 	{
-		index = i;
-		result = o;
+		index = reelIndex;
+		result = icons;
 
 		for (int i2 = 0; i2 < result.Count; i2++) {
 			ReelIconRef[1 + i2].GetComponent<SlotMachineReelIconController>().AssignImage(result[i2]);
@@ -93,11 +93,10 @@ public class Slot3KDReelController : MonoBehaviour
 			return;
 		}
 
-		int i = 0;
-		float k = Time.deltaTime;
+		float deltaTime = Time.deltaTime;
 
-		for (i = 0; i < ReelIconRef.Length; i++) {
-			ReelIconRef[i].GetComponent<RectTransform>().anchoredPosition += new Vector2 (0, currentSpeed * k);
+		for (int i = 0; i < ReelIconRef.Length; i++) {
+			ReelIconRef[i].GetComponent<RectTransform>().anchoredPosition += new Vector2 (0, currentSpeed * deltaTime);
 
 			// An icon that leaves one end is moved a full column length to the other end, so the
 			// icons keep the same spacing.
@@ -124,19 +123,18 @@ public class Slot3KDReelController : MonoBehaviour
 
 	}
 
-	void ArrangeIcon (bool t)
+	void ArrangeIcon (bool bounce)
 	{
 		transform.position = new Vector3(transform.position.x, transform.position.y, 0);
 		// Sorting by height makes array index match the screen slot, low to high, before the icons
 		// are snapped.
 		ReelIconRef = (from icon in ReelIconRef orderby icon.GetComponent<RectTransform>().anchoredPosition.y ascending
-		               select icon).ToArray<GameObject>();
-		int i = 0;
-		int len = (int)ReelIconRef[0].GetComponent<RectTransform>().rect.height;
+		               select icon).ToArray();
+		int iconHeight = (int)ReelIconRef[0].GetComponent<RectTransform>().rect.height;
 
-		for (i = ReelIconRef.Length - 1; i >= 0; i--) {
+		for (int i = ReelIconRef.Length - 1; i >= 0; i--) {
 			// Index 2 lands at y 0. With height 100, index 0 lands at -200.
-			ReelIconRef[i].GetComponent<RectTransform>().anchoredPosition = new Vector2 (0, (-2 + i) * len);
+			ReelIconRef[i].GetComponent<RectTransform>().anchoredPosition = new Vector2 (0, (-2 + i) * iconHeight);
 
 			// Only the end icons have their pay table turned off.
 			if (i == 0 || i == ReelIconRef.Length - 1) {
@@ -146,7 +144,7 @@ public class Slot3KDReelController : MonoBehaviour
 			}
 		}
 
-		if (t)
+		if (bounce)
 			iTween.PunchPosition(IconHolder, iTween.Hash("y", -0.5f, "time", 0.3f, "easetype", "linear"));
 	}
 }
