@@ -26,8 +26,8 @@ public class SlotMachineStoneEffect : MonoBehaviour {
 		iTween.ValueTo(gameObject, iTween.Hash("from", 0, "to", credit, "time", 2, "onupdate", "UpdateWinText"));
 	}
 
-	public void AnimateText (float wa) {
-		iTween.ValueTo(gameObject, iTween.Hash ("from", 0, "to", wa, "delay", 0.4f, "onupdate", "UpdateWinText"));
+	public void AnimateText (float winAmount) {
+		iTween.ValueTo(gameObject, iTween.Hash ("from", 0, "to", winAmount, "delay", 0.4f, "onupdate", "UpdateWinText"));
 	}
 
 	public void UpdateWinText (float v) {
@@ -57,11 +57,11 @@ public class SlotMachineStoneEffect : MonoBehaviour {
 		// Balance text must hold a plain number; the end value adds the controller's win amount on
 		// top of what is shown.
 		float balanceFrom = float.Parse(TextBalance.text);
-		float balanceTo = SlotMachineStoneAgeController.instance.winAmount;
+		float winAmount = SlotMachineStoneAgeController.instance.winAmount;
 		iTween.ValueTo(gameObject, iTween.Hash (
 			"from", balanceFrom, 
-			"to", balanceFrom + balanceTo, 
-			"time", 1 + (balanceTo * 0.001f), 
+			"to", balanceFrom + winAmount, 
+			"time", 1 + (winAmount * 0.001f), 
 			"easetype", "linear", 
 			"onupdate", "AnimatingBalance", 
 			"oncomplete", "AnimateBalanceDone"));
