@@ -23,10 +23,10 @@ public class Slot3KDEffectController : MonoBehaviour
 		GOInfo.color = new Color(1,1,1,0);
 	}
 	
-	public void ShowInfo(bool b)
+	public void ShowInfo(bool show)
 	{
 		print(GOInfo.color.a);
-		iTween.ValueTo(this.gameObject, iTween.Hash("from", b? 0 : 1, "to", b ? 1: 0, "time", 0.5f, "easetype",
+		iTween.ValueTo(this.gameObject, iTween.Hash("from", show? 0 : 1, "to", show ? 1: 0, "time", 0.5f, "easetype",
 			"linear", "onupdate", "UpdateShowInfo"));
 	}
 
@@ -39,12 +39,12 @@ public class Slot3KDEffectController : MonoBehaviour
         ShowWinAnimation(600f);
     }
 
-    public void ShowWinAnimation(float c) {
+    public void ShowWinAnimation(float winAmount) {
 		// More coins for bigger wins: a win of 600 gives 42 per second.
-		ParticleCoins.emissionRate = (int)(c * 0.07f);
+		ParticleCoins.emissionRate = (int)(winAmount * 0.07f);
 		WinAnimation.SetActive(true);
 		WinAnimation.GetComponent<Animator>().Play("3KDWinCredit", -1, 0);
-		winValue = c;
+		winValue = winAmount;
 		AnimateWinText();
 	}
 
