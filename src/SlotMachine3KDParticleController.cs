@@ -27,7 +27,7 @@ public class SlotMachine3KDParticleController : MonoBehaviour
 	void WinCredit (float credit)
 	{
 		for (int i = 0; i < WinParticle.Length; i++) {
-			WinParticle[i].emissionRate = (float)credit/15;
+			WinParticle[i].emissionRate = credit/15;
 			WinParticle[i].Play();
 		}
 	}
@@ -52,9 +52,9 @@ public class SlotMachine3KDParticleController : MonoBehaviour
 		FreeSpinAnimation.SetActive(false);
 	}
 
-	void AutoSpinAnimate (bool b)
+	void AutoSpinAnimate (bool on)
 	{
-		if (b) {
+		if (on) {
 			ButtonAutoSpin.GetComponent<Animator>().Play("AutoSpin");
 			// Turns the background through -360 degrees every 15 seconds and keeps looping. The
 			// name "autospin" lets the else branch stop this tween.
