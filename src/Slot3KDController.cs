@@ -344,7 +344,7 @@ public class Slot3KDController : MonoBehaviour
 			ComputeTotalBet();
 		}
 	}
-	public void ServerResult(string r)
+	public void ServerResult(string reply)
 	{
 		if(LoadingController.Instance())
 		{
@@ -355,7 +355,7 @@ public class Slot3KDController : MonoBehaviour
 		SlotMachineApiController.myCallback -= ServerResult;
 
 		// Resets the spin flags so the player can try again after a failed connection.
-		if (r.IndexOf("connectionfail") > -1)
+		if (reply.IndexOf("connectionfail") > -1)
 		{
 			spinning = false;
 			middleEnable = true;
@@ -365,13 +365,13 @@ public class Slot3KDController : MonoBehaviour
 
 		bool bEnterGame = true;
 		bool bGetHistory = false;
-		var N = JsonConvert.DeserializeObject<Dictionary<string, object>>(r);
-		if (N.ContainsKey("slotArcadeResult"))
+		var jsonReturn = JsonConvert.DeserializeObject<Dictionary<string, object>>(reply);
+		if (jsonReturn.ContainsKey("slotArcadeResult"))
 		{
-			print(N["slotArcadeResult"]);
+			print(jsonReturn["slotArcadeResult"]);
 			// The inner result is a JSON string inside the outer object, so it is parsed a second
 			// time as string pairs.
-			var result = JsonConvert.DeserializeObject<Dictionary<string, string>>(N["slotArcadeResult"].ToString());
+			var result = JsonConvert.DeserializeObject<Dictionary<string, string>>(jsonReturn["slotArcadeResult"].ToString());
 			// A reply may leave keys out (an error reply, say), so each key read before the spin is
 			// checked with ContainsKey first.
 			if (result.ContainsKey("die") && result["die"] != null && int.Parse(result["die"]) == 1)
