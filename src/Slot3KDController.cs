@@ -840,24 +840,23 @@ public class Slot3KDController : MonoBehaviour
 		PayLineController.ShowBetLine(currentLine);
 		PayLineController.HideBetLine();
 
-		int i2;
-		int reelColumn = 0;
+		int row = 0;
 		string[] res = result.Split(',');
-		for (i2 = 0; i2 < TotalReel; i2++)
+		for (int i = 0; i < TotalReel; i++)
 		{
 			List<int> sList = new List<int>();
-			reelColumn = 0;
-			while (reelColumn < TotalRow)
+			row = 0;
+			while (row < TotalRow)
 			{
 
 				// Results come row by row across the reels; with 5 reels, reel 1 row 2 is entry 1
 				// + 5 x 2 = 11.
-				int text = i2 + TotalReel * reelColumn;
+				int pos = i + TotalReel * row;
 				// Inserted at the front, so each reel's list is in reverse row order.
-				sList.Insert(0, ConvertToNum(res[text]));
-				reelColumn ++;
+				sList.Insert(0, ConvertToNum(res[pos]));
+				row ++;
 			}
-			reels[i2].GetComponent<Slot3KDReelController>().AssignResult(i2, sList);
+			reels[i].GetComponent<Slot3KDReelController>().AssignResult(i, sList);
 		}
 		spinning = true;
 		// Started by name so MiddlePressed can stop it with StopCoroutine.
@@ -875,8 +874,7 @@ public class Slot3KDController : MonoBehaviour
 		middleEnable = false;
 		ButtonStopSpin.SetActive(false);
 		iTween.AudioTo(this.gameObject, iTween.Hash("audiosource", SourceSpin, "volume", 0, "easetype", "linear"));
-		int i = 0;
-		for (i = 0; i < TotalReel; i++)
+		for (int i = 0; i < TotalReel; i++)
 		{
 			reels[i].GetComponent<Slot3KDReelController>().StopReelSpin();
 			// Reels stop one after another, StopInterval seconds apart.
