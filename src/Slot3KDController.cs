@@ -753,35 +753,35 @@ public class Slot3KDController : MonoBehaviour
 		currentLineIndex ++;
 	}
 
-	void CheckWinRow(int i)
+	void CheckWinRow(int line)
 	{
 		// Converts the 1-based line number to an index into SlotLine.
-		i--;
-		Dictionary<int, int> temp = new Dictionary<int, int>();
+		line--;
+		Dictionary<int, int> iconCount = new Dictionary<int, int>();
 		int j;
 		int wildCount = 0;
 		// Each entry is a row position on one reel, in reel order.
-		string[] pos = LineManager.SlotLine[i].PositionLine.Split(',');
+		string[] pos = LineManager.SlotLine[line].PositionLine.Split(',');
 		for (j = 0; j < pos.Length; j++)
 		{
-			int temp2 = reels[j].GetComponent<Slot3KDReelController>().result[int.Parse(pos[j])];
-			if (temp.ContainsKey(temp2))
+			int icon = reels[j].GetComponent<Slot3KDReelController>().result[int.Parse(pos[j])];
+			if (iconCount.ContainsKey(icon))
 			{
-				temp[temp2] += 1;
+				iconCount[icon] += 1;
 			}
 			else
 			{
-				temp[temp2] = 1;
+				iconCount[icon] = 1;
 			}
 
 			// Wilds add to every symbol's count on the line.
-			if (temp2 == 11)
+			if (icon == 11)
 			{
 				wildCount++;
 			}
 			reels[j].GetComponent<Slot3KDReelController>().StopAnimation();
 		}
-		foreach (KeyValuePair<int, int> kv in temp)
+		foreach (KeyValuePair<int, int> kv in iconCount)
 		{
 			// Example: two C icons and one Wild give 2 + 1 = 3, at least the 2 C needs, so all C
 			// and Wild icons on the line play.
