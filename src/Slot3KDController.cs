@@ -590,7 +590,7 @@ public class Slot3KDController : MonoBehaviour
 		reels = new List<GameObject>();
 		for (int i = 0; i < TotalReel; i++)
 		{
-			GameObject go = Instantiate(ReelPrefab) as GameObject;
+			GameObject go = Instantiate(ReelPrefab);
 			reels.Add(go);
 			reels[i].transform.SetParent(ReelHolder.transform);
 			reels[i].transform.localScale = new Vector3(1,1,1);
@@ -880,7 +880,7 @@ public class Slot3KDController : MonoBehaviour
 			// Reels stop one after another, StopInterval seconds apart.
 			yield return new WaitForSeconds(StopInterval);
 		}
-		yield return new WaitForSeconds((float)0.5);
+		yield return new WaitForSeconds(0.5f);
 		StartCoroutine(CheckWin());
 	}
 
@@ -919,7 +919,7 @@ public class Slot3KDController : MonoBehaviour
 			currentLineIndex = 0;
 			// Cycles through the win lines until a new spin or line change cancels it.
 			InvokeRepeating("ShowWinLine", 0, AnimationInterval);
-			yield return new WaitForSeconds((float)0.5);
+			yield return new WaitForSeconds(0.5f);
 
             if (EffectController != null)
             {

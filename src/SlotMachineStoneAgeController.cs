@@ -1003,7 +1003,7 @@ public class SlotMachineStoneAgeController : MonoBehaviour {
         reels = new List<GameObject>();
         for (int i = 0; i < TotalReel; i++)
         {
-            GameObject reel = Instantiate(ReelPrefab) as GameObject;
+            GameObject reel = Instantiate(ReelPrefab);
             reels.Add(reel);
             reels[i].transform.SetParent(ReelHolder.transform);
             reels[i].transform.localScale = new Vector3(1, 1, 1);
