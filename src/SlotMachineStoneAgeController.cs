@@ -208,7 +208,7 @@ public class SlotMachineStoneAgeController : MonoBehaviour {
     /// Flips the internal flag and then makes the toggle match it, so the flag is the one source of
     /// truth.
     /// </summary>
-    public void ToggleAutoSpin(UnityEngine.UI.Toggle t)
+    public void ToggleAutoSpin(UnityEngine.UI.Toggle toggle)
     {
         autoSpin = !autoSpin;
         if (autoSpin)
@@ -223,7 +223,7 @@ public class SlotMachineStoneAgeController : MonoBehaviour {
                 EffectController.SendMessage("ToggleAutoSpin", false);
         }
 
-        t.isOn = autoSpin;
+        toggle.isOn = autoSpin;
 
     }
 
@@ -631,9 +631,9 @@ public class SlotMachineStoneAgeController : MonoBehaviour {
         }
     }
 
-    public void ServerResult(string r)
+    public void ServerResult(string reply)
     {
-        print(r);
+        print(reply);
 
         if (LoadingController.Instance())
             LoadingController.Instance().HideLoading();
@@ -644,7 +644,7 @@ public class SlotMachineStoneAgeController : MonoBehaviour {
 
         // On a connection failure, clear the spin flags so the player can retry, and show the
         // stored balances in place of the stake preview. No balances or results are changed.
-        if (r.IndexOf("connectionfail") > -1)
+        if (reply.IndexOf("connectionfail") > -1)
         {
             spinning = false;
             middleEnable = true;
@@ -656,7 +656,7 @@ public class SlotMachineStoneAgeController : MonoBehaviour {
 
         bool success = true;
 
-        Dictionary<string, object> jsonReturn = (Dictionary<string, object>)JsonConvert.DeserializeObject(r, (typeof(Dictionary<string, object>)));
+        Dictionary<string, object> jsonReturn = (Dictionary<string, object>)JsonConvert.DeserializeObject(reply, (typeof(Dictionary<string, object>)));
 
         bool start = false;
 
