@@ -300,20 +300,19 @@ public class SlotMachineStoneAgeController : MonoBehaviour {
 
         // The split result must hold at least TotalReel * TotalRow entries, 15 by default, or the
         // indexing below throws.
-        string[] s = result.Split(',');
-        int turn = 0;
+        string[] symbols = result.Split(',');
         for (int i = 0; i < TotalReel; i++)
         {
             List<int> IconNum = new List<int>();
-            for (turn = 0; turn < TotalRow; turn++)
+            for (int row = 0; row < TotalRow; row++)
             {
-                // The result string lists symbols row by row, so reel i's symbol in row turn sits
-                // at i + TotalReel*turn. With 5 reels and 3 rows, reel 2 reads indexes 2, 7 and
+                // The result string lists symbols row by row, so reel i's symbol in a row sits
+                // at i + TotalReel*row. With 5 reels and 3 rows, reel 2 reads indexes 2, 7 and
                 // 12.
-                int pos = i + (TotalReel * turn);
+                int pos = i + (TotalReel * row);
                 // Inserting at the front reverses the row order, so the last row of the result
                 // string ends up at index 0 of the reel's list.
-                IconNum.Insert(0, ConvertToNum(s[pos]));
+                IconNum.Insert(0, ConvertToNum(symbols[pos]));
             }
             reels[i].GetComponent<SlotMachineStoneReelController>().AssignResult(i, IconNum);
         }
@@ -1153,18 +1152,18 @@ public class SlotMachineStoneAgeController : MonoBehaviour {
         return rt;
     }
 
-    void CheckWinRow(int i)
+    void CheckWinRow(int line)
     {
         // Line numbers from the server start at 1, while SlotLine is indexed from 0, so line 1
         // reads SlotLine[0].
-        i--;
+        line--;
         Dictionary<int, int> IconInRow = new Dictionary<int, int>();
         int j;
 
         //Wild Check
         int WildCount = 0;
 
-        string[] positionLine = LineManager.SlotLine[i].PositionLine.Split(',');
+        string[] positionLine = LineManager.SlotLine[line].PositionLine.Split(',');
 
         for (j = 0; j < positionLine.Length; j++)
         {
