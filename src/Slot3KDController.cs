@@ -344,7 +344,7 @@ public class Slot3KDController : MonoBehaviour
 			ComputeTotalBet();
 		}
 	}
-	public void ServerResult(string r)
+	public void ServerResult(string reply)
 	{
 		if(LoadingController.Instance())
 		{
@@ -355,7 +355,7 @@ public class Slot3KDController : MonoBehaviour
 		SlotMachineApiController.myCallback -= ServerResult;
 
 		// Resets the spin flags so the player can try again after a failed connection.
-		if (r.IndexOf("connectionfail") > -1)
+		if (reply.IndexOf("connectionfail") > -1)
 		{
 			spinning = false;
 			middleEnable = true;
@@ -365,13 +365,13 @@ public class Slot3KDController : MonoBehaviour
 
 		bool bEnterGame = true;
 		bool bGetHistory = false;
-		var N = JsonConvert.DeserializeObject<Dictionary<string, object>>(r);
-		if (N.ContainsKey("slotArcadeResult"))
+		var jsonReturn = JsonConvert.DeserializeObject<Dictionary<string, object>>(reply);
+		if (jsonReturn.ContainsKey("slotArcadeResult"))
 		{
-			print(N["slotArcadeResult"]);
+			print(jsonReturn["slotArcadeResult"]);
 			// The inner result is a JSON string inside the outer object, so it is parsed a second
 			// time as string pairs.
-			var result = JsonConvert.DeserializeObject<Dictionary<string, string>>(N["slotArcadeResult"].ToString());
+			var result = JsonConvert.DeserializeObject<Dictionary<string, string>>(jsonReturn["slotArcadeResult"].ToString());
 			// A reply may leave keys out (an error reply, say), so each key read before the spin is
 			// checked with ContainsKey first.
 			if (result.ContainsKey("die") && result["die"] != null && int.Parse(result["die"]) == 1)
@@ -590,7 +590,7 @@ public class Slot3KDController : MonoBehaviour
 		reels = new List<GameObject>();
 		for (int i = 0; i < TotalReel; i++)
 		{
-			GameObject go = Instantiate(ReelPrefab) as GameObject;
+			GameObject go = Instantiate(ReelPrefab);
 			reels.Add(go);
 			reels[i].transform.SetParent(ReelHolder.transform);
 			reels[i].transform.localScale = new Vector3(1,1,1);
@@ -753,35 +753,35 @@ public class Slot3KDController : MonoBehaviour
 		currentLineIndex ++;
 	}
 
-	void CheckWinRow(int i)
+	void CheckWinRow(int line)
 	{
 		// Converts the 1-based line number to an index into SlotLine.
-		i--;
-		Dictionary<int, int> temp = new Dictionary<int, int>();
+		line--;
+		Dictionary<int, int> iconCount = new Dictionary<int, int>();
 		int j;
 		int wildCount = 0;
 		// Each entry is a row position on one reel, in reel order.
-		string[] pos = LineManager.SlotLine[i].PositionLine.Split(',');
+		string[] pos = LineManager.SlotLine[line].PositionLine.Split(',');
 		for (j = 0; j < pos.Length; j++)
 		{
-			int temp2 = reels[j].GetComponent<Slot3KDReelController>().result[int.Parse(pos[j])];
-			if (temp.ContainsKey(temp2))
+			int icon = reels[j].GetComponent<Slot3KDReelController>().result[int.Parse(pos[j])];
+			if (iconCount.ContainsKey(icon))
 			{
-				temp[temp2] += 1;
+				iconCount[icon] += 1;
 			}
 			else
 			{
-				temp[temp2] = 1;
+				iconCount[icon] = 1;
 			}
 
 			// Wilds add to every symbol's count on the line.
-			if (temp2 == 11)
+			if (icon == 11)
 			{
 				wildCount++;
 			}
 			reels[j].GetComponent<Slot3KDReelController>().StopAnimation();
 		}
-		foreach (KeyValuePair<int, int> kv in temp)
+		foreach (KeyValuePair<int, int> kv in iconCount)
 		{
 			// Example: two C icons and one Wild give 2 + 1 = 3, at least the 2 C needs, so all C
 			// and Wild icons on the line play.
@@ -840,24 +840,23 @@ public class Slot3KDController : MonoBehaviour
 		PayLineController.ShowBetLine(currentLine);
 		PayLineController.HideBetLine();
 
-		int i2;
-		int reelColumn = 0;
+		int row = 0;
 		string[] res = result.Split(',');
-		for (i2 = 0; i2 < TotalReel; i2++)
+		for (int i = 0; i < TotalReel; i++)
 		{
 			List<int> sList = new List<int>();
-			reelColumn = 0;
-			while (reelColumn < TotalRow)
+			row = 0;
+			while (row < TotalRow)
 			{
 
 				// Results come row by row across the reels; with 5 reels, reel 1 row 2 is entry 1
 				// + 5 x 2 = 11.
-				int text = i2 + TotalReel * reelColumn;
+				int pos = i + TotalReel * row;
 				// Inserted at the front, so each reel's list is in reverse row order.
-				sList.Insert(0, ConvertToNum(res[text]));
-				reelColumn ++;
+				sList.Insert(0, ConvertToNum(res[pos]));
+				row ++;
 			}
-			reels[i2].GetComponent<Slot3KDReelController>().AssignResult(i2, sList);
+			reels[i].GetComponent<Slot3KDReelController>().AssignResult(i, sList);
 		}
 		spinning = true;
 		// Started by name so MiddlePressed can stop it with StopCoroutine.
@@ -875,14 +874,13 @@ public class Slot3KDController : MonoBehaviour
 		middleEnable = false;
 		ButtonStopSpin.SetActive(false);
 		iTween.AudioTo(this.gameObject, iTween.Hash("audiosource", SourceSpin, "volume", 0, "easetype", "linear"));
-		int i = 0;
-		for (i = 0; i < TotalReel; i++)
+		for (int i = 0; i < TotalReel; i++)
 		{
 			reels[i].GetComponent<Slot3KDReelController>().StopReelSpin();
 			// Reels stop one after another, StopInterval seconds apart.
 			yield return new WaitForSeconds(StopInterval);
 		}
-		yield return new WaitForSeconds((float)0.5);
+		yield return new WaitForSeconds(0.5f);
 		StartCoroutine(CheckWin());
 	}
 
@@ -921,7 +919,7 @@ public class Slot3KDController : MonoBehaviour
 			currentLineIndex = 0;
 			// Cycles through the win lines until a new spin or line change cancels it.
 			InvokeRepeating("ShowWinLine", 0, AnimationInterval);
-			yield return new WaitForSeconds((float)0.5);
+			yield return new WaitForSeconds(0.5f);
 
             if (EffectController != null)
             {
