@@ -789,7 +789,7 @@ public class Slot3KDController : MonoBehaviour
 			{
 				for (j = 0; j < pos.Length; j++)
 				{
-					if (reels[j].GetComponent<Slot3KDReelController>().result[int.Parse(pos[j])] == int.Parse(kv.Key.ToString())
+					if (reels[j].GetComponent<Slot3KDReelController>().result[int.Parse(pos[j])] == kv.Key
 						||reels[j].GetComponent<Slot3KDReelController>().result[int.Parse(pos[j])] == 11)
 					{
 						// Offset by one because ReelIconRef appears to hold an extra icon before

@@ -1201,7 +1201,7 @@ public class SlotMachineStoneAgeController : MonoBehaviour {
                 // first reel that holds neither the symbol nor a wild.
                 for (j = 0; j < positionLine.Length; j++)
                 {
-                    if (reels[j].GetComponent<SlotMachineStoneReelController>().result[int.Parse(positionLine[j])] == int.Parse(entry.Key.ToString()) ||
+                    if (reels[j].GetComponent<SlotMachineStoneReelController>().result[int.Parse(positionLine[j])] == entry.Key ||
                         reels[j].GetComponent<SlotMachineStoneReelController>().result[int.Parse(positionLine[j])] == 11)
                     {
                         // ReelIconRef is offset by one from result, so row r is shown by icon r+1.
