@@ -109,19 +109,19 @@ public class BaccaratHistoryController : MonoBehaviour
         int maxcol = 7;
         for (int col = 0; col < maxcol; col++)
         {
-            List<int> slotResults = new List<int>();
-            List<Image> slotIcons = new List<Image>();
+            List<int> columnResults = new List<int>();
+            List<Image> columnIcons = new List<Image>();
             for (int row = 0; row < maxrow; row++)
             {
                 GameObject slot = Instantiate(SlotPrefab);
                 slot.transform.SetParent(HistorySheet.transform);
                 slot.transform.localScale = new Vector3(1.0f, 1.0f, 1.0f);
                 slot.name = "icon" + col + " - " + row;
-                slotIcons.Add(slot.GetComponent<Image>());
-                slotResults.Add(0);
+                columnIcons.Add(slot.GetComponent<Image>());
+                columnResults.Add(0);
             }
-            result.Add(slotResults);
-            icon.Add(slotIcons);
+            result.Add(columnResults);
+            icon.Add(columnIcons);
         }
     }
 }
